@@ -1,0 +1,18 @@
+using Autodesk.Revit.DB;
+using DynamoUnits = Autodesk.DesignScript.Geometry;
+using Revit.Elements;
+using Autodesk.DesignScript.Runtime;
+using Dynamo.Graph.Nodes;
+using SystemIO = System.IO;
+using static Orchid.RevitProject.Common.Document;
+
+namespace Orchid.RevitProject.Systems.Networks
+{
+    public class MEPCurve
+    {
+        private MEPCurve()
+        {
+            //Intentionally left blank
+        }
+    }
+}
