@@ -12,7 +12,7 @@ namespace Orchid.AdeskApp
         {
         }
 
-        private static readonly StartupParams m_startupParams = Extension.StartupParamsRef;
+        private static readonly StartupParams m_startupParams = ViewExtension.ViewExtension.StartupParamsRef;
 
         /// <summary>
         /// Get Dynamo version.

@@ -11,7 +11,7 @@ namespace Orchid.AdeskApp
         {
         }
 
-        private static readonly DynamoModel m_dynamoModel = ViewExtension.DynamoModelRef;
+        private static readonly DynamoModel m_dynamoModel = ViewExtension.ViewExtension.DynamoModelRef;
 
         /// <summary>
         /// Get Dynamo for Revit version.

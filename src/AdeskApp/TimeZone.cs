@@ -14,11 +14,11 @@ namespace Orchid.Common.Global
 
         internal TimeZone(System.TimeZoneInfo systemType) => WrappedType = systemType;
 
-        public String Id => WrappedType.Id;
+        public string Id => WrappedType.Id;
 
-        public String Name => WrappedType.DisplayName;
+        public string Name => WrappedType.DisplayName;
 
-        public override String ToString() => $"TimeZone : {Id}";
+        public override string ToString() => $"TimeZone : {Id}";
 
         /// <summary>
         /// Current computer Time Zone
@@ -41,7 +41,7 @@ namespace Orchid.Common.Global
         /// <param name="id">TimeZone Zone ID</param>
         /// <returns>TimeZone</returns>
         [NodeCategory("Query")]
-        public static TimeZone ById(String id)
+        public static TimeZone ById(string id)
         {
             try
             {

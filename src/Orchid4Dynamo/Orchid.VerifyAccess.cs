@@ -206,14 +206,20 @@ namespace Orchid.ViewExtension
 
         internal DynamoViewModel dynamoViewModel => viewLoadedParams.DynamoWindow.DataContext as DynamoViewModel;
 
+        internal static global::Dynamo.Extensions.StartupParams StartupParamsRef { get; private set; }
+
+        internal static global::Dynamo.Models.DynamoModel DynamoModelRef { get; private set; }
+
         public void Startup(ViewStartupParams vsp)
         {
+            StartupParamsRef = vsp;
             Credential.VerifyAccess();
         }
 
         public void Loaded(ViewLoadedParams vlp)
         {
             viewLoadedParams = vlp;
+            DynamoModelRef = dynamoViewModel.Model;
 
             // Subscribe to CurrentWorkspaceChanged at the time of Ready event of ViewLoadedParams instead of startup so that we get the handle for new workspace being opened.
             vlp.CurrentWorkspaceChanged += OnWorkspaceChange;

@@ -1404,5 +1404,77 @@ namespace Orchid.Notifications
                 return ResourceManager.GetString("ViewTypeNotMoved", resourceCulture);
             }
         }
+
+        internal static string InvalidFileName
+        {
+            get
+            {
+                return ResourceManager.GetString("InvalidFileName", resourceCulture);
+            }
+        }
+
+        internal static string LinkNotFound
+        {
+            get
+            {
+                return ResourceManager.GetString("LinkNotFound", resourceCulture);
+            }
+        }
+
+        internal static string NoBoundaryFound
+        {
+            get
+            {
+                return ResourceManager.GetString("NoBoundaryFound", resourceCulture);
+            }
+        }
+
+        internal static string NoViewFound
+        {
+            get
+            {
+                return ResourceManager.GetString("NoViewFound", resourceCulture);
+            }
+        }
+
+        internal static string NotLightFamily
+        {
+            get
+            {
+                return ResourceManager.GetString("NotLightFamily", resourceCulture);
+            }
+        }
+
+        internal static string SchemaNotSupported
+        {
+            get
+            {
+                return ResourceManager.GetString("SchemaNotSupported", resourceCulture);
+            }
+        }
+
+        internal static string SpatialElementNotSupported
+        {
+            get
+            {
+                return ResourceManager.GetString("SpatialElementNotSupported", resourceCulture);
+            }
+        }
+
+        internal static string StringToNumberInvalidNumberMessage
+        {
+            get
+            {
+                return ResourceManager.GetString("StringToNumberInvalidNumberMessage", resourceCulture);
+            }
+        }
+
+        internal static string TypeNotSupported
+        {
+            get
+            {
+                return ResourceManager.GetString("TypeNotSupported", resourceCulture);
+            }
+        }
     }
 }

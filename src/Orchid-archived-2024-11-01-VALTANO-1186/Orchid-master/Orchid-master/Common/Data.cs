@@ -116,7 +116,7 @@ namespace Orchid.Common
                             index++;
                         }
 
-                        maxLength = Math.Max(maxLength, row.Length);
+                        maxLength = System.Math.Max(maxLength, row.Length);
 
                         data.Add(row);
 

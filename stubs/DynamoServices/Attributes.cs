@@ -1,0 +1,44 @@
+// Stand-in for Dynamo's DynamoServices: the attributes a zero-touch library puts on its nodes.
+// Dynamo reads them to build its library; here they only have to exist with Orchid's call forms.
+using System;
+
+namespace Autodesk.DesignScript.Runtime
+{
+    /// <summary>The default value of a node input, written as Dynamo code ("null", "2", "[ null ]").</summary>
+    [AttributeUsage(AttributeTargets.Parameter)]
+    public sealed class DefaultArgumentAttribute : Attribute
+    {
+        public DefaultArgumentAttribute(string argument) { Argument = argument; }
+        public string Argument { get; }
+    }
+
+    /// <summary>The output ports of a node that returns a dictionary.</summary>
+    [AttributeUsage(AttributeTargets.Method)]
+    public sealed class MultiReturnAttribute : Attribute
+    {
+        public MultiReturnAttribute(params string[] keys) { ReturnKeys = keys; }
+        public string[] ReturnKeys { get; }
+    }
+
+    /// <summary>Hides a type or member from Dynamo's library.</summary>
+    [AttributeUsage(AttributeTargets.All)]
+    public sealed class IsVisibleInDynamoLibraryAttribute : Attribute
+    {
+        public IsVisibleInDynamoLibraryAttribute(bool visible) { Visible = visible; }
+        public bool Visible { get; }
+    }
+
+    /// <summary>Marks a node that may run again on a timer.</summary>
+    [AttributeUsage(AttributeTargets.Method)]
+    public sealed class CanUpdatePeriodicallyAttribute : Attribute
+    {
+        public CanUpdatePeriodicallyAttribute(bool canUpdatePeriodically) { CanUpdatePeriodically = canUpdatePeriodically; }
+        public bool CanUpdatePeriodically { get; }
+    }
+
+    /// <summary>Lets Dynamo hand back a single item where the node returned a list of one.</summary>
+    [AttributeUsage(AttributeTargets.Method)]
+    public sealed class AllowRankReductionAttribute : Attribute
+    {
+    }
+}

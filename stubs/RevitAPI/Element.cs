@@ -1,0 +1,128 @@
+// Stand-in for Revit's elements, ids, categories and parameters: plain values kept on the element.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+
+namespace Autodesk.Revit.DB
+{
+    public class ElementId : IEquatable<ElementId>, IComparable<ElementId>
+    {
+        public ElementId(int id) : this((long)id) { }
+
+        public ElementId(long id) { Value = id; }
+
+        public static ElementId InvalidElementId => new ElementId(-1);
+
+        public long Value { get; }
+
+        public int IntegerValue => (int)Value;
+
+        public bool Equals(ElementId other) => other is not null && other.Value == Value;
+
+        public override bool Equals(object obj) => Equals(obj as ElementId);
+
+        public override int GetHashCode() => Value.GetHashCode();
+
+        public int CompareTo(ElementId other) => Value.CompareTo(other.Value);
+
+        public static bool operator ==(ElementId a, ElementId b) => a is null ? b is null : a.Equals(b);
+
+        public static bool operator !=(ElementId a, ElementId b) => !(a == b);
+
+        public override string ToString() => Value.ToString(CultureInfo.InvariantCulture);
+    }
+
+    public enum BuiltInCategory
+    {
+        INVALID = -1,
+        OST_Walls = -2000011,
+        OST_Levels = -2000240
+    }
+
+    public class Category
+    {
+        public Category(BuiltInCategory builtInCategory)
+        {
+            BuiltInCategory = builtInCategory;
+            Id = new ElementId((long)builtInCategory);
+            Name = builtInCategory.ToString().Substring("OST_".Length);
+        }
+
+        public ElementId Id { get; }
+
+        public string Name { get; }
+
+        public BuiltInCategory BuiltInCategory { get; }
+    }
+
+    public enum StorageType
+    {
+        None = 0,
+        Integer = 1,
+        Double = 2,
+        String = 3,
+        ElementId = 4
+    }
+
+    /// <summary>A value stored on its element, under a built-in parameter name or a user name.</summary>
+    public class Parameter
+    {
+        internal Parameter(Element element, string name, StorageType storageType, object value)
+        {
+            Element = element;
+            Name = name;
+            StorageType = storageType;
+            Value = value;
+        }
+
+        public Element Element { get; }
+
+        internal string Name { get; }
+
+        internal object Value { get; set; }
+
+        public StorageType StorageType { get; }
+
+        public string AsString() => Value as string;
+
+        public double AsDouble() => Value is double d ? d : 0;
+
+        public int AsInteger() => Value is int i ? i : 0;
+
+        public ElementId AsElementId() => Value as ElementId ?? ElementId.InvalidElementId;
+    }
+
+    public class Element
+    {
+        internal readonly Dictionary<string, Parameter> ParameterTable = new Dictionary<string, Parameter>();
+
+        public ElementId Id { get; set; }
+
+        public virtual string Name { get; set; }
+
+        public Category Category { get; set; }
+
+        public Document Document { get; internal set; }
+
+        public Parameter LookupParameter(string name) => ParameterTable.TryGetValue(name, out var p) ? p : null;
+
+        internal void SetParameter(string name, StorageType storageType, object value)
+        {
+            ParameterTable[name] = new Parameter(this, name, storageType, value);
+        }
+    }
+
+    public class Level : Element
+    {
+        /// <summary>Elevation in feet.</summary>
+        public double Elevation { get; set; }
+    }
+
+    public class Wall : Element
+    {
+        public ElementId LevelId { get; set; }
+
+        /// <summary>Thickness in feet.</summary>
+        public double Width { get; set; }
+    }
+}

@@ -1,0 +1,75 @@
+// Stand-in for Revit's project file: a JSON model file read into a Document by one generic loader.
+// Document fields first, then "Elements": each object's "Class" names the element type, every other key
+// sets the same-named property (numbers, strings, booleans, enum names, an Id for an ElementId or an
+// element, [x, y, z] for an XYZ, a name for a type built from an enum such as Category), and
+// "Parameters" holds values by built-in parameter name or parameter name. Values are in internal units.
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text.Json;
+
+namespace Autodesk.Revit.DB
+{
+    public static class ModelFile
+    {
+        public static Document Read(string path, Autodesk.Revit.ApplicationServices.Application application)
+        {
+            using var json = JsonDocument.Parse(File.ReadAllText(path));
+            var document = new Document { Application = application, PathName = Path.GetFullPath(path), Title = Path.GetFileNameWithoutExtension(path) };
+            var elements = json.RootElement.TryGetProperty("Elements", out var list) ? list.EnumerateArray().ToList() : new();
+            Set(document, json.RootElement, document, "Elements");
+
+            var created = elements.Select(item =>
+            {
+                var type = typeof(Element).Assembly.GetType("Autodesk.Revit.DB." + item.GetProperty("Class").GetString(), true);
+                var element = (Element)Activator.CreateInstance(type, true);
+                if (item.TryGetProperty("Id", out var id)) element.Id = new ElementId(id.GetInt64());
+                document.Add(element);
+                return (element, item);
+            }).ToList();
+
+            // Properties after all elements exist, so that ids can point at any of them.
+            foreach (var (element, item) in created)
+            {
+                Set(element, item, document, "Class", "Id", "Parameters");
+                if (!item.TryGetProperty("Parameters", out var parameters)) continue;
+                foreach (var p in parameters.EnumerateObject())
+                {
+                    if (p.Value.ValueKind == JsonValueKind.String) element.SetParameter(p.Name, StorageType.String, p.Value.GetString());
+                    else if (p.Value.GetRawText().Contains('.')) element.SetParameter(p.Name, StorageType.Double, p.Value.GetDouble());
+                    else element.SetParameter(p.Name, StorageType.Integer, p.Value.GetInt32());
+                }
+            }
+            return document;
+        }
+
+        private static void Set(object target, JsonElement source, Document document, params string[] skip)
+        {
+            foreach (var p in source.EnumerateObject().Where(p => !skip.Contains(p.Name)))
+            {
+                var property = target.GetType().GetProperty(p.Name) ?? throw new InvalidDataException($"{target.GetType().Name} has no property {p.Name}");
+                property.SetValue(target, Value(property.PropertyType, p.Value, document));
+            }
+        }
+
+        private static object Value(Type type, JsonElement value, Document document)
+        {
+            if (type == typeof(ElementId)) return new ElementId(value.GetInt64());
+            if (typeof(Element).IsAssignableFrom(type)) return document.GetElement(new ElementId(value.GetInt64()));
+            if (type.IsEnum) return Enum.Parse(type, value.GetString());
+            if (value.ValueKind == JsonValueKind.Array)
+            {
+                var numbers = value.EnumerateArray().Select(x => x.GetDouble()).ToArray();
+                return Activator.CreateInstance(type, numbers.Cast<object>().ToArray());
+            }
+            if (value.ValueKind == JsonValueKind.String && type != typeof(string))
+            {
+                var ctor = type.GetConstructors().First(c => c.GetParameters().Length == 1 && c.GetParameters()[0].ParameterType.IsEnum);
+                var parameterType = ctor.GetParameters()[0].ParameterType;
+                return ctor.Invoke(new[] { Enum.Parse(parameterType, value.GetString()) });
+            }
+            return value.Deserialize(type);
+        }
+    }
+}

@@ -1,0 +1,48 @@
+// Stand-in for DynamoRevit's RevitServices: the documents Dynamo works on and its transaction manager.
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+
+namespace RevitServices.Persistence
+{
+    public class DocumentManager
+    {
+        public static DocumentManager Instance { get; } = new DocumentManager();
+
+        public UIApplication CurrentUIApplication { get; set; }
+
+        public UIDocument CurrentUIDocument => CurrentUIApplication?.ActiveUIDocument;
+
+        public Document CurrentDBDocument => CurrentUIDocument?.Document;
+    }
+}
+
+namespace RevitServices.Transactions
+{
+    /// <summary>One transaction at a time, kept open across the nodes of a run and committed when it closes.
+    /// The stand-in model changes at once, so committing only ends the transaction.</summary>
+    public class TransactionManager
+    {
+        public static TransactionManager Instance { get; } = new TransactionManager();
+
+        /// <summary>The document whose transaction is open, or null.</summary>
+        public Document OpenDocument { get; private set; }
+
+        /// <summary>True when the node that asked for the transaction is done with it.</summary>
+        public bool TaskDone { get; private set; }
+
+        public void EnsureInTransaction(Document document)
+        {
+            if (OpenDocument != null && OpenDocument != document) ForceCloseTransaction();
+            OpenDocument = document;
+            TaskDone = false;
+        }
+
+        public void TransactionTaskDone() => TaskDone = true;
+
+        public void ForceCloseTransaction()
+        {
+            OpenDocument = null;
+            TaskDone = true;
+        }
+    }
+}
