@@ -27,7 +27,7 @@ namespace Orchid.Common.Global
       {
         culture = Culture.Current;
       }
-      var local = System.DateTime.Now.ToLongTimeString();
+      var local = System.DateTime.Now.ToString("T", culture.WrappedType);
       return System.DateTime.Parse(local, culture.WrappedType);
     }
 
@@ -46,7 +46,7 @@ namespace Orchid.Common.Global
       {
         culture = Culture.Current;
       }
-      var date = System.DateTime.Today.ToShortDateString();
+      var date = System.DateTime.Today.ToString("d", culture.WrappedType);
       return System.DateTime.Parse(date, culture.WrappedType);
     }
 

@@ -275,7 +275,7 @@ namespace Orchid.Common
       try
       {
         var indexOfStartsWith = @string.IndexOf(startsWith, _ignoreCase);
-        var indexOfEndsWith = @string.IndexOf(endsWith, indexOfStartsWith, _ignoreCase);
+        var indexOfEndsWith = @string.IndexOf(endsWith, indexOfStartsWith + startsWith.Length, _ignoreCase);
         if (indexOfEndsWith < 0) { return null; }
         var endsWithLength = endsWith.Length;
         var result = indexOfEndsWith + endsWithLength;

@@ -810,7 +810,7 @@ namespace Orchid.Common
             }
             var numbers = list.Cast<object>().Select(x => Convert.ToDouble(x)).ToList();
             var groupSum = numbers.Zip(keys.Cast<object>(), (item, key) => new { item, key }).GroupBy(x => x.key).Select(x => x.Sum(y => y.item));
-            var isInteger = Services.IsInteger(groupSum.ElementAt(0));
+            var isInteger = groupSum.All(Services.IsInteger);
             object output = null;
             if (isInteger)
             {
