@@ -29,6 +29,7 @@ namespace Orchid.Tests
         [Fact]
         public void CultureNodesWithoutACultureTakeRevits()
         {
+            Assert.Equal(Language.Culture(AdeskRevit.Language()).Name, AdeskRevit.Culture.Name);
             Assert.Equal(AdeskRevit.Culture.Name, Culture.SetCurrencySymbol(null, "#").Name);
             Assert.Equal(2.5, Orchid.Common.String.ToNumber("2.5", null));
         }
@@ -52,6 +53,7 @@ namespace Orchid.Tests
             Assert.Equal(new[] { folder + "\\packages" }, AdeskDynamo.PackagesPath());
             Assert.Equal(new[] { folder + "\\definitions" }, AdeskDynamo.DefinitionsPath());
             Assert.Equal(Guid.Parse(AdeskDynamo.GraphGuid()), Orchid.Host.DynamoRevitHost.ViewModel.HomeSpace.Guid);
+            Assert.Equal(AppContext.BaseDirectory.TrimEnd('/'), AdeskDynamo.ApplicationFolder());
         }
 
         [Fact]
@@ -71,6 +73,7 @@ namespace Orchid.Tests
             Assert.Equal(Environment.UserName, AdeskRevit.Username);
             Assert.Equal(LanguageType.German, AdeskRevit.EnumByName("LanguageType", "German"));
             Assert.Equal(LanguageType.German, Util.Def("LanguageType.German"));
+            Assert.Equal(LanguageType.French, Orchid.Resources.Enums.Revit("LanguageType.French"));
             Assert.Equal(Orchid.RevitProject.Schedules.ScheduleFooter.Totals, Util.Dif("ScheduleFooter.Totals"));
             Assert.Equal("Could not find Nope among the loaded assemblies.", Assert.Throws<Exception>(() => Util.AssemblyByName("Nope")).Message);
             Assert.Equal("Could not find Forge in OrchidRB.", Assert.Throws<Exception>(() => Util.EnumByStringArgs("Spec", "Forge", "OrchidRB")).Message);
