@@ -7,10 +7,6 @@ namespace Revit.Application
         internal Document(Autodesk.Revit.DB.Document document) { InternalDocument = document; }
 
         internal Autodesk.Revit.DB.Document InternalDocument { get; }
-
-        public string Title => InternalDocument.Title;
-
-        public override string ToString() => $"Document : {Title}";
     }
 }
 
