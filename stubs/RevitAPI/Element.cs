@@ -5,7 +5,7 @@ using System.Globalization;
 
 namespace Autodesk.Revit.DB
 {
-    public class ElementId : IEquatable<ElementId>, IComparable<ElementId>
+    public class ElementId : IEquatable<ElementId>
     {
         public ElementId(int id) : this((long)id) { }
 
@@ -22,8 +22,6 @@ namespace Autodesk.Revit.DB
         public override bool Equals(object obj) => Equals(obj as ElementId);
 
         public override int GetHashCode() => Value.GetHashCode();
-
-        public int CompareTo(ElementId other) => Value.CompareTo(other.Value);
 
         public static bool operator ==(ElementId a, ElementId b) => a is null ? b is null : a.Equals(b);
 
@@ -43,7 +41,6 @@ namespace Autodesk.Revit.DB
     {
         public Category(BuiltInCategory builtInCategory)
         {
-            BuiltInCategory = builtInCategory;
             Id = new ElementId((long)builtInCategory);
             Name = builtInCategory.ToString().Substring("OST_".Length);
         }
@@ -51,8 +48,6 @@ namespace Autodesk.Revit.DB
         public ElementId Id { get; }
 
         public string Name { get; }
-
-        public BuiltInCategory BuiltInCategory { get; }
     }
 
     public enum StorageType
@@ -67,15 +62,12 @@ namespace Autodesk.Revit.DB
     /// <summary>A value stored on its element, under a built-in parameter name or a user name.</summary>
     public class Parameter
     {
-        internal Parameter(Element element, string name, StorageType storageType, object value)
+        internal Parameter(string name, StorageType storageType, object value)
         {
-            Element = element;
             Name = name;
             StorageType = storageType;
             Value = value;
         }
-
-        public Element Element { get; }
 
         internal string Name { get; }
 
@@ -108,7 +100,7 @@ namespace Autodesk.Revit.DB
 
         internal void SetParameter(string name, StorageType storageType, object value)
         {
-            ParameterTable[name] = new Parameter(this, name, storageType, value);
+            ParameterTable[name] = new Parameter(name, storageType, value);
         }
     }
 
