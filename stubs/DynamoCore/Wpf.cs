@@ -7,14 +7,14 @@ using Dynamo.Graph.Workspaces;
 namespace Dynamo.Core
 {
     /// <summary>Base of Dynamo's view models.</summary>
-    public abstract class NotificationObject
+    public abstract partial class NotificationObject
     {
     }
 }
 
 namespace Dynamo.Configuration
 {
-    public class PreferenceSettings
+    public partial class PreferenceSettings
     {
         public List<string> NamespacesToExcludeFromLibrary { get; set; } = new List<string>();
     }
@@ -22,7 +22,7 @@ namespace Dynamo.Configuration
 
 namespace Dynamo.ViewModels
 {
-    public class DynamoViewModel : Dynamo.Core.NotificationObject
+    public partial class DynamoViewModel : Dynamo.Core.NotificationObject
     {
         public DynamoViewModel(Dynamo.Models.DynamoModel model) { Model = model; }
 
@@ -37,7 +37,7 @@ namespace Dynamo.ViewModels
 namespace Dynamo.Controls
 {
     /// <summary>Dynamo's main window; its data context is the DynamoViewModel.</summary>
-    public class DynamoView
+    public partial class DynamoView
     {
         public object DataContext { get; set; }
     }
@@ -54,12 +54,12 @@ namespace Dynamo.Wpf.Extensions
         void Shutdown();
     }
 
-    public class ViewStartupParams : Dynamo.Extensions.StartupParams
+    public partial class ViewStartupParams : Dynamo.Extensions.StartupParams
     {
         public ViewStartupParams(Version dynamoVersion) : base(dynamoVersion) { }
     }
 
-    public class ViewLoadedParams
+    public partial class ViewLoadedParams
     {
         public ViewLoadedParams(Dynamo.Controls.DynamoView dynamoWindow) { DynamoWindow = dynamoWindow; }
 
@@ -86,7 +86,7 @@ namespace Dynamo.Wpf
 namespace Dynamo.UI.Controls
 {
     /// <summary>Dynamo's start page.</summary>
-    public class StartPageViewModel
+    public partial class StartPageViewModel
     {
     }
 }
@@ -94,7 +94,7 @@ namespace Dynamo.UI.Controls
 namespace Dynamo.Scheduler
 {
     /// <summary>Dynamo's task scheduler.</summary>
-    public class DynamoScheduler
+    public partial class DynamoScheduler
     {
     }
 }
@@ -102,7 +102,7 @@ namespace Dynamo.Scheduler
 namespace Autodesk.DesignScript.Geometry
 {
     /// <summary>Base of Dynamo's geometry.</summary>
-    public abstract class Geometry
+    public abstract partial class Geometry
     {
     }
 }

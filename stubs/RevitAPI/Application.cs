@@ -28,7 +28,7 @@ namespace Autodesk.Revit.ApplicationServices
     }
 
     /// <summary>The Revit session: its version (this assembly's), user and language, and the documents it opens.</summary>
-    public class Application
+    public partial class Application
     {
         private static readonly Assembly Api = typeof(Application).Assembly;
 

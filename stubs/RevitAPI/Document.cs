@@ -10,7 +10,7 @@ namespace Autodesk.Revit.DB
         METRIC = 1
     }
 
-    public class Document
+    public partial class Document
     {
         internal readonly SortedDictionary<long, Element> Elements = new SortedDictionary<long, Element>();
 

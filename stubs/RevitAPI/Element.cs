@@ -5,7 +5,7 @@ using System.Globalization;
 
 namespace Autodesk.Revit.DB
 {
-    public class ElementId : IEquatable<ElementId>
+    public partial class ElementId : IEquatable<ElementId>
     {
         public ElementId(int id) : this((long)id) { }
 
@@ -37,7 +37,7 @@ namespace Autodesk.Revit.DB
         OST_Levels = -2000240
     }
 
-    public class Category
+    public partial class Category
     {
         public Category(BuiltInCategory builtInCategory)
         {
@@ -60,7 +60,7 @@ namespace Autodesk.Revit.DB
     }
 
     /// <summary>A value stored on its element, under a built-in parameter name or a user name.</summary>
-    public class Parameter
+    public partial class Parameter
     {
         internal Parameter(string name, StorageType storageType, object value)
         {
@@ -84,7 +84,7 @@ namespace Autodesk.Revit.DB
         public ElementId AsElementId() => Value as ElementId ?? ElementId.InvalidElementId;
     }
 
-    public class Element
+    public partial class Element
     {
         internal readonly Dictionary<string, Parameter> ParameterTable = new Dictionary<string, Parameter>();
 
@@ -104,13 +104,13 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    public class Level : Element
+    public partial class Level : Element
     {
         /// <summary>Elevation in feet.</summary>
         public double Elevation { get; set; }
     }
 
-    public class Wall : Element
+    public partial class Wall : Element
     {
         public ElementId LevelId { get; set; }
 

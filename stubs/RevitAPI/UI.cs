@@ -3,7 +3,7 @@ using Autodesk.Revit.DB;
 
 namespace Autodesk.Revit.UI
 {
-    public class UIApplication
+    public partial class UIApplication
     {
         public UIApplication(Autodesk.Revit.ApplicationServices.Application application) { Application = application; }
 
@@ -12,7 +12,7 @@ namespace Autodesk.Revit.UI
         public UIDocument ActiveUIDocument { get; set; }
     }
 
-    public class UIDocument
+    public partial class UIDocument
     {
         public UIDocument(Document document) { Document = document; }
 
@@ -20,7 +20,7 @@ namespace Autodesk.Revit.UI
     }
 
     /// <summary>A Revit command that can be posted.</summary>
-    public class RevitCommandId
+    public partial class RevitCommandId
     {
     }
 }

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 namespace Autodesk.Revit.DB
 {
-    public class ForgeTypeId : IEquatable<ForgeTypeId>
+    public partial class ForgeTypeId : IEquatable<ForgeTypeId>
     {
         public ForgeTypeId(string typeId) { TypeId = typeId; }
 
@@ -20,21 +20,21 @@ namespace Autodesk.Revit.DB
         public override string ToString() => TypeId;
     }
 
-    public static class SpecTypeId
+    public static partial class SpecTypeId
     {
         public static ForgeTypeId Length => new ForgeTypeId("autodesk.spec.aec:length-2.0.0");
         public static ForgeTypeId Area => new ForgeTypeId("autodesk.spec.aec:area-2.0.0");
         public static ForgeTypeId Volume => new ForgeTypeId("autodesk.spec.aec:volume-2.0.0");
     }
 
-    public static class GroupTypeId
+    public static partial class GroupTypeId
     {
         public static ForgeTypeId Data => new ForgeTypeId("autodesk.parameter.group:data-1.0.0");
         public static ForgeTypeId IdentityData => new ForgeTypeId("autodesk.parameter.group:identityData-1.0.0");
         public static ForgeTypeId Text => new ForgeTypeId("autodesk.parameter.group:text-1.0.0");
     }
 
-    public static class UnitTypeId
+    public static partial class UnitTypeId
     {
         public static ForgeTypeId Feet => new ForgeTypeId("autodesk.unit.unit:feet-1.0.1");
         public static ForgeTypeId Meters => new ForgeTypeId("autodesk.unit.unit:meters-1.0.1");
@@ -45,7 +45,7 @@ namespace Autodesk.Revit.DB
         public static ForgeTypeId CubicMeters => new ForgeTypeId("autodesk.unit.unit:cubicMeters-1.0.1");
     }
 
-    public static class UnitUtils
+    public static partial class UnitUtils
     {
         private const double MetersPerFoot = 0.3048;
 
@@ -66,7 +66,7 @@ namespace Autodesk.Revit.DB
         public static double ConvertFromInternalUnits(double value, ForgeTypeId unitTypeId) => value * PerInternal[unitTypeId];
     }
 
-    public class FormatOptions
+    public partial class FormatOptions
     {
         private readonly ForgeTypeId unitTypeId;
 
@@ -76,7 +76,7 @@ namespace Autodesk.Revit.DB
     }
 
     /// <summary>A document's display units.</summary>
-    public class Units
+    public partial class Units
     {
         private readonly Dictionary<ForgeTypeId, ForgeTypeId> units;
 
@@ -95,7 +95,7 @@ namespace Autodesk.Revit.DB
     }
 
     /// <summary>A parameter's definition: its name and its spec.</summary>
-    public abstract class Definition
+    public abstract partial class Definition
     {
         public abstract string Name { get; }
 

@@ -2,7 +2,7 @@
 namespace Revit.Application
 {
     /// <summary>Dynamo's wrapper of a Revit document.</summary>
-    public class Document
+    public partial class Document
     {
         internal Document(Autodesk.Revit.DB.Document document) { InternalDocument = document; }
 
@@ -13,7 +13,7 @@ namespace Revit.Application
 namespace Revit.Elements
 {
     /// <summary>Dynamo's wrapper of a Revit element.</summary>
-    public abstract class Element
+    public abstract partial class Element
     {
         public abstract Autodesk.Revit.DB.Element InternalElement { get; }
     }
@@ -22,7 +22,7 @@ namespace Revit.Elements
 namespace Dynamo.Applications.Models
 {
     /// <summary>The Dynamo model when Dynamo runs inside Revit.</summary>
-    public class RevitDynamoModel : Dynamo.Models.DynamoModel
+    public partial class RevitDynamoModel : Dynamo.Models.DynamoModel
     {
     }
 }
@@ -30,7 +30,7 @@ namespace Dynamo.Applications.Models
 namespace Dynamo.Applications
 {
     /// <summary>Dynamo for Revit's add-in.</summary>
-    public static class DynamoRevit
+    public static partial class DynamoRevit
     {
         public static Dynamo.Applications.Models.RevitDynamoModel RevitDynamoModel { get; set; }
     }

@@ -4,7 +4,7 @@ using Autodesk.Revit.UI;
 
 namespace RevitServices.Persistence
 {
-    public class DocumentManager
+    public partial class DocumentManager
     {
         public static DocumentManager Instance { get; } = new DocumentManager();
 
@@ -20,7 +20,7 @@ namespace RevitServices.Transactions
 {
     /// <summary>One transaction at a time, kept open across the nodes of a run and committed when it closes.
     /// The stand-in model changes at once, so committing only ends the transaction.</summary>
-    public class TransactionManager
+    public partial class TransactionManager
     {
         public static TransactionManager Instance { get; } = new TransactionManager();
 
