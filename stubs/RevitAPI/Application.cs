@@ -1,6 +1,7 @@
 // Stand-in for Revit's Application and LanguageType: the running Revit session.
 using System;
 using System.Globalization;
+using System.Linq;
 using System.Reflection;
 
 namespace Autodesk.Revit.ApplicationServices
@@ -53,10 +54,14 @@ namespace Autodesk.Revit.ApplicationServices
             }
         }
 
-        /// <summary>Opens a model file (see <see cref="Autodesk.Revit.DB.ModelFile"/>).</summary>
+        /// <summary>Opens a model file (see <see cref="Autodesk.Revit.DB.ModelFile"/>), or gives the document already open from it.</summary>
         public Autodesk.Revit.DB.Document OpenDocumentFile(string fileName)
         {
-            return Autodesk.Revit.DB.ModelFile.Read(fileName, this);
+            var open = Documents.Documents.FirstOrDefault(x => x.PathName == System.IO.Path.GetFullPath(fileName));
+            if (open != null) return open;
+            var document = Autodesk.Revit.DB.ModelFile.Read(fileName, this);
+            Documents.Documents.Add(document);
+            return document;
         }
     }
 }

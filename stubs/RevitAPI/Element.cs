@@ -100,7 +100,7 @@ namespace Autodesk.Revit.DB
 
         internal void SetParameter(string name, StorageType storageType, object value)
         {
-            ParameterTable[name] = new Parameter(name, storageType, value);
+            ParameterTable[name] = new Parameter(name, storageType, value) { Element = this };
         }
     }
 

@@ -3,11 +3,17 @@
 // sets the same-named property (numbers, strings, booleans, enum names, an Id for an ElementId or an
 // element, [x, y, z] for an XYZ, a name for a type built from an enum such as Category), and
 // "Parameters" holds values by built-in parameter name or parameter name. Values are in internal units.
+// A list is a JSON array of its items; a record (such as a Workset) is an object of its properties.
+// Document.Save/SaveAs write the same format back (Write), so a saved model opens again.
 using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text.Json;
+using System.Text.Json.Nodes;
 
 namespace Autodesk.Revit.DB
 {
@@ -18,7 +24,6 @@ namespace Autodesk.Revit.DB
             using var json = JsonDocument.Parse(File.ReadAllText(path));
             var document = new Document { Application = application, PathName = Path.GetFullPath(path), Title = Path.GetFileNameWithoutExtension(path) };
             var elements = json.RootElement.TryGetProperty("Elements", out var list) ? list.EnumerateArray().ToList() : new();
-            Set(document, json.RootElement, document, "Elements");
 
             var created = elements.Select(item =>
             {
@@ -41,6 +46,9 @@ namespace Autodesk.Revit.DB
                     else element.SetParameter(p.Name, StorageType.Integer, p.Value.GetInt32());
                 }
             }
+
+            // Document fields last, so that they can point at elements (ActiveView).
+            Set(document, json.RootElement, document, "Elements");
             return document;
         }
 
@@ -58,18 +66,99 @@ namespace Autodesk.Revit.DB
             if (type == typeof(ElementId)) return new ElementId(value.GetInt64());
             if (typeof(Element).IsAssignableFrom(type)) return document.GetElement(new ElementId(value.GetInt64()));
             if (type.IsEnum) return Enum.Parse(type, value.GetString());
+            if (value.ValueKind == JsonValueKind.Array && ItemType(type) is Type itemType)
+            {
+                var items = (IList)Activator.CreateInstance(type);
+                foreach (var item in value.EnumerateArray()) items.Add(Value(itemType, item, document));
+                return items;
+            }
             if (value.ValueKind == JsonValueKind.Array)
             {
                 var numbers = value.EnumerateArray().Select(x => x.GetDouble()).ToArray();
                 return Activator.CreateInstance(type, numbers.Cast<object>().ToArray());
             }
-            if (value.ValueKind == JsonValueKind.String && type != typeof(string))
+            if (value.ValueKind == JsonValueKind.Object && IsRecord(type))
             {
-                var ctor = type.GetConstructors().First(c => c.GetParameters().Length == 1 && c.GetParameters()[0].ParameterType.IsEnum);
+                var record = Activator.CreateInstance(type, true);
+                Set(record, value, document);
+                return record;
+            }
+            if (value.ValueKind is JsonValueKind.String or JsonValueKind.Number && Built(type) is ConstructorInfo ctor)
+            {
                 var parameterType = ctor.GetParameters()[0].ParameterType;
-                return ctor.Invoke(new[] { Enum.Parse(parameterType, value.GetString()) });
+                var argument = parameterType.IsEnum ? Enum.Parse(parameterType, value.GetString()) : value.Deserialize(parameterType);
+                return ctor.Invoke(new[] { argument });
             }
             return value.Deserialize(type);
         }
+
+        /// <summary>Writes a document as a model file: its fields, then its elements with their properties and parameters.</summary>
+        public static void Write(Document document, string path)
+        {
+            var root = Node(document, typeof(Document), "Title", "PathName");
+            root["Elements"] = new JsonArray(document.Elements.Values.Select(element =>
+            {
+                var item = new JsonObject { ["Class"] = element.GetType().FullName.Substring("Autodesk.Revit.DB.".Length), ["Id"] = element.Id.Value };
+                foreach (var (name, value) in Node(element, element.GetType(), "Id")) item[name] = value?.DeepClone();
+                if (element.ParameterTable.Count > 0)
+                {
+                    item["Parameters"] = new JsonObject(element.ParameterTable.Values.Where(x => x.Value != null)
+                        .Select(x => KeyValuePair.Create(x.Name, ParameterNode(x.Value))));
+                }
+                return (JsonNode)item;
+            }).ToArray());
+            File.WriteAllText(path, root.ToJsonString(new JsonSerializerOptions { WriteIndented = true }));
+        }
+
+        // The properties the loader can set: public, with a public setter.
+        private static JsonObject Node(object source, Type type, params string[] skip)
+        {
+            var node = new JsonObject();
+            foreach (var property in type.GetProperties(BindingFlags.Public | BindingFlags.Instance)
+                .Where(p => p.GetSetMethod() != null && p.GetGetMethod() != null && p.GetIndexParameters().Length == 0 && !skip.Contains(p.Name)))
+            {
+                var value = ValueNode(property.PropertyType, property.GetValue(source));
+                if (value != null) node[property.Name] = value;
+            }
+            return node;
+        }
+
+        // The reverse of Value: null for what the loader could not read back.
+        private static JsonNode ValueNode(Type type, object value)
+        {
+            if (value == null) return null;
+            if (value is ElementId id) return id.Value;
+            if (value is Element element) return element.Id?.Value;
+            if (type.IsEnum) return value.ToString();
+            if (type.IsPrimitive || type == typeof(string) || type == typeof(Guid) || typeof(IDictionary).IsAssignableFrom(type)) return JsonSerializer.SerializeToNode(value, type);
+            if (ItemType(type) is Type itemType) return new JsonArray(((IEnumerable)value).Cast<object>().Select(x => ValueNode(itemType, x)).ToArray());
+            if (Built(type) is ConstructorInfo ctor) return ValueNode(ctor.GetParameters()[0].ParameterType, Argument(type, ctor.GetParameters()[0], value));
+            var numbers = type.GetConstructors().FirstOrDefault(c => c.GetParameters().Length > 1 && c.GetParameters().All(p => p.ParameterType == typeof(double)));
+            if (numbers != null) return new JsonArray(numbers.GetParameters().Select(p => (JsonNode)(double)Argument(type, p, value)).ToArray());
+            return IsRecord(type) ? Node(value, type) : null;
+        }
+
+        private static JsonNode ParameterNode(object value)
+        {
+            if (value is not double d) return ValueNode(value.GetType(), value);
+            // A number with a decimal point, so that it reads back as a double.
+            var text = d.ToString("R", CultureInfo.InvariantCulture);
+            if (!text.Contains('.')) text = text.Contains('E') ? text.Replace("E", ".0E") : text + ".0";
+            return JsonNode.Parse(text);
+        }
+
+        // The property that gives back a constructor argument: the one of the same name.
+        private static object Argument(Type type, ParameterInfo parameter, object value) =>
+            type.GetProperty(parameter.Name, BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase).GetValue(value);
+
+        private static Type ItemType(Type type) => type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) ? type.GetGenericArguments()[0] : null;
+
+        // A type built from one enum, string or number (Category from a BuiltInCategory, ForgeTypeId, WorksetId).
+        private static ConstructorInfo Built(Type type) => type.IsPrimitive || type == typeof(string) || type == typeof(Guid) ? null : type.GetConstructors()
+            .FirstOrDefault(c => c.GetParameters().Length == 1 && c.GetParameters()[0].ParameterType is var p && (p.IsEnum || p == typeof(string) || p == typeof(int) || p == typeof(long))
+                && type.GetProperty(c.GetParameters()[0].Name, BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase) != null);
+
+        // A stand-in record such as a Workset: made by its parameterless constructor, then its properties set.
+        private static bool IsRecord(Type type) => type.Assembly == typeof(ModelFile).Assembly && !type.IsAbstract && type.GetConstructor(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance, Type.EmptyTypes) != null;
     }
 }
