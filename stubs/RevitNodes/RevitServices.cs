@@ -14,6 +14,15 @@ namespace RevitServices.Persistence
 
         public Document CurrentDBDocument => CurrentUIDocument?.Document;
     }
+
+    /// <summary>Binds a node to the element it made on its last run, so that a re-run edits it. The host runs each node
+    /// call once, so no call has an element from an earlier run.</summary>
+    public static partial class ElementBinder
+    {
+        public static T GetElementFromTrace<T>(Document document) where T : Element => null;
+
+        public static void SetElementForTrace(Element element) { }
+    }
 }
 
 namespace RevitServices.Transactions

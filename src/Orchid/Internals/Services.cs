@@ -40,8 +40,7 @@ namespace Orchid.Internals
         /// <summary>Ends the transaction on a given document: committed now unless it is the current document.</summary>
         internal static void TransactionEnd(Revit.Application.Document doc)
         {
-            var document = doc == null ? null : (Autodesk.Revit.DB.Document)typeof(Revit.Application.Document)
-                .GetProperty("InternalDocument", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(doc);
+            var document = doc?.ToRevitType();
 
             if (document == null || document == DocumentManager.Instance.CurrentDBDocument) TransactionClose();
             else TransactionDone();

@@ -7,6 +7,7 @@ using Autodesk.DesignScript.Runtime;
 using Dynamo.Graph.Nodes;
 using Orchid.Internals;
 using Orchid.Notifications;
+using Convert = System.Convert;
 
 namespace Orchid.Common
 {

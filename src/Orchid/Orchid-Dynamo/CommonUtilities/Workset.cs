@@ -9,7 +9,7 @@ using Dynamo.Graph.Nodes;
 using Orchid.Internals;
 using RevitServices.Persistence;
 
-using Document = Orchid.Internals.Document;
+using Document = Orchid.RevitProject.Common.Document;
 using Workset = Orchid.RevitProject.Common.Workset;
 
 namespace Orchid.RevitProject.Common
