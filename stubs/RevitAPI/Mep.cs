@@ -37,7 +37,7 @@ namespace Autodesk.Revit.DB
     /// <summary>A family instance's MEP part; in the model file, its connectors as [[id, systemId or null], ...].</summary>
     public partial class MEPModel
     {
-        internal MEPModel(Connector[] connectors) { ConnectorManager = new ConnectorManager(connectors); }
+        internal MEPModel(List<Connector> connectors) { ConnectorManager = new ConnectorManager(connectors); }
 
         public ConnectorManager ConnectorManager { get; }
     }
