@@ -258,6 +258,18 @@ namespace Autodesk.Revit.DB
             for (var i = 0; i < parameters.Count; i++) parameters[i].Order = i;
         }
 
+        /// <summary>Makes the family parameter the shared one of the definition: its name, spec and group, keeping its values and associations.</summary>
+        public FamilyParameter ReplaceParameter(FamilyParameter currentParameter, ExternalDefinition familyDefinition, BuiltInParameterGroup parameterGroup, bool isInstance)
+        {
+            if (currentParameter == null) throw new Autodesk.Revit.Exceptions.ArgumentNullException(nameof(currentParameter));
+            if (familyDefinition.Name != currentParameter.Name) RenameParameter(currentParameter, familyDefinition.Name);
+            currentParameter.IsShared = true;
+            currentParameter.DataType = familyDefinition.GetDataType();
+            currentParameter.ParameterGroup = parameterGroup;
+            currentParameter.IsInstance = isInstance;
+            return currentParameter;
+        }
+
         /// <summary>Drives the element parameter by the family parameter (null: by none).</summary>
         public void AssociateElementParameterToFamilyParameter(Parameter elementParameter, FamilyParameter familyParameter)
         {
@@ -305,6 +317,12 @@ namespace Autodesk.Revit.DB
 
         public StorageType StorageType { get; set; }
 
+        public BuiltInParameterGroup ParameterGroup { get; set; } = BuiltInParameterGroup.INVALID;
+
+        public ForgeTypeId DataType { get; set; } = new ForgeTypeId(string.Empty);
+
+        public Definition Definition => new InternalDefinition(Name, DataType) { ParameterGroup = ParameterGroup };
+
         /// <summary>Place in the family's parameter order.</summary>
         internal int Order { get; set; } = int.MaxValue;
 
@@ -336,9 +354,30 @@ namespace Autodesk.Revit.DB
         public ParameterSet Parameters => new ParameterSet(ParameterTable.Values);
     }
 
-    public partial class Parameter
+    public enum BuiltInParameterGroup
     {
-        public Element Element { get; internal set; }
+        INVALID = -1,
+        PG_CONSTRAINTS,
+        PG_CONSTRUCTION,
+        PG_DATA,
+        PG_ELECTRICAL,
+        PG_GENERAL,
+        PG_GEOMETRY,
+        PG_GRAPHICS,
+        PG_IDENTITY_DATA,
+        PG_LIGHT_PHOTOMETRICS,
+        PG_MATERIALS,
+        PG_MECHANICAL,
+        PG_PHASING,
+        PG_PLUMBING,
+        PG_STRUCTURAL,
+        PG_TEXT,
+        PG_VISIBILITY
+    }
+
+    public abstract partial class Definition
+    {
+        public BuiltInParameterGroup ParameterGroup { get; internal set; } = BuiltInParameterGroup.INVALID;
     }
 }
 
@@ -401,6 +440,11 @@ namespace Autodesk.Revit.Exceptions
     public partial class ArgumentNullException : ArgumentException
     {
         public ArgumentNullException(string parameterName) : base($"The argument \"{parameterName}\" is null.") { }
+    }
+
+    public partial class ArgumentOutOfRangeException : ArgumentException
+    {
+        public ArgumentOutOfRangeException(string parameterName) : base($"The argument \"{parameterName}\" is out of range.") { }
     }
 
     public partial class InvalidOperationException : ApplicationException

@@ -35,6 +35,8 @@ namespace Autodesk.Revit.DB
 
         public static XYZ operator -(XYZ a, XYZ b) => new XYZ(a.X - b.X, a.Y - b.Y, a.Z - b.Z);
 
+        public static XYZ operator /(XYZ a, double d) => new XYZ(a.X / d, a.Y / d, a.Z / d);
+
         internal XYZ Multiply(double d) => new XYZ(X * d, Y * d, Z * d);
 
         public override string ToString() => FormattableString.Invariant($"({X}, {Y}, {Z})");
@@ -42,6 +44,9 @@ namespace Autodesk.Revit.DB
 
     public abstract partial class Curve
     {
+        /// <summary>0: the start, 1: the end.</summary>
+        public abstract XYZ GetEndPoint(int index);
+
         internal abstract Curve Translated(XYZ translation);
     }
 
@@ -67,7 +72,48 @@ namespace Autodesk.Revit.DB
 
         public Line CreateReversed() => IsBound ? new Line(End, Start) : new Line(Start, Start - (End - Start), false);
 
+        public override XYZ GetEndPoint(int index) => index switch
+        {
+            0 => Start,
+            1 => End,
+            _ => throw new Autodesk.Revit.Exceptions.ArgumentOutOfRangeException(nameof(index))
+        };
+
         internal override Curve Translated(XYZ translation) => new Line(Start + translation, End + translation, IsBound);
+    }
+
+    /// <summary>A placement: origin and three basis vectors.</summary>
+    public partial class Transform
+    {
+        internal Transform(XYZ origin, XYZ basisX, XYZ basisY, XYZ basisZ)
+        {
+            Origin = origin;
+            BasisX = basisX;
+            BasisY = basisY;
+            BasisZ = basisZ;
+        }
+
+        public static Transform Identity => new Transform(new XYZ(0, 0, 0), new XYZ(1, 0, 0), new XYZ(0, 1, 0), new XYZ(0, 0, 1));
+
+        internal XYZ Origin { get; }
+
+        internal XYZ BasisX { get; }
+
+        internal XYZ BasisY { get; }
+
+        internal XYZ BasisZ { get; }
+
+        public XYZ OfPoint(XYZ point) => Origin + BasisX.Multiply(point.X) + BasisY.Multiply(point.Y) + BasisZ.Multiply(point.Z);
+    }
+
+    /// <summary>A box between Min and Max in the coordinates of its Transform (none: the model's).</summary>
+    public partial class BoundingBoxXYZ
+    {
+        public XYZ Min { get; set; }
+
+        public XYZ Max { get; set; }
+
+        public Transform Transform { get; set; }
     }
 
     public partial class Plane

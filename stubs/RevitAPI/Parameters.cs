@@ -24,7 +24,7 @@ namespace Autodesk.Revit.DB
 
     public partial class Parameter
     {
-        internal Element Element { get; set; }
+        public Element Element { get; internal set; }
 
         private ParameterElement ParameterElement => Element?.Document?.Elements.Values.OfType<ParameterElement>().FirstOrDefault(x => x.Name == Name);
 
