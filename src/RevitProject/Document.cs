@@ -25,6 +25,9 @@ using Definition = Orchid.RevitProject.Parameters.Definition;
 using Level = Orchid.RevitProject.Datums.Level;
 using Geometry = Orchid.Geometry;
 using View = Revit.Elements.Views.View;
+using Family = Autodesk.Revit.DB.Family;
+using ElementType = Autodesk.Revit.DB.ElementType;
+using GlobalParameter = Autodesk.Revit.DB.GlobalParameter;
 
 // ReSharper disable once CheckNamespace
 namespace Orchid.RevitProject.Common
@@ -45,7 +48,7 @@ namespace Orchid.RevitProject.Common
 
         internal static DB.Document InitGenericDocument(DynamoDocument document = null)
         {
-            var _ = Credential.IsValid();
+            Credential.IsValid();
 
             return document != null ? document.ToRevitType() : DocumentManager.Instance.CurrentDBDocument;
         }
@@ -404,7 +407,7 @@ namespace Orchid.RevitProject.Common
         #region Document Info
 
         [NodeCategory("Query")]
-        public static string Directory([DefaultArgument("null")] DynamoDocument document)
+        public static string Directory([DefaultArgument("null")] DynamoDocument document = null)
         {
             var doc = InitProjectDocument(document);
             return System.IO.Path.GetDirectoryName(doc.PathName);

@@ -1,4 +1,4 @@
-// Stand-in for Revit's views: view kinds, views and plans, sets of views.
+// Stand-in for Revit's views: view kinds, views and plans, sets of views, graphic overrides and the line and fill patterns they use.
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -45,6 +45,18 @@ namespace Autodesk.Revit.DB
     }
 
     public partial class ViewPlan : View
+    {
+    }
+
+    public partial class OverrideGraphicSettings
+    {
+    }
+
+    public partial class LinePatternElement : Element
+    {
+    }
+
+    public partial class FillPatternElement : Element
     {
     }
 

@@ -40,7 +40,7 @@ namespace Orchid.RevitProject.Datums
             Document document = Orchid.RevitProject.Common.Document.InitProjectDocument();
             SubTransaction trans = new SubTransaction(document);
             trans.Start();
-            var tmpPlane = SketchPlane.Create(document, reference);
+            var tmpPlane = Autodesk.Revit.DB.SketchPlane.Create(document, reference);
             var plane = Revit.GeometryConversion.GeometryPrimitiveConverter.ToPlane(tmpPlane.GetPlane());
             trans.RollBack();
             tmpPlane.Dispose();
