@@ -13,9 +13,9 @@ namespace Autodesk.Revit.DB
         /// <summary>A copy of the type under a new name; the name must not be taken by a type of the same kind.</summary>
         public ElementType Duplicate(string name)
         {
-            if (string.IsNullOrWhiteSpace(name)) throw new ArgumentException("The name is empty.", nameof(name));
+            if (string.IsNullOrWhiteSpace(name)) throw new Autodesk.Revit.Exceptions.ArgumentException("The name is empty.");
             if (Document.Elements.Values.OfType<ElementType>().Any(x => x.GetType() == GetType() && x.FamilyName == FamilyName && x.Name == name))
-                throw new ArgumentException($"The name \"{name}\" is already in use.", nameof(name));
+                throw new Autodesk.Revit.Exceptions.ArgumentException($"The name \"{name}\" is already in use.");
             var copy = (ElementType)Clone();
             copy.Name = name;
             Document.Add(copy);
@@ -25,18 +25,21 @@ namespace Autodesk.Revit.DB
 
     public partial class Element
     {
-        /// <summary>A new element of the same class with this one's settable properties and parameters, in no document yet.</summary>
+        /// <summary>A new element of the same class with this one's settable properties and parameters (not its ids), in no document yet.</summary>
         internal Element Clone()
         {
             var copy = (Element)Activator.CreateInstance(GetType(), true);
             foreach (var p in Settable(GetType())) p.SetValue(copy, p.GetValue(this));
             foreach (var p in ParameterTable.Values) copy.SetParameter(p.Name, p.StorageType, p.Value);
+            if (Location is LocationPoint point) copy.Location = new LocationPoint(point.Point);
+            if (Location is LocationCurve curve) copy.Location = new LocationCurve(curve.Curve);
+            if (BoundingBox != null) copy.BoundingBox = new BoundingBoxXYZ { Min = BoundingBox.Min, Max = BoundingBox.Max, Transform = BoundingBox.Transform };
             return copy;
         }
 
         internal static IEnumerable<PropertyInfo> Settable(Type type) =>
             type.GetProperties(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)
-                .Where(p => p.CanRead && p.CanWrite && p.GetIndexParameters().Length == 0 && p.Name != nameof(Id) && p.Name != nameof(Document));
+                .Where(p => p.CanRead && p.CanWrite && p.GetIndexParameters().Length == 0 && p.Name != nameof(Id) && p.Name != nameof(Document) && p.Name != nameof(UniqueId));
     }
 
     public enum DuplicateTypeAction
@@ -73,8 +76,18 @@ namespace Autodesk.Revit.DB
 
     public static partial class ElementTransformUtils
     {
-        public static void RotateElement(Document document, ElementId elementToRotate, Line axis, double angle) =>
-            Place(document.GetElement(elementToRotate), Transform.CreateRotationAtPoint(axis.Direction, angle, axis.Origin));
+        /// <summary>Turns the element about the axis (through the line's first point, along the line) by the angle in radians.</summary>
+        public static void RotateElement(Document document, ElementId elementToRotate, Line axis, double angle)
+        {
+            var origin = axis.Start;
+            var k = (axis.End - axis.Start).Normalize();
+            XYZ Turn(XYZ p)
+            {
+                var v = p - origin;
+                return origin + v.Multiply(Math.Cos(angle)) + k.CrossProduct(v).Multiply(Math.Sin(angle)) + k.Multiply(k.DotProduct(v) * (1 - Math.Cos(angle)));
+            }
+            Place(document.GetElement(elementToRotate) ?? throw new Autodesk.Revit.Exceptions.ArgumentException("The element is not in the document."), Turn);
+        }
 
         public static ICollection<ElementId> CopyElement(Document document, ElementId elementToCopy, XYZ translation) =>
             Copy(document, new[] { elementToCopy }, document, Transform.CreateTranslation(translation), null, null);
@@ -88,59 +101,80 @@ namespace Autodesk.Revit.DB
 
         /// <summary>
         /// Copies the elements with their references: references to copied elements go to the copies; into another document,
-        /// the types they use go along, unless the destination has types of the same names and the handler says to use those.
+        /// the types and families they use go along, unless the destination has ones of the same names (for types: if the
+        /// handler says to use those), and other references go to the destination's element of the same class and name.
         /// </summary>
         private static ICollection<ElementId> Copy(Document source, IEnumerable<ElementId> ids, Document target, Transform transform, CopyPasteOptions options, ElementId ownerViewId)
         {
             var originals = ids.Select(source.GetElement).Where(x => x != null).ToList();
-            var copies = new Dictionary<ElementId, Element>();
-            foreach (var original in originals) copies[original.Id] = original.Clone();
-            foreach (var (original, copy) in originals.Select(x => (x, copies[x.Id])).ToList())
+            var copies = originals.ToDictionary(x => x.Id, x => x.Clone());
+            foreach (var copy in copies.Values)
             {
                 target.Add(copy);
                 if (ownerViewId != null) copy.OwnerViewId = ownerViewId;
-                Place(copy, transform);
+                Place(copy, transform.OfPoint);
             }
-            foreach (var copy in originals.Select(x => copies[x.Id]).ToList())
+            var pending = new Queue<Element>(copies.Values);
+            while (pending.Count > 0)
             {
+                var copy = pending.Dequeue();
                 foreach (var p in Element.Settable(copy.GetType()).Where(p => p.PropertyType == typeof(ElementId)))
                 {
                     var referenced = source.GetElement((ElementId)p.GetValue(copy));
-                    if (referenced != null) p.SetValue(copy, Resolve(referenced, target, copies, options)?.Id ?? ElementId.InvalidElementId);
+                    if (referenced != null && (source != target || copies.ContainsKey(referenced.Id)))
+                        p.SetValue(copy, Resolve(referenced, target, copies, pending, options)?.Id ?? ElementId.InvalidElementId);
                 }
                 foreach (var p in Element.Settable(copy.GetType()).Where(p => typeof(Element).IsAssignableFrom(p.PropertyType)))
                 {
-                    if (p.GetValue(copy) is Element referenced && referenced.Document == source) p.SetValue(copy, Resolve(referenced, target, copies, options));
+                    if (p.GetValue(copy) is Element referenced && referenced.Document == source && (source != target || copies.ContainsKey(referenced.Id)))
+                        p.SetValue(copy, Resolve(referenced, target, copies, pending, options));
                 }
             }
             return originals.Select(x => copies[x.Id].Id).ToList();
         }
 
-        private static Element Resolve(Element referenced, Document target, Dictionary<ElementId, Element> copies, CopyPasteOptions options)
+        private static Element Resolve(Element referenced, Document target, Dictionary<ElementId, Element> copies, Queue<Element> pending, CopyPasteOptions options)
         {
             if (copies.TryGetValue(referenced.Id, out var copy)) return copy;
-            if (referenced.Document == target) return referenced;
             var same = target.Elements.Values.FirstOrDefault(x => x.GetType() == referenced.GetType() && x.Name == referenced.Name);
-            if (referenced is not ElementType) return same;
+            if (referenced is not ElementType && referenced is not Family) return same;
             if (same != null)
             {
-                if (options?.Handler?.OnDuplicateTypeNamesFound(new DuplicateTypeNamesHandlerArgs()) == DuplicateTypeAction.Abort)
-                    throw new InvalidOperationException($"The destination already has a type named \"{referenced.Name}\"; the copy was aborted.");
+                if (referenced is ElementType && options?.Handler?.OnDuplicateTypeNamesFound(new DuplicateTypeNamesHandlerArgs()) == DuplicateTypeAction.Abort)
+                    throw new Autodesk.Revit.Exceptions.InvalidOperationException($"The destination already has a type named \"{referenced.Name}\"; the copy was aborted.");
                 return copies[referenced.Id] = same;
             }
             copy = copies[referenced.Id] = referenced.Clone();
             target.Add(copy);
+            pending.Enqueue(copy);
             return copy;
         }
 
-        /// <summary>Moves the element's stated geometry by the transform.</summary>
-        private static void Place(Element element, Transform transform)
+        /// <summary>Maps the element's stated geometry (location, hand orientation, bounding box) point by point.</summary>
+        private static void Place(Element element, Func<XYZ, XYZ> map)
         {
-            if (element?.BoundingBox?.Min != null && element.BoundingBox.Max != null)
+            (element.Location as LocationPoint)?.Map(map);
+            (element.Location as LocationCurve)?.Map(map);
+            if (element is FamilyInstance instance) instance.HandOrientation = (map(instance.HandOrientation) - map(new XYZ(0, 0, 0))).Normalize();
+            if (element.BoundingBox?.Min != null && element.BoundingBox.Max != null)
             {
-                var outline = Outline.Around(element.BoundingBox.Corners().Select(transform.OfPoint));
+                var outline = Outline.Around(element.BoundingBox.Corners().Select(map));
                 element.BoundingBox = new BoundingBoxXYZ { Min = outline.MinimumPoint, Max = outline.MaximumPoint };
             }
+        }
+    }
+
+    public partial class LocationPoint
+    {
+        internal void Map(Func<XYZ, XYZ> map) => Point = map(Point);
+    }
+
+    public partial class LocationCurve
+    {
+        /// <summary>Lines map by their two points; the model states no other kind of curve.</summary>
+        internal void Map(Func<XYZ, XYZ> map)
+        {
+            if (Curve is Line line) Curve = new Line(map(line.Start), map(line.End), line.IsBound);
         }
     }
 }

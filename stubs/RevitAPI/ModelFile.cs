@@ -18,7 +18,6 @@ namespace Autodesk.Revit.DB
             using var json = JsonDocument.Parse(File.ReadAllText(path));
             var document = new Document { Application = application, PathName = Path.GetFullPath(path), Title = Path.GetFileNameWithoutExtension(path) };
             var elements = json.RootElement.TryGetProperty("Elements", out var list) ? list.EnumerateArray().ToList() : new();
-            Set(document, json.RootElement, document, "Elements");
 
             var created = elements.Select(item =>
             {
@@ -41,6 +40,8 @@ namespace Autodesk.Revit.DB
                     else element.SetParameter(p.Name, StorageType.Integer, p.Value.GetInt32());
                 }
             }
+            // Document fields last, so that they can name elements (a family document's OwnerFamily).
+            Set(document, json.RootElement, document, "Elements");
             return document;
         }
 
