@@ -83,7 +83,7 @@ namespace Orchid.RevitFamily
             return condense ? SingleOrSeveral(fi) : fi.ToList();
         }
 
-        public static RevitFamily Load(RevitFamily family)
+        public static Revit.Elements.Family Load(Revit.Elements.Family family)
         {
             var doc = FamilyDocument.InitFamilyDocument();
             var _family = family.InternalElement as Autodesk.Revit.DB.FamilySymbol;
@@ -92,7 +92,7 @@ namespace Orchid.RevitFamily
             return family;
         }
 
-        public static RevitFamily Load(Revit.Application.Document familyDocument)
+        public static Revit.Elements.Family Load(Revit.Application.Document familyDocument)
         {
             var doc = FamilyDocument.InitFamilyDocument();
             var _family = Convert.ToRevitType(familyDocument);
@@ -100,7 +100,7 @@ namespace Orchid.RevitFamily
                 throw new Exception(OrchidBase.NotRevitFamily);
             Services.KillTransactionManager();
             var _loaded = _family.LoadFamily(doc, new Internals.FamilyOption());
-            return Convert.ToDynamoType(_loaded) as RevitFamily;
+            return Convert.ToDynamoType(_loaded) as Revit.Elements.Family;
         }
     }
 }

@@ -55,14 +55,20 @@ namespace Autodesk.Revit.DB
         public BoundingBoxXYZ BoundingBox { get; set; }
     }
 
-    /// <summary>Passes elements whose bounding box meets the outline (touching counts).</summary>
+    /// <summary>Passes elements whose box meets the outline (touching counts): the stated bounding box, else the box around the location.</summary>
     public partial class BoundingBoxIntersectsFilter : ElementQuickFilter
     {
         private readonly Outline outline;
 
         public BoundingBoxIntersectsFilter(Outline outline) { this.outline = outline; }
 
-        internal override bool Passes(Element element) =>
-            element.BoundingBox?.Min != null && element.BoundingBox.Max != null && Outline.Around(element.BoundingBox.Corners()).Intersects(outline);
+        internal override bool Passes(Element element)
+        {
+            var points = element.BoundingBox?.Min != null && element.BoundingBox.Max != null ? element.BoundingBox.Corners()
+                : element.Location is LocationPoint point ? new[] { point.Point }
+                : element.Location is LocationCurve { Curve: Line line } && line.IsBound ? new[] { line.Start, line.End }
+                : null;
+            return points != null && Outline.Around(points).Intersects(outline);
+        }
     }
 }

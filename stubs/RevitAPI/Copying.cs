@@ -25,6 +25,9 @@ namespace Autodesk.Revit.DB
 
     public partial class Element
     {
+        /// <summary>The view a view-specific element belongs to (none for model elements).</summary>
+        public ElementId OwnerViewId { get; set; } = ElementId.InvalidElementId;
+
         /// <summary>A new element of the same class with this one's settable properties and parameters (not its ids), in no document yet.</summary>
         internal Element Clone()
         {

@@ -34,7 +34,8 @@ namespace Autodesk.Revit.DB
     {
         INVALID = -1,
         OST_Walls = -2000011,
-        OST_Levels = -2000240
+        OST_Levels = -2000240,
+        OST_LightingFixtures = -2001120
     }
 
     public partial class Category

@@ -57,6 +57,28 @@ namespace Autodesk.Revit.DB
         public void Dispose() => Application?.Documents.Documents.Remove(this);
     }
 
+    public partial class FamilyTypeSet
+    {
+        public int Size => types.Count;
+
+        public FamilyTypeSetIterator ForwardIterator() => new FamilyTypeSetIterator(types);
+    }
+
+    /// <summary>Walks a copy of the set's types, so that types may be added and deleted meanwhile.</summary>
+    public partial class FamilyTypeSetIterator
+    {
+        private readonly List<FamilyType> types;
+        private int index = -1;
+
+        internal FamilyTypeSetIterator(IEnumerable<FamilyType> types) { this.types = types.ToList(); }
+
+        public object Current => index >= 0 && index < types.Count ? types[index] : null;
+
+        public bool MoveNext() => ++index < types.Count;
+
+        public void Reset() => index = -1;
+    }
+
     public partial class FamilySizeTableErrorInfo
     {
     }
@@ -96,7 +118,7 @@ namespace Autodesk.Revit.ApplicationServices
 
     public partial class Application
     {
-        /// <summary>A new, unsaved family document made from a template model file; its family takes the template's category.</summary>
+        /// <summary>A new, unsaved family document made from a template model file (its OwnerFamily gives the category).</summary>
         public Document NewFamilyDocument(string templateFileName)
         {
             var document = ModelFile.Read(templateFileName, this);

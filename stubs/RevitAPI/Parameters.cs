@@ -14,7 +14,8 @@ namespace Autodesk.Revit.DB
         LEVEL_IS_BUILDING_STORY,
         LEVEL_IS_STRUCTURAL,
         LEVEL_ROOM_COMPUTATION_HEIGHT,
-        FAMILY_CONTENT_PART_TYPE
+        FAMILY_CONTENT_PART_TYPE,
+        SPATIAL_ELEMENT_HAS_CALCULATION_POINT
     }
 
     public partial class Element
@@ -24,7 +25,6 @@ namespace Autodesk.Revit.DB
 
     public partial class Parameter
     {
-        internal Element Element { get; set; }
 
         private ParameterElement ParameterElement => Element?.Document?.Elements.Values.OfType<ParameterElement>().FirstOrDefault(x => x.Name == Name);
 

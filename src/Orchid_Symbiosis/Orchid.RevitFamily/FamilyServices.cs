@@ -60,7 +60,7 @@ namespace Orchid.RevitFamily
 
         internal static void CleanFamilyTypes(Document document)
         {
-            FamilyType familyType = null;
+            Autodesk.Revit.DB.FamilyType familyType = null;
 
             // if there are no types, create one using file name
             if (document.FamilyManager.Types.Size == 0)
@@ -84,7 +84,7 @@ namespace Orchid.RevitFamily
             if (document.FamilyManager.Types.Size > 1)
             {
                 document.FamilyManager.Types
-                    .OfType<FamilyType>()
+                    .OfType<Autodesk.Revit.DB.FamilyType>()
                     .Where(x => x.Name == " ")
                     .ToList()
                     .ForEach(x =>
@@ -109,7 +109,7 @@ namespace Orchid.RevitFamily
             // collect to close iterator
             while (types.MoveNext())
             {
-                FamilyType familyType = types.Current as FamilyType;
+                Autodesk.Revit.DB.FamilyType familyType = types.Current as Autodesk.Revit.DB.FamilyType;
 
                 // set focus to the current type
                 document.FamilyManager.CurrentType = familyType;
@@ -122,7 +122,7 @@ namespace Orchid.RevitFamily
                     tempTypeName = Guid.NewGuid().ToString();
 
                     // Creation of temp name that hopefully never will match anything
-                    FamilyType tempType = document.FamilyManager.NewType(tempTypeName);
+                    Autodesk.Revit.DB.FamilyType tempType = document.FamilyManager.NewType(tempTypeName);
 
                     // go back to original type
                     document.FamilyManager.CurrentType = familyType;
@@ -143,7 +143,7 @@ namespace Orchid.RevitFamily
                     string altTempTypeName = Guid.NewGuid().ToString();
                     
                     // add new type with temp name
-                    FamilyType tempType = document.FamilyManager.NewType(altTempTypeName);
+                    Autodesk.Revit.DB.FamilyType tempType = document.FamilyManager.NewType(altTempTypeName);
 
                     // go back to original type
                     document.FamilyManager.CurrentType = familyType;
@@ -169,7 +169,7 @@ namespace Orchid.RevitFamily
             // collect to close iterator
             while (types.MoveNext())
             {
-                FamilyType familyType = types.Current as FamilyType;
+                Autodesk.Revit.DB.FamilyType familyType = types.Current as Autodesk.Revit.DB.FamilyType;
 
                 if (familyType.Name == tempTypeName)
                 {
@@ -187,7 +187,7 @@ namespace Orchid.RevitFamily
         /// <param name="type">Current Type</param>
         /// <param name="parameter">Parameter</param>
         /// <returns></returns>
-        internal static object GetParameterValue(FamilyType type, Autodesk.Revit.DB.FamilyParameter parameter)
+        internal static object GetParameterValue(Autodesk.Revit.DB.FamilyType type, Autodesk.Revit.DB.FamilyParameter parameter)
         {
             switch (parameter.StorageType)
             {
@@ -771,7 +771,7 @@ namespace Orchid.RevitFamily
         }
 
         internal static void GetLightTypes(Document document, 
-            List<FamilyType> familyTypes,
+            List<Autodesk.Revit.DB.FamilyType> familyTypes,
             out LightFamily lightFamily, 
             out List<LightType> lightTypes)
         {
