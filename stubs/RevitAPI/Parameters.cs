@@ -25,6 +25,7 @@ namespace Autodesk.Revit.DB
 
     public partial class Parameter
     {
+        public Element Element { get; internal set; }
 
         private ParameterElement ParameterElement => Element?.Document?.Elements.Values.OfType<ParameterElement>().FirstOrDefault(x => x.Name == Name);
 
