@@ -69,9 +69,9 @@ namespace Autodesk.Revit.DB
             if (type.IsEnum) return Enum.Parse(type, value.GetString());
             if (value.ValueKind == JsonValueKind.Array && ItemType(type) is Type itemType)
             {
-                var items = (IList)Activator.CreateInstance(type);
-                foreach (var item in value.EnumerateArray()) items.Add(Value(itemType, item, document));
-                return items;
+                var list = (IList)Activator.CreateInstance(type);
+                foreach (var item in value.EnumerateArray()) list.Add(Value(itemType, item, document));
+                return list;
             }
             if (value.ValueKind == JsonValueKind.Array && type.IsArray)
             {
@@ -94,28 +94,6 @@ namespace Autodesk.Revit.DB
                 return ctor.Invoke(new[] { argument });
             }
             return value.Deserialize(type);
-        }
-
-        // An array is the arguments of a constructor of the type, or of a concrete type derived from it
-        // ([x, y, z] an XYZ, [[x, y, z], [x, y, z]] a Line); failing that, the whole array is the one argument
-        // ([x, y, z] for a Location is a LocationPoint at that XYZ).
-        private static object Construct(Type type, JsonElement value, Document document)
-        {
-            var items = value.EnumerateArray().ToList();
-            var constructors = type.Assembly.GetTypes().Where(t => type.IsAssignableFrom(t) && !t.IsAbstract)
-                .SelectMany(t => t.GetConstructors(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)).ToList();
-            var byArguments = constructors.Where(c => c.GetParameters().Count(p => !p.IsOptional) <= items.Count && c.GetParameters().Length >= items.Count)
-                .Select(c => (c, args: (Func<object[]>)(() => c.GetParameters().Select((p, i) => i < items.Count ? Value(p.ParameterType, items[i], document) : p.DefaultValue).ToArray())));
-            var whole = constructors.Where(c => c.GetParameters().Length == 1)
-                .Select(c => (c, args: (Func<object[]>)(() => new[] { Value(c.GetParameters()[0].ParameterType, value, document) })));
-            foreach (var (constructor, args) in byArguments.Concat(whole))
-            {
-                object[] arguments;
-                try { arguments = args(); }
-                catch (Exception e) when (e is InvalidOperationException || e is FormatException || e is JsonException || e is ArgumentException || e is MissingMethodException || e is InvalidDataException) { continue; }
-                return constructor.Invoke(arguments);
-            }
-            throw new InvalidDataException($"No {type.Name} can be made from {value.GetRawText()}");
         }
 
         /// <summary>Writes a document as a model file: its fields, then its elements with their properties and parameters.</summary>
@@ -157,10 +135,20 @@ namespace Autodesk.Revit.DB
             if (value is Element element) return element.Id?.Value;
             if (type.IsEnum) return value.ToString();
             if (type.IsPrimitive || type == typeof(string) || type == typeof(Guid) || typeof(IDictionary).IsAssignableFrom(type)) return JsonSerializer.SerializeToNode(value, type);
-            if (ItemType(type) is Type itemType) return new JsonArray(((IEnumerable)value).Cast<object>().Select(x => ValueNode(itemType, x)).ToArray());
+            if ((ItemType(type) ?? type.GetElementType()) is Type itemType) return new JsonArray(((IEnumerable)value).Cast<object>().Select(x => ValueNode(itemType, x)).ToArray());
             if (Built(type) is ConstructorInfo ctor) return ValueNode(ctor.GetParameters()[0].ParameterType, Argument(type, ctor.GetParameters()[0], value));
-            var numbers = type.GetConstructors().FirstOrDefault(c => c.GetParameters().Length > 1 && c.GetParameters().All(p => p.ParameterType == typeof(double)));
-            if (numbers != null) return new JsonArray(numbers.GetParameters().Select(p => (JsonNode)(double)Argument(type, p, value)).ToArray());
+            type = value.GetType();
+            // As Construct reads it: the constructor's arguments ([x, y, z], [[x, y, z], [x, y, z]]), or the one argument when that is an array.
+            var made = type.GetConstructors(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)
+                .Where(c => c.GetParameters().Length > 0 && c.GetParameters().All(p => Property(type, p) != null)).OrderByDescending(c => c.GetParameters().Length).FirstOrDefault();
+            if (made != null)
+            {
+                var parameters = made.GetParameters().ToList();
+                while (parameters.Count > 1 && parameters[^1].IsOptional && Equals(parameters[^1].DefaultValue, Argument(type, parameters[^1], value))) parameters.RemoveAt(parameters.Count - 1);
+                var arguments = parameters.Select(p => ValueNode(p.ParameterType, Argument(type, p, value))).ToList();
+                if (arguments.Count > 1 && arguments.All(x => x != null)) return new JsonArray(arguments.ToArray());
+                if (arguments.Count == 1 && arguments[0] is JsonArray) return arguments[0];
+            }
             return IsRecord(type) ? Node(value, type) : null;
         }
 
@@ -174,8 +162,10 @@ namespace Autodesk.Revit.DB
         }
 
         // The property that gives back a constructor argument: the one of the same name.
-        private static object Argument(Type type, ParameterInfo parameter, object value) =>
-            type.GetProperty(parameter.Name, BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase).GetValue(value);
+        private static object Argument(Type type, ParameterInfo parameter, object value) => Property(type, parameter).GetValue(value);
+
+        private static PropertyInfo Property(Type type, ParameterInfo parameter) =>
+            type.GetProperty(parameter.Name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.IgnoreCase);
 
         private static Type ItemType(Type type) => type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) ? type.GetGenericArguments()[0] : null;
 
@@ -186,5 +176,27 @@ namespace Autodesk.Revit.DB
 
         // A stand-in record such as a Workset: made by its parameterless constructor, then its properties set.
         private static bool IsRecord(Type type) => type.Assembly == typeof(ModelFile).Assembly && !type.IsAbstract && type.GetConstructor(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance, Type.EmptyTypes) != null;
+
+        // An array is the arguments of a constructor of the type, or of a concrete type derived from it
+        // ([x, y, z] an XYZ, [[x, y, z], [x, y, z]] a Line); failing that, the whole array is the one argument
+        // ([x, y, z] for a Location is a LocationPoint at that XYZ).
+        private static object Construct(Type type, JsonElement value, Document document)
+        {
+            var items = value.EnumerateArray().ToList();
+            var constructors = type.Assembly.GetTypes().Where(t => type.IsAssignableFrom(t) && !t.IsAbstract)
+                .SelectMany(t => t.GetConstructors(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)).ToList();
+            var byArguments = constructors.Where(c => c.GetParameters().Count(p => !p.IsOptional) <= items.Count && c.GetParameters().Length >= items.Count)
+                .Select(c => (c, args: (Func<object[]>)(() => c.GetParameters().Select((p, i) => i < items.Count ? Value(p.ParameterType, items[i], document) : p.DefaultValue).ToArray())));
+            var whole = constructors.Where(c => c.GetParameters().Length == 1)
+                .Select(c => (c, args: (Func<object[]>)(() => new[] { Value(c.GetParameters()[0].ParameterType, value, document) })));
+            foreach (var (constructor, args) in byArguments.Concat(whole))
+            {
+                object[] arguments;
+                try { arguments = args(); }
+                catch (Exception e) when (e is InvalidOperationException || e is FormatException || e is JsonException || e is ArgumentException || e is MissingMethodException || e is InvalidDataException) { continue; }
+                return constructor.Invoke(arguments);
+            }
+            throw new InvalidDataException($"No {type.Name} can be made from {value.GetRawText()}");
+        }
     }
 }
