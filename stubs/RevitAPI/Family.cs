@@ -31,7 +31,7 @@ namespace Autodesk.Revit.DB
         public XYZ SpatialElementCalculationPoint { get; set; }
 
         /// <summary>From and To room points, in the family's coordinates; null when the family has none.</summary>
-        public XYZ[] SpatialElementFromToCalculationPoints { get; set; }
+        public List<XYZ> SpatialElementFromToCalculationPoints { get; set; }
 
         public ISet<ElementId> GetFamilySymbolIds() =>
             new HashSet<ElementId>(Document.Elements.Values.OfType<FamilySymbol>().Where(s => s.Family == this).Select(s => s.Id));
