@@ -1,7 +1,7 @@
 // Stand-in for Revit's project file: a JSON model file read into a Document by one generic loader.
 // Document fields first, then "Elements": each object's "Class" names the element type, every other key
 // sets the same-named property (numbers, strings, booleans, enum names, an Id for an ElementId or an
-// element, [x, y, z] for an XYZ or a point Location, [[x, y, z], [x, y, z]] for a Line, a name for a type built from an enum such as Category), and
+// element, [x, y, z] for an XYZ or a point Location, [[x, y, z], [x, y, z]] for a Line, a list for an array, a name for a type built from an enum such as Category), and
 // "Parameters" holds values by built-in parameter name or parameter name. Values are in internal units.
 // A list is a JSON array of its items; a record (such as a Workset) is an object of its properties.
 // Document.Save/SaveAs write the same format back (Write), so a saved model opens again.
@@ -69,9 +69,16 @@ namespace Autodesk.Revit.DB
             if (type.IsEnum) return Enum.Parse(type, value.GetString());
             if (value.ValueKind == JsonValueKind.Array && ItemType(type) is Type itemType)
             {
-                var items = (IList)Activator.CreateInstance(type);
-                foreach (var item in value.EnumerateArray()) items.Add(Value(itemType, item, document));
-                return items;
+                var list = (IList)Activator.CreateInstance(type);
+                foreach (var item in value.EnumerateArray()) list.Add(Value(itemType, item, document));
+                return list;
+            }
+            if (value.ValueKind == JsonValueKind.Array && type.IsArray)
+            {
+                var items = value.EnumerateArray().Select(x => Value(type.GetElementType(), x, document)).ToArray();
+                var array = Array.CreateInstance(type.GetElementType(), items.Length);
+                Array.Copy(items, array, items.Length);
+                return array;
             }
             if (value.ValueKind == JsonValueKind.Array) return Construct(type, value, document);
             if (value.ValueKind == JsonValueKind.Object && IsRecord(type))
@@ -87,28 +94,6 @@ namespace Autodesk.Revit.DB
                 return ctor.Invoke(new[] { argument });
             }
             return value.Deserialize(type);
-        }
-
-        // An array is the arguments of a constructor of the type, or of a concrete type derived from it
-        // ([x, y, z] an XYZ, [[x, y, z], [x, y, z]] a Line); failing that, the whole array is the one argument
-        // ([x, y, z] for a Location is a LocationPoint at that XYZ).
-        private static object Construct(Type type, JsonElement value, Document document)
-        {
-            var items = value.EnumerateArray().ToList();
-            var constructors = type.Assembly.GetTypes().Where(t => type.IsAssignableFrom(t) && !t.IsAbstract)
-                .SelectMany(t => t.GetConstructors(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)).ToList();
-            var byArguments = constructors.Where(c => c.GetParameters().Count(p => !p.IsOptional) <= items.Count && c.GetParameters().Length >= items.Count)
-                .Select(c => (c, args: (Func<object[]>)(() => c.GetParameters().Select((p, i) => i < items.Count ? Value(p.ParameterType, items[i], document) : p.DefaultValue).ToArray())));
-            var whole = constructors.Where(c => c.GetParameters().Length == 1)
-                .Select(c => (c, args: (Func<object[]>)(() => new[] { Value(c.GetParameters()[0].ParameterType, value, document) })));
-            foreach (var (constructor, args) in byArguments.Concat(whole))
-            {
-                object[] arguments;
-                try { arguments = args(); }
-                catch (Exception e) when (e is InvalidOperationException || e is FormatException || e is JsonException || e is ArgumentException || e is MissingMethodException || e is InvalidDataException) { continue; }
-                return constructor.Invoke(arguments);
-            }
-            throw new InvalidDataException($"No {type.Name} can be made from {value.GetRawText()}");
         }
 
         /// <summary>Writes a document as a model file: its fields, then its elements with their properties and parameters.</summary>
@@ -150,15 +135,21 @@ namespace Autodesk.Revit.DB
             if (value is Element element) return element.Id?.Value;
             if (type.IsEnum) return value.ToString();
             if (type.IsPrimitive || type == typeof(string) || type == typeof(Guid) || typeof(IDictionary).IsAssignableFrom(type)) return JsonSerializer.SerializeToNode(value, type);
-            if (ItemType(type) is Type itemType) return new JsonArray(((IEnumerable)value).Cast<object>().Select(x => ValueNode(itemType, x)).ToArray());
+            if ((ItemType(type) ?? type.GetElementType()) is Type itemType) return new JsonArray(((IEnumerable)value).Cast<object>().Select(x => ValueNode(itemType, x)).ToArray());
             if (Built(type) is ConstructorInfo ctor) return ValueNode(ctor.GetParameters()[0].ParameterType, Argument(type, ctor.GetParameters()[0], value));
-            var numbers = type.GetConstructors().FirstOrDefault(c => c.GetParameters().Length > 1 && c.GetParameters().All(p => p.ParameterType == typeof(double)));
-            if (numbers != null) return new JsonArray(numbers.GetParameters().Select(p => (JsonNode)(double)Argument(type, p, value)).ToArray());
-            if (IsRecord(type)) return Node(value, type);
-            // Geometry: the arguments of a constructor whose every parameter has a property of the same name (read back by Construct).
-            var made = value.GetType().GetConstructors(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)
-                .FirstOrDefault(c => c.GetParameters().Length > 0 && c.GetParameters().All(p => Property(value.GetType(), p.Name) != null));
-            return made == null ? null : new JsonArray(made.GetParameters().Select(p => ValueNode(p.ParameterType, Property(value.GetType(), p.Name).GetValue(value))).ToArray());
+            type = value.GetType();
+            // As Construct reads it: the constructor's arguments ([x, y, z], [[x, y, z], [x, y, z]]), or the one argument when that is an array.
+            var made = type.GetConstructors(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)
+                .Where(c => c.GetParameters().Length > 0 && c.GetParameters().All(p => Property(type, p) != null)).OrderByDescending(c => c.GetParameters().Length).FirstOrDefault();
+            if (made != null)
+            {
+                var parameters = made.GetParameters().ToList();
+                while (parameters.Count > 1 && parameters[^1].IsOptional && Equals(parameters[^1].DefaultValue, Argument(type, parameters[^1], value))) parameters.RemoveAt(parameters.Count - 1);
+                var arguments = parameters.Select(p => ValueNode(p.ParameterType, Argument(type, p, value))).ToList();
+                if (arguments.Count > 1 && arguments.All(x => x != null)) return new JsonArray(arguments.ToArray());
+                if (arguments.Count == 1 && arguments[0] is JsonArray) return arguments[0];
+            }
+            return IsRecord(type) ? Node(value, type) : null;
         }
 
         private static JsonNode ParameterNode(object value)
@@ -171,11 +162,10 @@ namespace Autodesk.Revit.DB
         }
 
         // The property that gives back a constructor argument: the one of the same name.
-        private static object Argument(Type type, ParameterInfo parameter, object value) =>
-            type.GetProperty(parameter.Name, BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase).GetValue(value);
+        private static object Argument(Type type, ParameterInfo parameter, object value) => Property(type, parameter).GetValue(value);
 
-        private static PropertyInfo Property(Type type, string name) =>
-            type.GetProperty(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.IgnoreCase);
+        private static PropertyInfo Property(Type type, ParameterInfo parameter) =>
+            type.GetProperty(parameter.Name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.IgnoreCase);
 
         private static Type ItemType(Type type) => type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) ? type.GetGenericArguments()[0] : null;
 
@@ -186,5 +176,27 @@ namespace Autodesk.Revit.DB
 
         // A stand-in record such as a Workset: made by its parameterless constructor, then its properties set.
         private static bool IsRecord(Type type) => type.Assembly == typeof(ModelFile).Assembly && !type.IsAbstract && type.GetConstructor(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance, Type.EmptyTypes) != null;
+
+        // An array is the arguments of a constructor of the type, or of a concrete type derived from it
+        // ([x, y, z] an XYZ, [[x, y, z], [x, y, z]] a Line); failing that, the whole array is the one argument
+        // ([x, y, z] for a Location is a LocationPoint at that XYZ).
+        private static object Construct(Type type, JsonElement value, Document document)
+        {
+            var items = value.EnumerateArray().ToList();
+            var constructors = type.Assembly.GetTypes().Where(t => type.IsAssignableFrom(t) && !t.IsAbstract)
+                .SelectMany(t => t.GetConstructors(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)).ToList();
+            var byArguments = constructors.Where(c => c.GetParameters().Count(p => !p.IsOptional) <= items.Count && c.GetParameters().Length >= items.Count)
+                .Select(c => (c, args: (Func<object[]>)(() => c.GetParameters().Select((p, i) => i < items.Count ? Value(p.ParameterType, items[i], document) : p.DefaultValue).ToArray())));
+            var whole = constructors.Where(c => c.GetParameters().Length == 1)
+                .Select(c => (c, args: (Func<object[]>)(() => new[] { Value(c.GetParameters()[0].ParameterType, value, document) })));
+            foreach (var (constructor, args) in byArguments.Concat(whole))
+            {
+                object[] arguments;
+                try { arguments = args(); }
+                catch (Exception e) when (e is InvalidOperationException || e is FormatException || e is JsonException || e is ArgumentException || e is MissingMethodException || e is InvalidDataException) { continue; }
+                return constructor.Invoke(arguments);
+            }
+            throw new InvalidDataException($"No {type.Name} can be made from {value.GetRawText()}");
+        }
     }
 }
