@@ -5,21 +5,14 @@ using System.Linq;
 
 namespace Autodesk.Revit.DB
 {
-    /// <summary>A box given by its Min and Max corners in the coordinates of its Transform (identity unless set).</summary>
     public partial class BoundingBoxXYZ
     {
-        public XYZ Min { get; set; }
-
-        public XYZ Max { get; set; }
-
-        public Transform Transform { get; set; } = Transform.Identity;
-
         /// <summary>The eight corners in model coordinates.</summary>
         internal IEnumerable<XYZ> Corners() =>
             from x in new[] { Min.X, Max.X }
             from y in new[] { Min.Y, Max.Y }
             from z in new[] { Min.Z, Max.Z }
-            select Transform.OfPoint(new XYZ(x, y, z));
+            select Transform?.OfPoint(new XYZ(x, y, z)) ?? new XYZ(x, y, z);
     }
 
     public partial class Outline
