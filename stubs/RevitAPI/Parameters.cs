@@ -14,7 +14,8 @@ namespace Autodesk.Revit.DB
         LEVEL_IS_BUILDING_STORY,
         LEVEL_IS_STRUCTURAL,
         LEVEL_ROOM_COMPUTATION_HEIGHT,
-        FAMILY_CONTENT_PART_TYPE
+        FAMILY_CONTENT_PART_TYPE,
+        SPATIAL_ELEMENT_HAS_CALCULATION_POINT
     }
 
     public partial class Element
