@@ -7,6 +7,7 @@ using DB = Autodesk.Revit.DB;
 using Point = Autodesk.DesignScript.Geometry.Point;
 using Plane = Autodesk.DesignScript.Geometry.Plane;
 using Curve = Autodesk.DesignScript.Geometry.Curve;
+using Line = Autodesk.DesignScript.Geometry.Line;
 
 namespace Revit.GeometryConversion
 {

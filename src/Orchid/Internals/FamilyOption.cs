@@ -12,12 +12,5 @@ namespace Orchid.Internals
             overwriteParameterValues = true;
             return true;
         }
-
-        public bool OnSharedFamilyFound(Family sharedFamily, bool familyInUse, out FamilySource source, out bool overwriteParameterValues)
-        {
-            source = FamilySource.Family;
-            overwriteParameterValues = true;
-            return true;
-        }
     }
 }
