@@ -83,7 +83,7 @@ namespace Orchid.RevitProject.Views
 
             var view = viewport.InternalElement as RevitViewport;
             var document  = view.Document;
-            var revitElement = document.GetElement(view.ViewId) as View;
+            var revitElement = document.GetElement(view.ViewId) as Autodesk.Revit.DB.View;
             var scale = revitElement.Scale;
             var revitPoint = point.ToXyz();
             var x = ((double) 1 / scale) * revitPoint.X;

@@ -34,7 +34,10 @@ namespace Autodesk.Revit.DB
     {
         INVALID = -1,
         OST_Walls = -2000011,
-        OST_Levels = -2000240
+        OST_Lines = -2000051,
+        OST_Levels = -2000240,
+        OST_ImportObjectStyles = -2000947,
+        OST_LightingFixtures = -2001120
     }
 
     public partial class Category

@@ -14,7 +14,10 @@ namespace Autodesk.Revit.DB
         LEVEL_IS_BUILDING_STORY,
         LEVEL_IS_STRUCTURAL,
         LEVEL_ROOM_COMPUTATION_HEIGHT,
-        FAMILY_CONTENT_PART_TYPE
+        FAMILY_CONTENT_PART_TYPE,
+        VIEW_PHASE,
+        VIEWPORT_SHEET_NUMBER,
+        DEFAULT_VIEW_TEMPLATE
     }
 
     public partial class Element

@@ -21,7 +21,7 @@ namespace Autodesk.Revit.DB
 
         public ProjectInfo ProjectInformation => Singleton<ProjectInfo>();
 
-        public Settings Settings => settings ??= new Settings();
+        public Settings Settings => settings ??= new Settings { Document = this };
 
         private Settings settings;
 
@@ -35,7 +35,9 @@ namespace Autodesk.Revit.DB
 
         public ICollection<ElementId> Delete(ICollection<ElementId> elementIds)
         {
-            return elementIds.Where(id => Elements.Remove(id.Value)).ToList();
+            var deleted = elementIds.Where(id => Elements.Remove(id.Value)).ToList();
+            foreach (var category in Settings.Categories) category.SubCategories.Categories.RemoveAll(x => deleted.Contains(x.Id));
+            return deleted;
         }
 
         public void Save() => SaveAs(PathName, new SaveAsOptions { OverwriteExistingFile = true });

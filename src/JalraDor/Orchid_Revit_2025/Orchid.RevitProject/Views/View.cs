@@ -45,16 +45,16 @@ namespace Orchid.RevitProject.Views
         {
             switch (view.ViewType)
             {
-                case ViewType.FloorPlan:
-                case ViewType.CeilingPlan:
-                case ViewType.Elevation:
-                case ViewType.DrawingSheet:
-                case ViewType.DraftingView:
-                case ViewType.Legend:
-                case ViewType.EngineeringPlan:
-                case ViewType.AreaPlan:
-                case ViewType.Section:
-                case ViewType.Detail:
+                case Autodesk.Revit.DB.ViewType.FloorPlan:
+                case Autodesk.Revit.DB.ViewType.CeilingPlan:
+                case Autodesk.Revit.DB.ViewType.Elevation:
+                case Autodesk.Revit.DB.ViewType.DrawingSheet:
+                case Autodesk.Revit.DB.ViewType.DraftingView:
+                case Autodesk.Revit.DB.ViewType.Legend:
+                case Autodesk.Revit.DB.ViewType.EngineeringPlan:
+                case Autodesk.Revit.DB.ViewType.AreaPlan:
+                case Autodesk.Revit.DB.ViewType.Section:
+                case Autodesk.Revit.DB.ViewType.Detail:
                     return true;
                 default:
                     return false;
@@ -194,10 +194,10 @@ namespace Orchid.RevitProject.Views
             var _document = Common.Document.InitProjectDocument(document);
 
             var result = Collector(_document)
-                         .Where(x => x.ViewType != ViewType.DraftingView)
-                         .Where(x => x.ViewType != ViewType.DrawingSheet)
-                         .Where(x => x.ViewType != ViewType.Legend)
-                         .Where(x => x.ViewType != ViewType.Rendering)
+                         .Where(x => x.ViewType != Autodesk.Revit.DB.ViewType.DraftingView)
+                         .Where(x => x.ViewType != Autodesk.Revit.DB.ViewType.DrawingSheet)
+                         .Where(x => x.ViewType != Autodesk.Revit.DB.ViewType.Legend)
+                         .Where(x => x.ViewType != Autodesk.Revit.DB.ViewType.Rendering)
                          .Where(x => x.Category != null)
                          .Where(x => !x.IsTemplate)
                          .Where(x => x.AreGraphicsOverridesAllowed())
@@ -273,7 +273,7 @@ namespace Orchid.RevitProject.Views
             var _document = Common.Document.InitProjectDocument(document);
 
             var result = Collector(_document)
-                         .Where(x => x.ViewType == ViewType.ThreeD)
+                         .Where(x => x.ViewType == Autodesk.Revit.DB.ViewType.ThreeD)
                          .Where(x => !x.IsTemplate)
                          .OrderBy(x => x.GetType().Name)
                          .ThenBy(x => x.Name)
@@ -311,7 +311,7 @@ namespace Orchid.RevitProject.Views
         public static object ByViewType([DefaultArgument("null")]Doc document, object viewType, bool condense = true)
         {
             var _document = Common.Document.InitProjectDocument(document);
-            var _viewType = (ViewType)ParseToEnum(typeof(ViewType), viewType);
+            var _viewType = (Autodesk.Revit.DB.ViewType)ParseToEnum(typeof(Autodesk.Revit.DB.ViewType), viewType);
 
             var result = Collector(_document)
                          .Where(x => !x.IsTemplate)
@@ -381,7 +381,7 @@ namespace Orchid.RevitProject.Views
 
             return Collector(_document)
                 .Where(x => !x.IsTemplate && x.Name == name)
-                .Where(x => isSheet || x.ViewType != ViewType.DrawingSheet)
+                .Where(x => isSheet || x.ViewType != Autodesk.Revit.DB.ViewType.DrawingSheet)
                 .OrderBy(x => _viewPlanOrder.IndexOf(x.ViewType))
                 .Select(x => Internals.Convert.ToDynamoType(x))
                 .ToList();
@@ -423,7 +423,7 @@ namespace Orchid.RevitProject.Views
         {
             var _view = view.InternalElement as Autodesk.Revit.DB.View;
 
-            return _view.ViewType == ViewType.DrawingSheet;
+            return _view.ViewType == Autodesk.Revit.DB.ViewType.DrawingSheet;
         }
 
         /// <summary>
@@ -436,7 +436,7 @@ namespace Orchid.RevitProject.Views
         {
             var _view = view.InternalElement as Autodesk.Revit.DB.View;
 
-            return _view.ViewType == ViewType.Schedule;
+            return _view.ViewType == Autodesk.Revit.DB.ViewType.Schedule;
         }
 
         /// <summary>
@@ -993,7 +993,7 @@ namespace Orchid.RevitProject.Views
 
             depends.Add(viewports);
 
-            if(_view.ViewType == ViewType.Elevation)
+            if(_view.ViewType == Autodesk.Revit.DB.ViewType.Elevation)
             {
                 var col = new ElementClassFilter(typeof(ElevationMarker));
                 var elevations = new FilteredElementCollector(document)
@@ -1076,7 +1076,7 @@ namespace Orchid.RevitProject.Views
             _view.CropBoxActive = true;
             _view.CropBoxVisible = true;
 
-            if(_view.ViewType == ViewType.ThreeD || _view.ViewType == ViewType.Walkthrough)
+            if(_view.ViewType == Autodesk.Revit.DB.ViewType.ThreeD || _view.ViewType == Autodesk.Revit.DB.ViewType.Walkthrough)
             {
                 Move3DViewCropBox(_view, _point);
             }
@@ -1194,7 +1194,7 @@ namespace Orchid.RevitProject.Views
             _view.CropBoxActive = true;
             _view.CropBoxVisible = true;
 
-            if(_view.ViewType == ViewType.ThreeD || _view.ViewType == ViewType.Walkthrough)
+            if(_view.ViewType == Autodesk.Revit.DB.ViewType.ThreeD || _view.ViewType == Autodesk.Revit.DB.ViewType.Walkthrough)
             {
                 Rotate3DViewCropBox(_view, point.ToXyz(true), angle);
             }
@@ -1393,12 +1393,12 @@ namespace Orchid.RevitProject.Views
             return view;
         }
 
-        private static List<ViewType> _viewPlanOrder = new List<ViewType>
+        private static List<Autodesk.Revit.DB.ViewType> _viewPlanOrder = new List<Autodesk.Revit.DB.ViewType>
         {
-            ViewType.FloorPlan,
-            ViewType.CeilingPlan,
-            ViewType.EngineeringPlan,
-            ViewType.AreaPlan
+            Autodesk.Revit.DB.ViewType.FloorPlan,
+            Autodesk.Revit.DB.ViewType.CeilingPlan,
+            Autodesk.Revit.DB.ViewType.EngineeringPlan,
+            Autodesk.Revit.DB.ViewType.AreaPlan
         };
     }
 }
