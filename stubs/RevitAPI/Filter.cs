@@ -91,11 +91,6 @@ namespace Autodesk.Revit.DB
         internal override bool Passes(Element element) => element is Area;
     }
 
-    /// <summary>A named view filter kept in the document.</summary>
-    public partial class ParameterFilterElement : Element
-    {
-    }
-
     /// <summary>The elements of a document that pass all the filters applied.</summary>
     public partial class FilteredElementCollector : IEnumerable<Element>
     {

@@ -48,18 +48,6 @@ namespace Autodesk.Revit.DB
     {
     }
 
-    public partial class OverrideGraphicSettings
-    {
-    }
-
-    public partial class LinePatternElement : Element
-    {
-    }
-
-    public partial class FillPatternElement : Element
-    {
-    }
-
     public partial class ViewSet : IEnumerable
     {
         private readonly List<View> views = new List<View>();
