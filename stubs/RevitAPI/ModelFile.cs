@@ -1,7 +1,7 @@
 // Stand-in for Revit's project file: a JSON model file read into a Document by one generic loader.
 // Document fields first, then "Elements": each object's "Class" names the element type, every other key
 // sets the same-named property (numbers, strings, booleans, enum names, an Id for an ElementId or an
-// element, [x, y, z] for an XYZ or a point Location, [[x, y, z], [x, y, z]] for a Line, a list for an array, a name for a type built from an enum such as Category), and
+// element, [x, y, z] for an XYZ or a point Location, [[x, y, z], [x, y, z]] for a Line, a name for a type built from an enum such as Category), and
 // "Parameters" holds values by built-in parameter name or parameter name. Values are in internal units.
 // A list is a JSON array of its items; a record (such as a Workset) is an object of its properties.
 // Document.Save/SaveAs write the same format back (Write), so a saved model opens again.
@@ -72,13 +72,6 @@ namespace Autodesk.Revit.DB
                 var items = (IList)Activator.CreateInstance(type);
                 foreach (var item in value.EnumerateArray()) items.Add(Value(itemType, item, document));
                 return items;
-            }
-            if (value.ValueKind == JsonValueKind.Array && type.IsArray)
-            {
-                var items = value.EnumerateArray().Select(x => Value(type.GetElementType(), x, document)).ToArray();
-                var array = Array.CreateInstance(type.GetElementType(), items.Length);
-                Array.Copy(items, array, items.Length);
-                return array;
             }
             if (value.ValueKind == JsonValueKind.Array) return Construct(type, value, document);
             if (value.ValueKind == JsonValueKind.Object && IsRecord(type))
@@ -161,7 +154,11 @@ namespace Autodesk.Revit.DB
             if (Built(type) is ConstructorInfo ctor) return ValueNode(ctor.GetParameters()[0].ParameterType, Argument(type, ctor.GetParameters()[0], value));
             var numbers = type.GetConstructors().FirstOrDefault(c => c.GetParameters().Length > 1 && c.GetParameters().All(p => p.ParameterType == typeof(double)));
             if (numbers != null) return new JsonArray(numbers.GetParameters().Select(p => (JsonNode)(double)Argument(type, p, value)).ToArray());
-            return IsRecord(type) ? Node(value, type) : null;
+            if (IsRecord(type)) return Node(value, type);
+            // Geometry: the arguments of a constructor whose every parameter has a property of the same name (read back by Construct).
+            var made = value.GetType().GetConstructors(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)
+                .FirstOrDefault(c => c.GetParameters().Length > 0 && c.GetParameters().All(p => Property(value.GetType(), p.Name) != null));
+            return made == null ? null : new JsonArray(made.GetParameters().Select(p => ValueNode(p.ParameterType, Property(value.GetType(), p.Name).GetValue(value))).ToArray());
         }
 
         private static JsonNode ParameterNode(object value)
@@ -176,6 +173,9 @@ namespace Autodesk.Revit.DB
         // The property that gives back a constructor argument: the one of the same name.
         private static object Argument(Type type, ParameterInfo parameter, object value) =>
             type.GetProperty(parameter.Name, BindingFlags.Public | BindingFlags.Instance | BindingFlags.IgnoreCase).GetValue(value);
+
+        private static PropertyInfo Property(Type type, string name) =>
+            type.GetProperty(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.IgnoreCase);
 
         private static Type ItemType(Type type) => type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) ? type.GetGenericArguments()[0] : null;
 
