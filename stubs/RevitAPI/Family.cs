@@ -351,7 +351,7 @@ namespace Autodesk.Revit.DB
 
     public partial class Element
     {
-        public ParameterSet Parameters => new ParameterSet(ParameterTable.Values);
+        public ParameterSet Parameters => new ParameterSet(ParameterTable.Values.Concat(BoundParameters()));
     }
 
     public enum BuiltInParameterGroup

@@ -7,15 +7,6 @@ using System.Linq;
 
 namespace Autodesk.Revit.DB
 {
-    /// <summary>Revit's older parameter groups.</summary>
-    public enum BuiltInParameterGroup
-    {
-        INVALID = -1,
-        PG_DATA,
-        PG_IDENTITY_DATA,
-        PG_TEXT
-    }
-
     public partial class CategorySet
     {
         public bool Insert(Category category)
@@ -133,14 +124,14 @@ namespace Autodesk.Revit.Creation
 {
     using Autodesk.Revit.DB;
 
-    /// <summary>Makes the application's sets and bindings.</summary>
+    /// <summary>Makes the application's sets and bindings (both bindings typed alike, as Orchid picks one or the other in a conditional).</summary>
     public partial class Application
     {
         public CategorySet NewCategorySet() => new CategorySet();
 
-        public TypeBinding NewTypeBinding(CategorySet categorySet) => new TypeBinding(categorySet);
+        public ElementBinding NewTypeBinding(CategorySet categorySet) => new TypeBinding(categorySet);
 
-        public InstanceBinding NewInstanceBinding(CategorySet categorySet) => new InstanceBinding(categorySet);
+        public ElementBinding NewInstanceBinding(CategorySet categorySet) => new InstanceBinding(categorySet);
     }
 }
 

@@ -11,6 +11,8 @@ namespace Autodesk.Revit.DB
     {
         private ElementId associatedGlobalParameter = ElementId.InvalidElementId;
 
+        public Element Element { get; internal set; }
+
         public ElementId Id => ((InternalDefinition)Definition).Id;
 
         public bool HasValue => Value != null;

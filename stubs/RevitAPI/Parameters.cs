@@ -28,16 +28,14 @@ namespace Autodesk.Revit.DB
         private ParameterElement ParameterElement => Element?.Document?.Elements.Values.OfType<ParameterElement>().FirstOrDefault(x => x.Name == Name);
 
         /// <summary>The definition of the project, shared or global parameter of this name, else a built-in one.</summary>
-        public Definition Definition => ParameterElement?.GetDefinition() ?? new InternalDefinition(Name, new ForgeTypeId(string.Empty));
+        public Definition Definition => ParameterElement?.GetDefinition() ?? new InternalDefinition(Name, new ForgeTypeId(string.Empty))
+        {
+            Id = Enum.TryParse(Name, out BuiltInParameter builtIn) && builtIn != BuiltInParameter.INVALID ? new ElementId((long)builtIn) : ElementId.InvalidElementId
+        };
 
         public bool IsShared => ParameterElement is SharedParameterElement;
 
-        public bool Set(double value)
-        {
-            if (StorageType != StorageType.Double) return false;
-            Value = value;
-            return true;
-        }
+        public bool Set(double value) => Store(StorageType.Double, value);
     }
 
     public partial class InternalDefinition : Definition
@@ -80,7 +78,7 @@ namespace Autodesk.Revit.DB
 
         public List<BuiltInCategory> BoundCategories { get; set; } = new List<BuiltInCategory>();
 
-        public InternalDefinition GetDefinition() => new InternalDefinition(Name, DataType);
+        public InternalDefinition GetDefinition() => new InternalDefinition(Name, DataType) { Id = Id };
     }
 
     public partial class SharedParameterElement : ParameterElement
@@ -210,42 +208,5 @@ namespace Autodesk.Revit.DB
         public IEnumerator<Definition> GetEnumerator() => Items.GetEnumerator();
 
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
-    }
-}
-
-namespace Autodesk.Revit.ApplicationServices
-{
-    using Autodesk.Revit.DB;
-
-    public partial class Application
-    {
-        public string SharedParametersFilename { get; set; }
-
-        /// <summary>Reads the shared parameter file (Revit's tab-separated GROUP/PARAM lines); null when there is none.</summary>
-        public DefinitionFile OpenSharedParameterFile()
-        {
-            if (string.IsNullOrEmpty(SharedParametersFilename) || !File.Exists(SharedParametersFilename)) return null;
-            var rows = File.ReadAllLines(SharedParametersFilename).Select(x => x.Split('\t')).ToList();
-            var groups = new DefinitionGroups();
-            var byId = new Dictionary<string, DefinitionGroup>();
-            foreach (var row in rows.Where(x => x[0] == "GROUP" && x.Length > 2))
-            {
-                groups.Groups.Add(byId[row[1]] = new DefinitionGroup(row[2]));
-            }
-            foreach (var row in rows.Where(x => x[0] == "PARAM" && x.Length > 5 && byId.ContainsKey(x[5])))
-            {
-                byId[row[5]].Definitions.Items.Add(new ExternalDefinition(row[2], SpecOf(row[3])));
-            }
-            return new DefinitionFile(groups);
-        }
-
-        // The file's data types: the old names for lengths, areas and volumes, otherwise the spec id as written.
-        private static ForgeTypeId SpecOf(string dataType) => dataType switch
-        {
-            "LENGTH" => SpecTypeId.Length,
-            "AREA" => SpecTypeId.Area,
-            "VOLUME" => SpecTypeId.Volume,
-            _ => new ForgeTypeId(dataType)
-        };
     }
 }

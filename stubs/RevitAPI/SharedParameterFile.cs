@@ -43,7 +43,7 @@ namespace Autodesk.Revit.DB
             DataType = dataType;
         }
 
-        public ExternalDefinitionCreationOptions(string name, ParameterType parameterType) : this(name, ParameterSpecs.Of(parameterType.ToString())) { }
+        public ExternalDefinitionCreationOptions(string name, ParameterType parameterType) : this(name, ParameterSpecs.Of(parameterType.ToString().ToUpperInvariant())) { }
 
         internal string Name { get; }
 

@@ -269,10 +269,10 @@ namespace Orchid.RevitProject.Parameters
         /// <param definition="doc">Document</param>
         /// <param definition="name">Parameter name</param>
         /// <returns name="definition">Definition</returns>
-        private static Definition ParameterExist(Document document, string name)
+        private static Autodesk.Revit.DB.Definition ParameterExist(Document document, string name)
         {
             BindingMap iterator = document.ParameterBindings;
-            Definition definition = iterator.OfType<Definition>().Where(x => x.Name == name).FirstOrDefault();
+            Autodesk.Revit.DB.Definition definition = iterator.OfType<Autodesk.Revit.DB.Definition>().Where(x => x.Name == name).FirstOrDefault();
             if (definition != null)
             {
                 return definition;
@@ -340,14 +340,14 @@ namespace Orchid.RevitProject.Parameters
             DefinitionGroup definitionGroup = GetDefinitionGroups(document, groupName, false).First();
             IEnumerable<Autodesk.Revit.DB.Definition> definitions = GetDefinitions(parameterName, definitionGroup, type, tooltip, true).First() as IEnumerable<Autodesk.Revit.DB.Definition>;
 
-            CategorySet categories = (category != null && category.Any()) ? Orchid.RevitProject.Categories.Category.ToCategorySet(document, category) : Orchid.RevitProject.Categories.Category.AllCategories(document);
+            Autodesk.Revit.DB.CategorySet categories = (category != null && category.Any()) ? Orchid.RevitProject.Categories.Category.ToCategorySet(document, category) : Orchid.RevitProject.Categories.Category.AllCategories(document);
 
             List<dynamic> SharedParameterElements = new List<dynamic>();
 
-            foreach (Definition parameter in definitions)
+            foreach (Autodesk.Revit.DB.Definition parameter in definitions)
             {
                 ExternalDefinition externalDefinition = definitionGroup.Definitions[parameter.Name] as ExternalDefinition;
-                Definition definition = ParameterExist(document, parameter.Name);
+                Autodesk.Revit.DB.Definition definition = ParameterExist(document, parameter.Name);
                 SharedParameterElement spe;
 
                 try
@@ -425,14 +425,14 @@ namespace Orchid.RevitProject.Parameters
             IEnumerable<Autodesk.Revit.DB.Definition> definitions = values.First() as IEnumerable<Autodesk.Revit.DB.Definition>;
             List<string> missingDefinition = values.Last() as List<string>;
 
-            CategorySet categories = (category != null && category.Any()) ? Orchid.RevitProject.Categories.Category.ToCategorySet(document, category) : Orchid.RevitProject.Categories.Category.AllCategories(document);
+            Autodesk.Revit.DB.CategorySet categories = (category != null && category.Any()) ? Orchid.RevitProject.Categories.Category.ToCategorySet(document, category) : Orchid.RevitProject.Categories.Category.AllCategories(document);
 
             List<dynamic> SharedParameterElements = new List<dynamic>();
 
             foreach (Autodesk.Revit.DB.Definition parameter in definitions)
             {
                 ExternalDefinition externalDefinition = definitionGroup.Definitions[parameter.Name] as ExternalDefinition;
-                Definition definition = ParameterExist(document, parameter.Name);
+                Autodesk.Revit.DB.Definition definition = ParameterExist(document, parameter.Name);
                 SharedParameterElement spe;
                 
                 try
@@ -508,7 +508,7 @@ namespace Orchid.RevitProject.Parameters
             IEnumerable<DefinitionGroup> definitionGroup = GetDefinitionGroups(document, groupName, false);
             IEnumerable<string> groupBase = definitionGroup.Select(x => x.Name);
 
-            CategorySet categories = (category != null && category.Any()) ? Orchid.RevitProject.Categories.Category.ToCategorySet(document, category) : Orchid.RevitProject.Categories.Category.AllCategories(document);
+            Autodesk.Revit.DB.CategorySet categories = (category != null && category.Any()) ? Orchid.RevitProject.Categories.Category.ToCategorySet(document, category) : Orchid.RevitProject.Categories.Category.AllCategories(document);
 
             int groupIndex = 0;
             List<dynamic> parameterValue = new List<dynamic>();
@@ -518,7 +518,7 @@ namespace Orchid.RevitProject.Parameters
             {
                 var values = GetDefinitions(parameterName, group_, null, null, false);
 
-                IEnumerable<Definition> definitions = values.First() as IEnumerable<Definition>;
+                IEnumerable<Autodesk.Revit.DB.Definition> definitions = values.First() as IEnumerable<Autodesk.Revit.DB.Definition>;
                 List<string> missing = values.Last() as List<string>;
 
                 if (missing.Count > 0)
@@ -531,7 +531,7 @@ namespace Orchid.RevitProject.Parameters
                 foreach (Autodesk.Revit.DB.Definition parameter in definitions)
                 {
                     ExternalDefinition externalDefinition = group_.Definitions[parameter.Name] as ExternalDefinition;
-                    Definition definition = ParameterExist(document, parameter.Name);
+                    Autodesk.Revit.DB.Definition definition = ParameterExist(document, parameter.Name);
                     SharedParameterElement spe;
 
                     try

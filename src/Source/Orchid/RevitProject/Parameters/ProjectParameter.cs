@@ -24,11 +24,11 @@ namespace Orchid.RevitProject.Parameters
             new FilteredElementCollector(document)
                 .WherePasses(new ElementClassFilter(typeof(ParameterElement))).OfType<ParameterElement>();
 
-        private static Definition GetDefinition(Document document, string parameterName)
+        private static Autodesk.Revit.DB.Definition GetDefinition(Document document, string parameterName)
         {
             try
             {
-                Definition defenition = null;
+                Autodesk.Revit.DB.Definition defenition = null;
                 var bindings = document.ParameterBindings;
 
                 var forwardIterator = bindings.ForwardIterator();
@@ -168,7 +168,7 @@ namespace Orchid.RevitProject.Parameters
                 .Collector(doc)
                 .Select(x => x.Parameters)
                 .Flatten()
-                .OfType<Parameter>()
+                .OfType<Autodesk.Revit.DB.Parameter>()
                 .Where(x => x.Id.IntegerValue > 0);
             var definedParams = parameters
                 .Where(x => x.HasValue)
@@ -200,7 +200,7 @@ namespace Orchid.RevitProject.Parameters
             Element parameter,
             bool instance,
             List<Category> category,
-            Definition definition)
+            Autodesk.Revit.DB.Definition definition)
         {
             var name = $"{MethodBase.GetCurrentMethod().DeclaringType.Name}.{MethodBase.GetCurrentMethod().Name}";
             var document = parameter.InternalElement.Document;
