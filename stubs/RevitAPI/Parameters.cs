@@ -25,6 +25,8 @@ namespace Autodesk.Revit.DB
 
     public partial class Parameter
     {
+        public Element Element { get; internal set; }
+
         private ParameterElement ParameterElement => Element?.Document?.Elements.Values.OfType<ParameterElement>().FirstOrDefault(x => x.Name == Name);
 
         /// <summary>The definition of the project, shared or global parameter of this name, else a built-in one.</summary>
