@@ -33,9 +33,11 @@ namespace Autodesk.Revit.DB
     {
         private readonly ElementId categoryId;
 
+        private readonly bool inverted;
+
         public ElementCategoryFilter(BuiltInCategory category) { categoryId = new ElementId((long)category); }
 
-        internal override bool Passes(Element element) => element.Category?.Id == categoryId;
+        internal override bool Passes(Element element) => ((element.Category?.Id ?? ElementId.InvalidElementId) == categoryId) != inverted;
     }
 
     public abstract partial class ElementLogicalFilter : ElementFilter
