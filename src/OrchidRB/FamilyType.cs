@@ -6,6 +6,7 @@ using System.Windows.Controls;
 using Autodesk.DesignScript.Runtime;
 using Dynamo;
 using Dynamo.Graph.Nodes;
+using Orchid.Internals;
 using Orchid.Notifications;
 using Revit.Application;
 

@@ -1109,8 +1109,8 @@ namespace Orchid.RevitProject.Common
 
             var bic = category.Select(x => x.ToRevitType());
 
-            var sourceIds = _source.ElementsByCategory(bic).Select(x => x.Id).ToList();
-            var targetIds = _target.ElementsByCategory(bic).Select(x => x.Id).ToList();
+            var sourceIds = ElementServices.ElementsByCategory(_source, bic).Select(x => x.Id).ToList();
+            var targetIds = ElementServices.ElementsByCategory(_target, bic).Select(x => x.Id).ToList();
 
             Services.TransactionEnsure(_target, transaction);
 

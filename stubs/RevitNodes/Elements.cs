@@ -11,6 +11,10 @@ namespace Revit.Elements
 
         public string Name => InternalElement.Name;
 
+        public Category GetCategory => InternalElement.Category == null ? null : new Category(InternalElement.Category);
+
+        public Parameter[] Parameters => InternalElement.Parameters.OfType<DB.Parameter>().Select(x => new Parameter(x)).ToArray();
+
         public override string ToString() => $"{GetType().Name}(Name = {Name})";
     }
 
@@ -151,6 +155,14 @@ namespace Revit.Elements.Views
         internal DB.View InternalView { get; }
 
         public override DB.Element InternalElement => InternalView;
+    }
+}
+
+namespace Revit.GeometryObjects
+{
+    /// <summary>Selects Revit geometry objects in Dynamo; held here so that the namespace Orchid imports exists.</summary>
+    public static partial class GeometryObjectSelector
+    {
     }
 }
 

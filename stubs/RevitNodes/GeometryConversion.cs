@@ -51,7 +51,17 @@ namespace Revit.GeometryConversion
             return BoundingBox.ByCorners(transform.OfPoint(box.Min).ToPoint(convertUnits), transform.OfPoint(box.Max).ToPoint(convertUnits));
         }
 
-        public static double ToDegrees(double radians) => radians * 180 / Math.PI;
+        public static double ToDegrees(this double radians) => radians * 180 / Math.PI;
+
+        public static double ToRadians(this double degrees) => degrees * Math.PI / 180;
+    }
+
+    public static partial class ProtoToRevitCurve
+    {
+        public static DB.Curve ToRevitType(this Curve curve, bool performHostUnitConversion = true)
+        {
+            return DB.Line.CreateBound(curve.StartPoint.ToXyz(performHostUnitConversion), curve.EndPoint.ToXyz(performHostUnitConversion));
+        }
     }
 
     public static partial class RevitToProtoCurve

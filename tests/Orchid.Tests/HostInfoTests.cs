@@ -73,7 +73,7 @@ namespace Orchid.Tests
             Assert.Equal(Environment.UserName, AdeskRevit.Username);
             Assert.Equal(LanguageType.German, AdeskRevit.EnumByName("LanguageType", "German"));
             Assert.Equal(LanguageType.German, Util.Def("LanguageType.German"));
-            Assert.Equal(LanguageType.French, Orchid.Resources.Enums.Revit("LanguageType.French"));
+            Assert.Equal(LanguageType.French, Orchid.Internals.Enums.Revit("LanguageType.French"));
             Assert.Equal(Orchid.RevitProject.Schedules.ScheduleFooter.Totals, Util.Dif("ScheduleFooter.Totals"));
             Assert.Equal("Could not find Nope among the loaded assemblies.", Assert.Throws<Exception>(() => Util.AssemblyByName("Nope")).Message);
             Assert.Equal("Could not find Forge in OrchidRB.", Assert.Throws<Exception>(() => Util.EnumByStringArgs("Spec", "Forge", "OrchidRB")).Message);

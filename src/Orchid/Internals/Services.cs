@@ -63,6 +63,12 @@ namespace Orchid.Internals
             return list.Count == 1 ? list[0] : list;
         }
 
+        /// <summary>The same for callers holding the items as one object: an item that is no list stays as it is.</summary>
+        internal static object SingleOrSeveral(object items)
+        {
+            return items is IEnumerable list && !(items is string) ? list.SingleOrSeveral() : items;
+        }
+
         /// <summary>All the items of a nested list, at any depth, in one list.</summary>
         internal static IEnumerable Flatten(this IEnumerable items)
         {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Orchid.Internals;
 using Orchid.RevitProject.Elements;
 using Revit.Elements;
 using RevitServices.Persistence;

@@ -44,5 +44,5 @@ Watch(Orchid.AdeskApp.Dynamo.GraphPath());
 Watch(Orchid.AdeskApp.Revit.Format);
 Watch(Orchid.AdeskApp.Revit.Version);
 Watch(Orchid.AdeskApp.Revit.EnumByName("LanguageType", "German"));
-Watch(Orchid.Resources.Enums.Revit("LanguageType.French"));
+Watch(Orchid.Internals.Enums.Revit("LanguageType.French"));
 Watch(Orchid.About.Info().Split('\n')[0]);

@@ -8,7 +8,6 @@ using Orchid.Notifications;
 using Orchid.RevitProject.Categories;
 using Orchid.Resources;
 using Orchid.RevitProject.Common;
-using Orchid.RevitProject.Filter;
 using Revit.Elements;
 using Revit.GeometryConversion;
 using Revit.GeometryObjects;

@@ -174,6 +174,12 @@ namespace Orchid.Internals
         /// <summary>
         /// This converts Linq.IEnumerable to Autodesk.Revit.DB.Color type.
         /// </summary>
+        internal static Autodesk.Revit.DB.Color ToRevitType(this DSCore.Color color)
+        {
+            Orchid.ViewExtension.Credential.IsValid();
+            return new Autodesk.Revit.DB.Color(color.Red, color.Green, color.Blue);
+        }
+
         internal static Autodesk.Revit.DB.Color ToRevitType(this System.Collections.IEnumerable items)
         {
             Orchid.ViewExtension.Credential.IsValid();

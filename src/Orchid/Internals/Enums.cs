@@ -1,8 +1,9 @@
 using System;
 
 using Autodesk.DesignScript.Runtime;
+using Orchid.Resources;
 
-namespace Orchid.Resources
+namespace Orchid.Internals
 {
     /// <summary>
     /// Enumeration values for node inputs.
