@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Orchid.Common;
 using Orchid.Common.Global;
@@ -56,6 +57,17 @@ namespace Orchid.Tests
             var timer = DataStream.Timer("x", System.DateTime.Now.AddSeconds(-2));
             Assert.Equal("x", timer["d0"]);
             Assert.InRange(((TimeSpan)timer["d2"]).TotalSeconds, 2, 60);
+        }
+
+        [Fact]
+        public void CsvReadsBackAsWrittenWithShortRowsPadded()
+        {
+            var table = Path.Combine(Start.AppData, "table");
+            Data.ExportCSV(table, ",", null, new[] { new object[] { "a", 1.5 }, new object[] { "b" } });
+            var rows = Data.ImportCSV(table, ",", null).Cast<object[]>().ToList();
+            Assert.Equal(new object[] { "a", 1.5 }, rows[0]);
+            Assert.Equal(new object[] { "b", null }, rows[1]);
+            Assert.Throws<FileNotFoundException>(() => Data.ImportCSV(Path.Combine(Start.AppData, "none"), ",", null));
         }
 
         [Fact]

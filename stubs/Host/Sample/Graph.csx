@@ -35,6 +35,11 @@ Watch(Orchid.Common.Global.DateTime.Today(null).ToString("yyyy-MM-dd"));
 // Flow
 Watch(DataStream.Circut(new List<object> { 1, 2 }, true));
 
+// CSV
+var table = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "orchid-levels");
+Data.ExportCSV(table, ",", null, new[] { new object[] { "Level 1", 0 }, new object[] { "Level 2", 3000.5, "north" } });
+Watch(Data.ImportCSV(table, ",", null));
+
 // Dynamo and Revit
 Watch(Orchid.AdeskApp.Dynamo.Version());
 Watch(Orchid.AdeskApp.DynamoCore.VersionBuild);
