@@ -46,6 +46,16 @@ namespace Autodesk.Revit.DB
     {
         /// <summary>The element's model-space bounding box, as the model file states it.</summary>
         public BoundingBoxXYZ BoundingBox { get; set; }
+
+        /// <summary>The box of the stated bounding box, else the box around the location; null when the model states neither.</summary>
+        internal Outline ModelOutline()
+        {
+            var points = BoundingBox?.Min != null && BoundingBox.Max != null ? BoundingBox.Corners()
+                : Location is LocationPoint point ? new[] { point.Point }
+                : Location is LocationCurve { Curve: Line line } && line.IsBound ? new[] { line.Start, line.End }
+                : null;
+            return points == null ? null : Outline.Around(points);
+        }
     }
 
     /// <summary>Passes elements whose box meets the outline (touching counts): the stated bounding box, else the box around the location.</summary>
@@ -55,13 +65,6 @@ namespace Autodesk.Revit.DB
 
         public BoundingBoxIntersectsFilter(Outline outline) { this.outline = outline; }
 
-        internal override bool Passes(Element element)
-        {
-            var points = element.BoundingBox?.Min != null && element.BoundingBox.Max != null ? element.BoundingBox.Corners()
-                : element.Location is LocationPoint point ? new[] { point.Point }
-                : element.Location is LocationCurve { Curve: Line line } && line.IsBound ? new[] { line.Start, line.End }
-                : null;
-            return points != null && Outline.Around(points).Intersects(outline);
-        }
+        internal override bool Passes(Element element) => element.ModelOutline()?.Intersects(outline) == true;
     }
 }

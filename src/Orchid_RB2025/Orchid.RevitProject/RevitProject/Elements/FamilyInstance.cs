@@ -110,7 +110,7 @@ namespace Orchid.RevitProject.Elements
             var _FamilySymbol = familyType.InternalElement as Autodesk.Revit.DB.FamilySymbol;
             var doc = _FamilySymbol.Document;                                
             var _Host = host.InternalElement;           
-            var _GeomStructs = _Host.ToRevitGeometry().ToRevitSolid();
+            var _GeomStructs = OcSolid.ToRevitSolid(OcSolid.ToRevitGeometry(_Host));
             var _Host1 = _GeomStructs.FirstOrDefault();
             var _Point = GeometryPrimitiveConverter.ToXyz(point, true);
             var _Direction = GeometryPrimitiveConverter.ToXyz(direction, false);

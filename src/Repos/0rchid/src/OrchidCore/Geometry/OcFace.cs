@@ -77,7 +77,7 @@ namespace Orchid.Geometry
             {
                 var dir = GetFaceVector(sf);
 
-                var dif = (Math.Abs(dir.Z) - 1);
+                var dif = (System.Math.Abs(dir.Z) - 1);
 
                 if (Number.IsAlmostZero(dif))
                     z.Add(sf);
@@ -97,7 +97,7 @@ namespace Orchid.Geometry
             {
                 var dir = GetFaceVector(sf);
 
-                var dif = Math.Abs(dir.Z);
+                var dif = System.Math.Abs(dir.Z);
 
                 if (Number.IsAlmostZero(dif))
                     z.Add(sf);
