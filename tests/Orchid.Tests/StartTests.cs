@@ -41,7 +41,7 @@ namespace Orchid.Tests
             Assert.Equal("1234.5", lines[10]);
             Assert.Equal("[A1, a2, a10]", lines[13]);
             Assert.Equal("TimeZone : UTC", lines[18]);
-            Assert.EndsWith("Graph.csx", lines[25]);
+            Assert.EndsWith("Graph.csx", lines[26]);
         }
     }
 }

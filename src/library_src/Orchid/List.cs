@@ -692,7 +692,7 @@ namespace Orchid.Common
             {
                 if (item.flag is IList && item.item is IList)
                 {
-                    var f = FilterByNull((item.item as IList).Cast<object>(), (item.flag as IList).Cast<Object>());
+                    var f = FilterByNull((item.item as IList).Cast<object>(), (item.flag as IList).Cast<object>());
                     wireList.Add(f.Item1);
                     isolateList.Add(f.Item2);
                 }
