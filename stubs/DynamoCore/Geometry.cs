@@ -1,6 +1,4 @@
 // Stand-in for Dynamo's geometry library (ProtoGeometry): points, vectors, planes, curves and boxes as plain coordinates.
-using System;
-using System.Collections.Generic;
 using System.Globalization;
 
 namespace Autodesk.DesignScript.Geometry
@@ -16,10 +14,6 @@ namespace Autodesk.DesignScript.Geometry
         public double Z { get; }
 
         public static Point ByCoordinates(double x, double y, double z) => new Point(x, y, z);
-
-        public static Point ByCoordinates(double x, double y) => new Point(x, y, 0);
-
-        public double DistanceTo(Point other) => Math.Sqrt(Math.Pow(X - other.X, 2) + Math.Pow(Y - other.Y, 2) + Math.Pow(Z - other.Z, 2));
 
         public override string ToString() => string.Format(CultureInfo.InvariantCulture, "Point(X = {0:0.000}, Y = {1:0.000}, Z = {2:0.000})", X, Y, Z);
     }

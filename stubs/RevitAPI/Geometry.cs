@@ -201,8 +201,6 @@ namespace Autodesk.Revit.DB
     /// <summary>A reference to an element or to a named reference of a family instance, with the plane it lies in when known.</summary>
     public partial class Reference
     {
-        public Reference(Element element) : this(element.Id, ElementReferenceType.REFERENCE_TYPE_NONE) { }
-
         internal Reference(ElementId elementId, ElementReferenceType type, string name = null, Plane plane = null, XYZ globalPoint = null)
         {
             ElementId = elementId;
