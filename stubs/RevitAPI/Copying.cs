@@ -156,28 +156,13 @@ namespace Autodesk.Revit.DB
         /// <summary>Maps the element's stated geometry (location, hand orientation, bounding box) point by point.</summary>
         private static void Place(Element element, Func<XYZ, XYZ> map)
         {
-            (element.Location as LocationPoint)?.Map(map);
-            (element.Location as LocationCurve)?.Map(map);
+            element.Location?.Map(map);
             if (element is FamilyInstance instance) instance.HandOrientation = (map(instance.HandOrientation) - map(new XYZ(0, 0, 0))).Normalize();
             if (element.BoundingBox?.Min != null && element.BoundingBox.Max != null)
             {
                 var outline = Outline.Around(element.BoundingBox.Corners().Select(map));
                 element.BoundingBox = new BoundingBoxXYZ { Min = outline.MinimumPoint, Max = outline.MaximumPoint };
             }
-        }
-    }
-
-    public partial class LocationPoint
-    {
-        internal void Map(Func<XYZ, XYZ> map) => Point = map(Point);
-    }
-
-    public partial class LocationCurve
-    {
-        /// <summary>Lines map by their two points; the model states no other kind of curve.</summary>
-        internal void Map(Func<XYZ, XYZ> map)
-        {
-            if (Curve is Line line) Curve = new Line(map(line.Start), map(line.End), line.IsBound);
         }
     }
 }

@@ -46,8 +46,6 @@ namespace Autodesk.Revit.DB
     {
         /// <summary>0: the start, 1: the end.</summary>
         public abstract XYZ GetEndPoint(int index);
-
-        internal abstract Curve Translated(XYZ translation);
     }
 
     /// <summary>A straight line through two points; unbound lines keep their origin and direction.</summary>
@@ -78,8 +76,6 @@ namespace Autodesk.Revit.DB
             1 => End,
             _ => throw new Autodesk.Revit.Exceptions.ArgumentOutOfRangeException(nameof(index))
         };
-
-        internal override Curve Translated(XYZ translation) => new Line(Start + translation, End + translation, IsBound);
     }
 
     /// <summary>A placement: origin and three basis vectors.</summary>
@@ -93,7 +89,9 @@ namespace Autodesk.Revit.DB
             BasisZ = basisZ;
         }
 
-        public static Transform Identity => new Transform(new XYZ(0, 0, 0), new XYZ(1, 0, 0), new XYZ(0, 1, 0), new XYZ(0, 0, 1));
+        public static Transform Identity => CreateTranslation(new XYZ(0, 0, 0));
+
+        public static Transform CreateTranslation(XYZ vector) => new Transform(vector, new XYZ(1, 0, 0), new XYZ(0, 1, 0), new XYZ(0, 0, 1));
 
         internal XYZ Origin { get; }
 
@@ -158,7 +156,7 @@ namespace Autodesk.Revit.DB
         public SetComparisonResult Intersect(Curve curve)
         {
             var line = (Line)curve;
-            var normal = (vertices[1] - vertices[0]).CrossProduct(vertices[2] - vertices[0]).Normalize();
+            var normal = ComputeNormal(null);
             var direction = line.End - line.Start;
             var denominator = normal.DotProduct(direction);
             if (Math.Abs(denominator) < 1e-9) return SetComparisonResult.Disjoint;
@@ -238,7 +236,8 @@ namespace Autodesk.Revit.DB
 
     public abstract partial class Location
     {
-        internal abstract void Move(XYZ translation);
+        /// <summary>Moves the stated geometry point by point.</summary>
+        internal abstract void Map(Func<XYZ, XYZ> map);
     }
 
     public partial class LocationPoint : Location
@@ -247,7 +246,7 @@ namespace Autodesk.Revit.DB
 
         public XYZ Point { get; private set; }
 
-        internal override void Move(XYZ translation) => Point += translation;
+        internal override void Map(Func<XYZ, XYZ> map) => Point = map(Point);
     }
 
     public partial class LocationCurve : Location
@@ -256,7 +255,11 @@ namespace Autodesk.Revit.DB
 
         public Curve Curve { get; private set; }
 
-        internal override void Move(XYZ translation) => Curve = Curve.Translated(translation);
+        /// <summary>Lines map by their two points; the model states no other kind of curve.</summary>
+        internal override void Map(Func<XYZ, XYZ> map)
+        {
+            if (Curve is Line line) Curve = new Line(map(line.Start), map(line.End), line.IsBound);
+        }
     }
 
     public partial class Element
@@ -279,7 +282,7 @@ namespace Autodesk.Revit.DB
         public static void MoveElement(Document document, ElementId elementToMove, XYZ translation)
         {
             var element = document.GetElement(elementToMove) ?? throw new Autodesk.Revit.Exceptions.ArgumentException("The element is not in the document.");
-            element.Location?.Move(translation);
+            element.Location?.Map(p => p + translation);
         }
     }
 

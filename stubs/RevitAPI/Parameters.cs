@@ -45,33 +45,13 @@ namespace Autodesk.Revit.DB
 
     public partial class InternalDefinition : Definition
     {
-        private readonly ForgeTypeId dataType;
-
-        internal InternalDefinition(string name, ForgeTypeId dataType)
-        {
-            Name = name;
-            this.dataType = dataType;
-        }
-
-        public override string Name { get; }
-
-        public override ForgeTypeId GetDataType() => dataType;
+        internal InternalDefinition(string name, ForgeTypeId dataType) : base(name, dataType) { }
     }
 
     /// <summary>A definition read from the shared parameter file.</summary>
     public partial class ExternalDefinition : Definition
     {
-        private readonly ForgeTypeId dataType;
-
-        internal ExternalDefinition(string name, ForgeTypeId dataType)
-        {
-            Name = name;
-            this.dataType = dataType;
-        }
-
-        public override string Name { get; }
-
-        public override ForgeTypeId GetDataType() => dataType;
+        internal ExternalDefinition(string name, ForgeTypeId dataType) : base(name, dataType) { }
     }
 
     /// <summary>A project parameter; its binding is given by the model file fields IsInstanceBinding and BoundCategories.</summary>
@@ -134,7 +114,7 @@ namespace Autodesk.Revit.DB
         {
             get
             {
-                var parameter = document.Elements.Values.OfType<ParameterElement>().FirstOrDefault(x => x.Name == key.Name && x.BoundCategories.Count > 0);
+                var parameter = document.Elements.Values.OfType<ParameterElement>().FirstOrDefault(x => x.Name == key.Name && x.IsBound);
                 if (parameter == null) return null;
                 var categories = new CategorySet();
                 categories.Categories.AddRange(parameter.BoundCategories.Select(x => Category.GetCategory(document, new ElementId((long)x))));

@@ -97,8 +97,16 @@ namespace Autodesk.Revit.DB
     /// <summary>A parameter's definition: its name and its spec.</summary>
     public abstract partial class Definition
     {
-        public abstract string Name { get; }
+        private readonly ForgeTypeId dataType;
 
-        public abstract ForgeTypeId GetDataType();
+        protected Definition(string name, ForgeTypeId dataType)
+        {
+            Name = name;
+            this.dataType = dataType;
+        }
+
+        public string Name { get; }
+
+        public ForgeTypeId GetDataType() => dataType;
     }
 }

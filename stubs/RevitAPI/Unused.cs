@@ -29,16 +29,19 @@ namespace Autodesk.Revit.DB
 
     public partial class Element
     {
-        // The ids this element's properties and parameters hold.
-        internal IEnumerable<ElementId> ReferencedIds() =>
+        // The ids this element's properties hold.
+        internal IEnumerable<ElementId> PropertyIds() =>
             Settable(GetType()).Select(p => p.GetValue(this)).SelectMany(value => value switch
             {
                 ElementId id => new[] { id },
                 Element element => new[] { element.Id },
                 IEnumerable<ElementId> ids => ids,
                 _ => Enumerable.Empty<ElementId>()
-            })
-            .Concat(ParameterTable.Values.Select(x => x.Value).OfType<ElementId>())
+            });
+
+        // The ids this element's properties and parameters hold.
+        internal IEnumerable<ElementId> ReferencedIds() =>
+            PropertyIds().Concat(ParameterTable.Values.Select(x => x.Value).OfType<ElementId>())
             .Where(x => x != null && x != ElementId.InvalidElementId);
     }
 }

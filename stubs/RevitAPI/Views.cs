@@ -354,10 +354,7 @@ namespace Autodesk.Revit.DB
         /// <summary>The elements that refer to this one by id (a view's viewports, markers, dependent views, owned details), passing the filter if any.</summary>
         public IList<ElementId> GetDependentElements(ElementFilter filter)
         {
-            var dependents = Document.Elements.Values.Where(x => x != this && (x.OwnerViewId == Id || Settable(x.GetType()).Any(p =>
-                p.PropertyType == typeof(ElementId) && Id.Equals(p.GetValue(x)) ||
-                typeof(Element).IsAssignableFrom(p.PropertyType) && p.GetValue(x) == this ||
-                typeof(IEnumerable<ElementId>).IsAssignableFrom(p.PropertyType) && (p.GetValue(x) as IEnumerable<ElementId>)?.Contains(Id) == true)));
+            var dependents = Document.Elements.Values.Where(x => x != this && (x.OwnerViewId == Id || x.PropertyIds().Contains(Id)));
             return dependents.Where(x => filter == null || filter.Passes(x)).Select(x => x.Id).ToList();
         }
 
