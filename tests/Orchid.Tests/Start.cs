@@ -20,5 +20,15 @@ namespace Orchid.Tests
         });
 
         public static void Host() => _ = Started.Value;
+
+        /// <summary>Starts the host and makes a sample model the active document, as a user opening it in Revit.</summary>
+        public static Autodesk.Revit.DB.Document Open(string model)
+        {
+            Host();
+            var uiapp = RevitServices.Persistence.DocumentManager.Instance.CurrentUIApplication;
+            var document = uiapp.Application.OpenDocumentFile(Path.Combine(AppContext.BaseDirectory, "Sample", model));
+            uiapp.ActiveUIDocument = new Autodesk.Revit.UI.UIDocument(document);
+            return document;
+        }
     }
 }
