@@ -178,7 +178,7 @@ namespace Orchid.RevitProject.Filters
         #region Queries
 
         [NodeCategory("Query")]
-        public static List<FilterRule> GetRule(ElementFilter elementFilter)
+        public static List<Revit.Filter.FilterRule> GetRule(ElementFilter elementFilter)
         {
             if (elementFilter.WrappedType is ElementLogicalFilter logicalFilter)
             {
@@ -201,16 +201,16 @@ namespace Orchid.RevitProject.Filters
 
     static class FilterRuleConvert
     {
-        internal static FilterRule ToDynamoType(this Autodesk.Revit.DB.FilterRule item)
+        internal static Revit.Filter.FilterRule ToDynamoType(this Autodesk.Revit.DB.FilterRule item)
         {
-            var constructor = typeof(FilterRule).GetConstructors(BindingFlags.NonPublic | BindingFlags.Instance).FirstOrDefault();
+            var constructor = typeof(Revit.Filter.FilterRule).GetConstructors(BindingFlags.NonPublic | BindingFlags.Instance).FirstOrDefault();
 
-            return constructor.Invoke(new object[] { item }) as FilterRule;
+            return constructor.Invoke(new object[] { item }) as Revit.Filter.FilterRule;
         }
 
-        internal static Autodesk.Revit.DB.FilterRule ToRevitType(this FilterRule item)
+        internal static Autodesk.Revit.DB.FilterRule ToRevitType(this Revit.Filter.FilterRule item)
         {
-            var property = typeof(FilterRule).GetProperty("InternalFilterRule",
+            var property = typeof(Revit.Filter.FilterRule).GetProperty("InternalFilterRule",
                 BindingFlags.Instance | BindingFlags.NonPublic);
 
             return property.GetValue(item) as Autodesk.Revit.DB.FilterRule;

@@ -9,7 +9,9 @@ namespace Autodesk.Revit.UI
     {
         AlignedToSamePlace,
         CopyToClipboard,
-        CutToClipboard
+        CutToClipboard,
+        GraphicalDisplayModeWireframe,
+        BrowserOrganization = 33904
     }
 
     public partial class RevitCommandId

@@ -120,6 +120,13 @@ namespace Orchid.Internals
             return string.IsNullOrWhiteSpace(name) || name.IndexOfAny(Path.GetInvalidFileNameChars()) >= 0;
         }
 
+        /// <summary>Whether a value is a number (of any numeric type), not text that reads as one.</summary>
+        internal static bool IsNumber(this object value)
+        {
+            return value is sbyte || value is byte || value is short || value is ushort || value is int || value is uint
+                || value is long || value is ulong || value is float || value is double || value is decimal;
+        }
+
         #endregion
 
         #region Application

@@ -6,6 +6,7 @@ using Orchid.Internals;
 using System;
 using System.Linq;
 using System.Reflection;
+using Convert = System.Convert;
 
 namespace Orchid.RevitProject.Filters
 {

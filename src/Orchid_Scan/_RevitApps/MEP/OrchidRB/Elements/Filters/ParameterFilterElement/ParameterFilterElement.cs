@@ -125,7 +125,7 @@ namespace Orchid.RevitProject.Filters
 
 			ElementBinder.SetElementForTrace(filterElement);
 
-			Revit.Filter.ParameterFilterElement filter = filterElement.ToDynamoType();
+			Revit.Filter.ParameterFilterElement filter = ParameterFilterConvert.ToDynamoType(filterElement);
 
 			return filter;
 		}
@@ -180,7 +180,7 @@ namespace Orchid.RevitProject.Filters
 
 			Services.TransactionClose();
 
-			return filterElement.ToDynamoType();
+			return ParameterFilterConvert.ToDynamoType(filterElement);
 		}
 
 		/// <summary>
@@ -231,7 +231,7 @@ namespace Orchid.RevitProject.Filters
 
 			Services.TransactionClose();
 
-			return filterElement.ToDynamoType();
+			return ParameterFilterConvert.ToDynamoType(filterElement);
 		}
 
 		/// <summary>
@@ -274,7 +274,7 @@ namespace Orchid.RevitProject.Filters
 
 			Services.TransactionClose();
 
-			return filterElement.ToDynamoType();
+			return ParameterFilterConvert.ToDynamoType(filterElement);
 		}
 
 		/// <summary>
@@ -391,7 +391,7 @@ namespace Orchid.RevitProject.Filters
             Document document = Orchid.RevitProject.Common.Document.InitProjectDocument();
             
             //collect all the filter elements
-            var parameterFilter = Collector(document).Select(x => x.ToDynamoType());
+            var parameterFilter = Collector(document).Select(x => ParameterFilterConvert.ToDynamoType(x));
 
             return condense ? parameterFilter.SingleOrSeveral() : parameterFilter.ToList();
         }
@@ -438,7 +438,7 @@ namespace Orchid.RevitProject.Filters
             Revit.Filter.ParameterFilterElement parameterFilterElement;
             try
             {
-                parameterFilterElement = Collector(document).FirstOrDefault(x => ((Element)x).Name == name).ToDynamoType();
+                parameterFilterElement = ParameterFilterConvert.ToDynamoType(Collector(document).FirstOrDefault(x => ((Element)x).Name == name));
             }
             catch (NullReferenceException)
             {
