@@ -37,7 +37,12 @@ namespace Autodesk.Revit.DB
         OST_Lines = -2000051,
         OST_Levels = -2000240,
         OST_ImportObjectStyles = -2000947,
-        OST_LightingFixtures = -2001120
+        OST_LightingFixtures = -2001120,
+        OST_Views = -2000279,
+        OST_Viewports = -2000510,
+        OST_ScheduleGraphics = -2000570,
+        OST_Schedules = -2000573,
+        OST_Sheets = -2003100
     }
 
     public partial class Category

@@ -111,7 +111,7 @@ namespace Autodesk.Revit.DB
 
         public XYZ Max { get; set; }
 
-        public Transform Transform { get; set; }
+        public Transform Transform { get; set; } = Transform.Identity;
     }
 
     public partial class Plane

@@ -139,7 +139,7 @@ namespace Autodesk.Revit.DB
         /// <summary>The document's display unit for a unit type (older API), at Revit's default accuracy for it.</summary>
         public FormatOptions GetFormatOptions(UnitType unitType)
         {
-            var metric = units[SpecTypeId.Length] == UnitTypeId.Millimeters;
+            var metric = units[SpecTypeId.Length].Equals(UnitTypeId.Millimeters);
             switch (unitType)
             {
                 case UnitType.UT_Length: return metric ? new FormatOptions(DisplayUnitType.DUT_MILLIMETERS, 1) : new FormatOptions(DisplayUnitType.DUT_DECIMAL_FEET, 0.01);
@@ -299,7 +299,7 @@ namespace Autodesk.Revit.DB
         internal Document Document { get; set; }
 
         internal IEnumerable<Element> Elements() => Document.Elements.Values
-            .Where(x => !(x is ElementType) && !(x is View) && x.Category != null && x.Category.Id == CategoryId);
+            .Where(x => !(x is ElementType) && !(x is View) && !(x is GraphicsStyle) && x.Category != null && x.Category.Id == CategoryId);
     }
 
     /// <summary>A parameter a schedule can show.</summary>

@@ -28,6 +28,7 @@ namespace Autodesk.Revit.DB
         public bool DeleteViewport(Viewport viewport)
         {
             if (viewport == null || viewport.SheetId != Id) return false;
+            Document.GetElement(viewport.ViewId)?.ParameterTable.Remove(nameof(BuiltInParameter.VIEWPORT_SHEET_NUMBER));
             return Document.Delete(viewport.Id).Count > 0;
         }
     }
@@ -49,6 +50,7 @@ namespace Autodesk.Revit.DB
             var view = (View)document.GetElement(viewId);
             var viewport = new Viewport { ViewId = viewId, SheetId = viewSheetId, BoxCenter = point, OwnerViewId = viewSheetId, Name = view.Name };
             document.Add(viewport);
+            view.SetParameter(nameof(BuiltInParameter.VIEWPORT_SHEET_NUMBER), StorageType.String, ((ViewSheet)document.GetElement(viewSheetId)).SheetNumber);
             return viewport;
         }
     }
@@ -58,7 +60,12 @@ namespace Autodesk.Revit.DB
     {
         public ElementId ScheduleId { get; set; }
 
-        public XYZ Point { get; set; } = new XYZ(0, 0, 0);
+        /// <summary>Where the schedule sits on the sheet: its location, so that moving the instance moves it.</summary>
+        public XYZ Point
+        {
+            get => (Location as LocationPoint)?.Point ?? new XYZ(0, 0, 0);
+            set => Location = new LocationPoint(value);
+        }
 
         public ViewportRotation Rotation { get; set; }
 

@@ -247,8 +247,10 @@ namespace Autodesk.Revit.DB
                 for (var i = 0; i < 4; i++) loop.Append(Line.CreateBound(corners[i], corners[(i + 1) % 4]));
                 return loop;
             }
-            set => cropShape = value;
         }
+
+        /// <summary>Sets the crop shape (a method, not a setter, so that copies of the view do not take the shape derived from this view's box).</summary>
+        internal void SetCropShapeLoop(CurveLoop loop) => cropShape = loop;
     }
 
     public partial class ViewCropRegionShapeManager
@@ -262,7 +264,7 @@ namespace Autodesk.Revit.DB
         public void SetCropShape(CurveLoop boundary)
         {
             if (boundary == null || boundary.Count() < 3) throw new Autodesk.Revit.Exceptions.ArgumentException("The boundary is not a closed loop.");
-            view.CropShape = boundary.Copy();
+            view.SetCropShapeLoop(boundary.Copy());
         }
     }
 
@@ -331,7 +333,12 @@ namespace Autodesk.Revit.DB
 
         public ViewportRotation Rotation { get; set; }
 
-        public XYZ BoxCenter { get; set; } = new XYZ(0, 0, 0);
+        /// <summary>The centre of the box on the sheet: the viewport's location, so that moving the viewport moves it.</summary>
+        public XYZ BoxCenter
+        {
+            get => (Location as LocationPoint)?.Point ?? new XYZ(0, 0, 0);
+            set => Location = new LocationPoint(value);
+        }
 
         public XYZ GetBoxCenter() => BoxCenter;
 

@@ -171,7 +171,7 @@ namespace Revit.Filter
 {
     public partial class ParameterFilterElement : Revit.Elements.Element
     {
-        internal ParameterFilterElement(DB.ParameterFilterElement filter) { InternalRevitElement = filter; }
+        internal ParameterFilterElement(DB.ParameterFilterElement filter) { InternalRevitElement = filter ?? throw new System.ArgumentNullException(nameof(filter)); }
 
         internal DB.ParameterFilterElement InternalRevitElement { get; }
 

@@ -22,3 +22,11 @@ namespace Revit.Filter
         public override string ToString() => $"FilterRule({InternalFilterRule})";
     }
 }
+
+namespace Revit.Filter
+{
+    public partial class OverrideGraphicSettings
+    {
+        public override string ToString() => $"OverrideGraphicSettings({InternalOverrideGraphicSettings})";
+    }
+}

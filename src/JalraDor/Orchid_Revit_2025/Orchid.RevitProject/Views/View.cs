@@ -1253,7 +1253,7 @@ namespace Orchid.RevitProject.Views
             var col = new ElementClassFilter(typeof(Autodesk.Revit.DB.View));
             var doENV = view.GetDependentElements(col)
                             .Where(x => x != view.Id).ToList();
-            var result = relateds.Concat(doENV);
+            var result = relateds.Concat(doENV).Distinct();
 
             return result;
         }
@@ -1272,11 +1272,11 @@ namespace Orchid.RevitProject.Views
 
             if (_primaryViewId == ElementId.InvalidElementId)
             {
-                return false;
+                return true;
             }
             else
             {
-                return true;
+                return false;
             }
         }
 

@@ -440,7 +440,7 @@ namespace Orchid.RevitProject.Filters
             {
                 parameterFilterElement = ParameterFilterConvert.ToDynamoType(Collector(document).FirstOrDefault(x => ((Element)x).Name == name));
             }
-            catch (NullReferenceException)
+            catch (TargetInvocationException)
             {
                 throw new Exception(OrchidBase.ElementNotFound);
             }
