@@ -5,6 +5,7 @@ using Autodesk.Revit.DB;
 using Revit.Elements;
 using Orchid.Resources;
 using Orchid.Internals;
+using Orchid.ViewExtension;
 
 namespace Orchid.AdeskApp
 {

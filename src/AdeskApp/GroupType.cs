@@ -3,6 +3,7 @@ using System;
 using Autodesk.Revit.DB;
 using Revit.Elements;
 using Orchid.Internals;
+using Orchid.ViewExtension;
 using Orchid.Resources;
 
 namespace Orchid.AdeskApp

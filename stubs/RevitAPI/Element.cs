@@ -34,10 +34,37 @@ namespace Autodesk.Revit.DB
     {
         INVALID = -1,
         OST_Walls = -2000011,
+        OST_Windows = -2000014,
+        OST_Doors = -2000023,
+        OST_Floors = -2000032,
+        OST_Roofs = -2000035,
+        OST_Ceilings = -2000038,
         OST_Lines = -2000051,
+        OST_Furniture = -2000080,
+        OST_Columns = -2000100,
+        OST_Stairs = -2000120,
+        OST_GenericModel = -2000151,
+        OST_Rooms = -2000160,
+        OST_Grids = -2000220,
         OST_Levels = -2000240,
         OST_ImportObjectStyles = -2000947,
-        OST_LightingFixtures = -2001120
+        OST_ElectricalEquipment = -2001040,
+        OST_ElectricalFixtures = -2001060,
+        OST_LightingFixtures = -2001120,
+        OST_MechanicalEquipment = -2001140,
+        OST_PlumbingFixtures = -2001160,
+        OST_StructuralFoundation = -2001300,
+        OST_StructuralFraming = -2001320,
+        OST_StructuralColumns = -2001330,
+        OST_DuctCurves = -2008000,
+        OST_DuctFitting = -2008010,
+        OST_DuctTerminal = -2008013,
+        OST_PipeCurves = -2008044,
+        OST_PipeFitting = -2008049,
+        OST_Sprinklers = -2008099,
+        OST_CableTray = -2008130,
+        OST_Conduit = -2008132,
+        OST_Rebar = -2009000
     }
 
     public partial class Category
@@ -45,7 +72,7 @@ namespace Autodesk.Revit.DB
         public Category(BuiltInCategory builtInCategory)
         {
             Id = new ElementId((long)builtInCategory);
-            Name = builtInCategory.ToString().Substring("OST_".Length);
+            Name = Names.TryGetValue(builtInCategory, out var name) ? name : builtInCategory.ToString().Substring("OST_".Length);
         }
 
         public ElementId Id { get; }

@@ -31,6 +31,8 @@ namespace Autodesk.Revit.DB
     {
         public Guid GUID { get; internal set; }
 
+        public DefinitionGroup OwnerGroup { get; internal set; }
+
         /// <summary>Nothing is held open: the file is read whole and written line by line.</summary>
         public void Dispose() { }
     }
@@ -54,7 +56,7 @@ namespace Autodesk.Revit.DB
 
     public partial class DefinitionFile
     {
-        internal string Filename { get; set; }
+        public string Filename { get; internal set; }
     }
 
     public partial class DefinitionGroups
@@ -91,7 +93,7 @@ namespace Autodesk.Revit.DB
         public Definition Create(ExternalDefinitionCreationOptions option)
         {
             if (this[option.Name] != null) throw new Autodesk.Revit.Exceptions.ArgumentException($"The definition \"{option.Name}\" already exists in the group \"{Group.Name}\".");
-            var definition = new ExternalDefinition(option.Name, option.DataType) { GUID = Guid.NewGuid() };
+            var definition = new ExternalDefinition(option.Name, option.DataType) { GUID = Guid.NewGuid(), OwnerGroup = Group };
             SharedParameterFile.AddLine(Group.File.Filename, "PARAM", new Dictionary<string, string>
             {
                 ["GUID"] = definition.GUID.ToString(),
@@ -111,7 +113,9 @@ namespace Autodesk.Revit.DB
     /// <summary>Data types by name: the SpecTypeId of that name (the file's DATATYPE words are Revit's ParameterType names), else the spec id as written.</summary>
     internal static class ParameterSpecs
     {
-        private static IEnumerable<PropertyInfo> Specs => typeof(SpecTypeId).GetProperties(BindingFlags.Public | BindingFlags.Static).Where(x => x.PropertyType == typeof(ForgeTypeId));
+        // SpecTypeId's specs and those of its nested classes (SpecTypeId.String.Text).
+        private static IEnumerable<PropertyInfo> Specs => typeof(SpecTypeId).GetNestedTypes().Prepend(typeof(SpecTypeId))
+            .SelectMany(x => x.GetProperties(BindingFlags.Public | BindingFlags.Static)).Where(x => x.PropertyType == typeof(ForgeTypeId));
 
         internal static string Word(ForgeTypeId spec) => Specs.FirstOrDefault(x => x.GetValue(null).Equals(spec))?.Name.ToUpperInvariant() ?? spec?.TypeId ?? string.Empty;
 
@@ -168,7 +172,8 @@ namespace Autodesk.Revit.DB
                 var group = file.Groups.Groups.FirstOrDefault(x => x.Id == row.Fields.GetValueOrDefault("GROUP"));
                 group?.Definitions.Items.Add(new ExternalDefinition(row.Fields.GetValueOrDefault("NAME"), ParameterSpecs.Of(row.Fields.GetValueOrDefault("DATATYPE")))
                 {
-                    GUID = Guid.TryParse(row.Fields.GetValueOrDefault("GUID"), out var guid) ? guid : Guid.Empty
+                    GUID = Guid.TryParse(row.Fields.GetValueOrDefault("GUID"), out var guid) ? guid : Guid.Empty,
+                    OwnerGroup = group
                 });
             }
             return file;

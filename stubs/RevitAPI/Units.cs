@@ -58,7 +58,8 @@ namespace Autodesk.Revit.DB
             { UnitTypeId.SquareFeet, 1 },
             { UnitTypeId.SquareMeters, MetersPerFoot * MetersPerFoot },
             { UnitTypeId.CubicFeet, 1 },
-            { UnitTypeId.CubicMeters, MetersPerFoot * MetersPerFoot * MetersPerFoot }
+            { UnitTypeId.CubicMeters, MetersPerFoot * MetersPerFoot * MetersPerFoot },
+            { UnitTypeId.General, 1 }
         };
 
         public static double ConvertToInternalUnits(double value, ForgeTypeId unitTypeId) => value / PerInternal[unitTypeId];
@@ -91,7 +92,8 @@ namespace Autodesk.Revit.DB
             };
         }
 
-        public FormatOptions GetFormatOptions(ForgeTypeId specTypeId) => new FormatOptions(units[specTypeId]);
+        /// <summary>A spec the stand-in knows no measure of (a built-in parameter's) is shown as a plain number.</summary>
+        public FormatOptions GetFormatOptions(ForgeTypeId specTypeId) => new FormatOptions(units.TryGetValue(specTypeId, out var unit) ? unit : UnitTypeId.General);
     }
 
     /// <summary>A parameter's definition: its name and its spec.</summary>

@@ -93,7 +93,7 @@ namespace Revit.Elements
         {
             var categories = DocumentManager.Instance.CurrentDBDocument.Settings.Categories.Cast<DB.Category>();
             var category = categories.FirstOrDefault(x => x.Name == name || x.BuiltInCategory.ToString() == name);
-            return category == null ? null : new Category(category);
+            return category == null ? throw new System.ArgumentException($"\"{name}\" is not a category name.") : new Category(category);
         }
 
         public static Category ById(long id)

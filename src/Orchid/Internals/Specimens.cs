@@ -66,11 +66,11 @@ namespace Orchid.Internals
             return Lookup(typeof(GroupTypeId), GroupTypes.ToGroupType(parameterGroup));
         }
 
-        // The ForgeTypeId that a class such as SpecTypeId holds under a name, compared without case and underscores.
+        // The ForgeTypeId that a class such as SpecTypeId (or a class nested in it, SpecTypeId.String) holds under a name, compared without case and underscores.
         private static ForgeTypeId Lookup(System.Type ids, string name)
         {
             var key = name.Replace("_", string.Empty);
-            var property = ids.GetProperties(BindingFlags.Public | BindingFlags.Static)
+            var property = ids.GetNestedTypes().Prepend(ids).SelectMany(x => x.GetProperties(BindingFlags.Public | BindingFlags.Static))
                 .FirstOrDefault(x => string.Equals(x.Name, key, System.StringComparison.OrdinalIgnoreCase));
             if (property == null) throw new System.ArgumentException(Notifications.DynamoBase.TypeNotFound);
             return (ForgeTypeId)property.GetValue(null);

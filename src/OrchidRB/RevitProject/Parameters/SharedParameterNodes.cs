@@ -85,13 +85,13 @@ namespace Orchid.RevitProject.Parameters
             string _query = $"{MethodBase.GetCurrentMethod().DeclaringType.Name}.{MethodBase.GetCurrentMethod().Name}";
 
             int l = groupName.Count;
-            if (instance == null || ((instance.Count == 1) && (!instance[0])))
+            if (instance == null || (instance.Count == 1))
             {
-                instance = Enumerable.Repeat(false, l).ToList();
+                instance = Enumerable.Repeat(instance != null && instance[0], l).ToList();
             }
-            if (vary == null || ((vary.Count == 1) && (!vary[0])))
+            if (vary == null || (vary.Count == 1))
             {
-                vary = Enumerable.Repeat(false, l).ToList();
+                vary = Enumerable.Repeat(vary != null && vary[0], l).ToList();
             }
 
             IList[] _listsToCompare = { groupName, group, instance, vary };
@@ -132,13 +132,13 @@ namespace Orchid.RevitProject.Parameters
             string _query = $"{MethodBase.GetCurrentMethod().DeclaringType.Name}.{MethodBase.GetCurrentMethod().Name}";
 
             int l = groupName.Count;
-            if (instance == null || ((instance.Count == 1) && (!instance[0])))
+            if (instance == null || (instance.Count == 1))
             {
-                instance = Enumerable.Repeat(false, l).ToList();
+                instance = Enumerable.Repeat(instance != null && instance[0], l).ToList();
             }
-            if (vary == null || ((vary.Count == 1) && (!vary[0])))
+            if (vary == null || (vary.Count == 1))
             {
-                vary = Enumerable.Repeat(false, l).ToList();
+                vary = Enumerable.Repeat(vary != null && vary[0], l).ToList();
             }
 
             IList[] _listsToCompare = { groupName, group, instance, vary };

@@ -146,7 +146,7 @@ namespace Orchid.RevitProject.Parameters
         {
             string documentSharedParameterFile = document.Application.SharedParametersFilename;
 
-            if (!embedded || file == null)
+            if (!embedded && file == null)
             {
                 if (documentSharedParameterFile == null || !System.IO.File.Exists(documentSharedParameterFile))
                 {
@@ -271,8 +271,13 @@ namespace Orchid.RevitProject.Parameters
         /// <returns name="definition">Definition</returns>
         private static Autodesk.Revit.DB.Definition ParameterExist(Document document, string name)
         {
-            BindingMap iterator = document.ParameterBindings;
-            Autodesk.Revit.DB.Definition definition = iterator.OfType<Autodesk.Revit.DB.Definition>().Where(x => x.Name == name).FirstOrDefault();
+            DefinitionBindingMapIterator iterator = document.ParameterBindings.ForwardIterator();
+            Autodesk.Revit.DB.Definition definition = null;
+            iterator.Reset();
+            while (definition == null && iterator.MoveNext())
+            {
+                if (iterator.Key.Name == name) definition = iterator.Key;
+            }
             if (definition != null)
             {
                 return definition;
