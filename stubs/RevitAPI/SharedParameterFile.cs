@@ -31,8 +31,6 @@ namespace Autodesk.Revit.DB
     {
         public Guid GUID { get; internal set; }
 
-        public DefinitionGroup OwnerGroup { get; internal set; }
-
         /// <summary>Nothing is held open: the file is read whole and written line by line.</summary>
         public void Dispose() { }
     }

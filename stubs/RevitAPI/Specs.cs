@@ -1,5 +1,6 @@
 // Stand-in for Revit's parameter specs and groups: the specs and groups Orchid's parameter nodes name (by name, old
-// ParameterType/BuiltInParameterGroup names or label), Revit's (English) labels of them, and the old UnitType of a definition.
+// ParameterType/BuiltInParameterGroup names or label), Revit's (English) labels of them, the old UnitType of a definition,
+// and the group of the shared parameter file that an external definition belongs to.
 using System.Collections.Generic;
 
 namespace Autodesk.Revit.DB
@@ -67,6 +68,11 @@ namespace Autodesk.Revit.DB
                 return UnitType.UT_Undefined;
             }
         }
+    }
+
+    public partial class ExternalDefinition
+    {
+        public DefinitionGroup OwnerGroup { get; internal set; }
     }
 
     public static partial class LabelUtils
