@@ -45,14 +45,6 @@ namespace Autodesk.Revit.DB
         Min = 4
     }
 
-    public enum UnitType
-    {
-        UT_Undefined = -2,
-        UT_Length = 0,
-        UT_Area = 1,
-        UT_Volume = 2
-    }
-
     public enum DisplayUnitType
     {
         DUT_UNDEFINED = -2,
