@@ -173,6 +173,7 @@ namespace Orchid.Tests
         {
             var north = FilterRule.Create("Comments", "Contains", "nor");
             var notSouth = FilterRule.Create("Comments", "!=", "south");
+            Assert.Contains("Greater 0.49212598425196", FilterRule.Create("Thickness", ">", 150).ToString());
             Assert.Throws<Exception>(() => FilterRule.Create("Fire Rating", "Equals", "60"));
             Assert.Throws<Exception>(() => FilterRule.Create("Comments", "Around", "north"));
             var walls = new List<Revit.Elements.Category> { Revit.Elements.Category.ByName("Walls") };

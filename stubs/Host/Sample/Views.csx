@@ -166,6 +166,8 @@ Watch(SchedulableField.ByName(wallSchedule.SchedulableFields, "Volume"));
 var north1 = FilterRule.Create("Comments", "Contains", "nor");
 var notSouth = FilterRule.Create("Comments", "!=", "south");
 Watch(new[] { north1, notSouth });
+Watch(FilterRule.Create("Thickness", ">", 150));
+Watch(FilterRule.Create(Revit.Elements.ElementSelector.ByElementId(451), "BeginsWith", "so"));
 Watch(Try(() => FilterRule.Create("Fire Rating", "Equals", "60")));
 Watch(Try(() => FilterRule.Create("Comments", "Around", "north")));
 var wallsCategory = new List<Revit.Elements.Category> { Revit.Elements.Category.ByName("Walls") };
