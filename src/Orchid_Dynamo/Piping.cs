@@ -126,7 +126,7 @@ namespace Orchid.RevitProject.Systems
         {
             var _sys = pipingSystem.InternalElement as PipingSystem;
             SystemServices.IsPipingSystem(_sys);
-            var _list = _sys.PipingNetwork.OfType<FamilyInstance>().Where(x => x.MEPModel.GetType() != typeof(Autodesk.Revit.DB.Mechanical.MechanicalFitting));
+            var _list = _sys.PipingNetwork.OfType<Autodesk.Revit.DB.FamilyInstance>().Where(x => x.MEPModel.GetType() != typeof(Autodesk.Revit.DB.Mechanical.MechanicalFitting));
             if (!include)
             {
                 // Hard code to exclude Mechanical Equipment with 4 or more ports in several directions to filter out the Headers
@@ -154,7 +154,7 @@ namespace Orchid.RevitProject.Systems
         {
             var _sys = pipingSystem.InternalElement as PipingSystem;
             SystemServices.IsPipingSystem(_sys);
-            var _families = _sys.PipingNetwork.OfType<FamilyInstance>().Where(x => x.MEPModel.GetType() == typeof(Autodesk.Revit.DB.Mechanical.MechanicalFitting))
+            var _families = _sys.PipingNetwork.OfType<Autodesk.Revit.DB.FamilyInstance>().Where(x => x.MEPModel.GetType() == typeof(Autodesk.Revit.DB.Mechanical.MechanicalFitting))
                                           .Select(x => Convert.ToDynamoType(x));
             //
             return condense ? _families.SingleOrSeveral() : _families.ToList();
@@ -171,7 +171,7 @@ namespace Orchid.RevitProject.Systems
         {
             var _sys = pipingSystem.InternalElement as PipingSystem;
             SystemServices.IsPipingSystem(_sys);
-            var _families = _sys.PipingNetwork.OfType<FamilyInstance>().Where(x => x.Category.Name.Contains("Accessories"))
+            var _families = _sys.PipingNetwork.OfType<Autodesk.Revit.DB.FamilyInstance>().Where(x => x.Category.Name.Contains("Accessories"))
                                           .Select(x => Convert.ToDynamoType(x));
             //
             return condense ? _families.SingleOrSeveral() : _families.ToList();
@@ -188,7 +188,7 @@ namespace Orchid.RevitProject.Systems
         {
             var _sys = pipingSystem.InternalElement as PipingSystem;
             SystemServices.IsPipingSystem(_sys);
-            var _families = _sys.PipingNetwork.OfType<FamilyInstance>().Where(x => x.MEPModel.GetType() == typeof(Autodesk.Revit.DB.Mechanical.MechanicalEquipment))
+            var _families = _sys.PipingNetwork.OfType<Autodesk.Revit.DB.FamilyInstance>().Where(x => x.MEPModel.GetType() == typeof(Autodesk.Revit.DB.Mechanical.MechanicalEquipment))
                                           .Select(x => Convert.ToDynamoType(x));
             //
             return condense ? _families.SingleOrSeveral() : _families.ToList();
@@ -205,7 +205,7 @@ namespace Orchid.RevitProject.Systems
         {
             var _sys = pipingSystem.InternalElement as PipingSystem;
             SystemServices.IsPipingSystem(_sys);
-            var _families = _sys.Elements.OfType<FamilyInstance>().Where(x => x.MEPModel.ConnectorManager.Connectors.Size >= 4 // Hard code to filter Header
+            var _families = _sys.Elements.OfType<Autodesk.Revit.DB.FamilyInstance>().Where(x => x.MEPModel.ConnectorManager.Connectors.Size >= 4 // Hard code to filter Header
                                                                               && x.MEPModel.ConnectorManager.Connectors.OfType<Autodesk.Revit.DB.Connector>()
                                                                                                                        .Select(y => y.Direction)
                                                                                                                        .Distinct()
@@ -228,7 +228,7 @@ namespace Orchid.RevitProject.Systems
             SystemServices.IsPipingSystem(_sys);
             //
             if (!Enum.TryParse(partType, ignoreCase: true, out PartType _partType)) throw new Exception(DynamoBase.TypeNotFound);
-            var _families = _sys.Elements.OfType<FamilyInstance>().Where(x => x.Symbol.Family.get_Parameter(BuiltInParameter.FAMILY_CONTENT_PART_TYPE).AsInteger() == (int)_partType)
+            var _families = _sys.Elements.OfType<Autodesk.Revit.DB.FamilyInstance>().Where(x => x.Symbol.Family.get_Parameter(BuiltInParameter.FAMILY_CONTENT_PART_TYPE).AsInteger() == (int)_partType)
                                     .Select(x => Convert.ToDynamoType(x) as Revit.Elements.FamilyInstance);
             return _families.ToList();
         }
@@ -244,7 +244,7 @@ namespace Orchid.RevitProject.Systems
         {
             var _sys = pipingSystem.InternalElement as PipingSystem;
             SystemServices.IsPipingSystem(_sys);
-            var _entities = _sys.PipingNetwork.OfType<Element>().Select(x => Convert.ToDynamoType(x));
+            var _entities = _sys.PipingNetwork.OfType<Autodesk.Revit.DB.Element>().Select(x => Convert.ToDynamoType(x));
             //
             return condense ? _entities.SingleOrSeveral() : _entities.ToList();
         }

@@ -37,7 +37,24 @@ namespace Autodesk.Revit.DB
         OST_Lines = -2000051,
         OST_Levels = -2000240,
         OST_ImportObjectStyles = -2000947,
-        OST_LightingFixtures = -2001120
+        OST_LightingFixtures = -2001120,
+        OST_ElectricalEquipment = -2001040,
+        OST_ElectricalFixtures = -2001060,
+        OST_MechanicalEquipment = -2001140,
+        OST_DuctCurves = -2008000,
+        OST_DuctFitting = -2008010,
+        OST_DuctTerminal = -2008013,
+        OST_DuctSystem = -2008015,
+        OST_DuctAccessory = -2008016,
+        OST_ElectricalCircuit = -2008037,
+        OST_PipingSystem = -2008043,
+        OST_PipeCurves = -2008044,
+        OST_PipeFitting = -2008049,
+        OST_PipeAccessory = -2008055,
+        OST_LightingDevices = -2008087,
+        OST_DuctInsulations = -2008123,
+        OST_CableTray = -2008130,
+        OST_Conduit = -2008132
     }
 
     public partial class Category
@@ -45,7 +62,7 @@ namespace Autodesk.Revit.DB
         public Category(BuiltInCategory builtInCategory)
         {
             Id = new ElementId((long)builtInCategory);
-            Name = builtInCategory.ToString().Substring("OST_".Length);
+            Name = Names.TryGetValue(builtInCategory, out var name) ? name : builtInCategory.ToString().Substring("OST_".Length);
         }
 
         public ElementId Id { get; }

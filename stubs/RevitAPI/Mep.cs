@@ -7,15 +7,17 @@ namespace Autodesk.Revit.DB
 {
     public partial class Connector
     {
-        internal Connector(int id, MEPSystem mepSystem = null)
+        internal Connector(int id, MEPSystem mepSystem = null, FlowDirectionType direction = FlowDirectionType.Bidirectional, XYZ origin = null)
         {
             Id = id;
             MEPSystem = mepSystem;
+            Direction = direction;
+            this.origin = origin;
         }
 
         public int Id { get; }
 
-        public MEPSystem MEPSystem { get; }
+        public MEPSystem MEPSystem { get; internal set; }
     }
 
     public partial class ConnectorSet : IEnumerable
@@ -34,17 +36,24 @@ namespace Autodesk.Revit.DB
         public ConnectorSet Connectors { get; }
     }
 
-    /// <summary>A family instance's MEP part; in the model file, its connectors as [[id, systemId or null], ...].</summary>
+    /// <summary>A family instance's MEP part; in the model file, its connectors as [[id, systemId or null, direction, [x, y, z]], ...].
+    /// Its class follows the instance's category (a fitting, equipment, a lighting fixture, ...), as Revit's does.</summary>
     public partial class MEPModel
     {
         internal MEPModel(List<Connector> connectors) { ConnectorManager = new ConnectorManager(connectors); }
 
-        public ConnectorManager ConnectorManager { get; }
+        public ConnectorManager ConnectorManager { get; private set; }
     }
 
     public partial class FamilyInstance
     {
-        public MEPModel MEPModel { get; set; }
+        private MEPModel mepModel;
+
+        public MEPModel MEPModel
+        {
+            get => mepModel = mepModel?.For(this);
+            set => mepModel = value;
+        }
     }
 
     public partial class MEPSystem : Element

@@ -18,7 +18,16 @@ namespace Autodesk.Revit.DB
         SPATIAL_ELEMENT_HAS_CALCULATION_POINT,
         VIEW_PHASE,
         VIEWPORT_SHEET_NUMBER,
-        DEFAULT_VIEW_TEMPLATE
+        DEFAULT_VIEW_TEMPLATE,
+        RBS_CABLETRAY_HEIGHT_PARAM,
+        RBS_CABLETRAY_WIDTH_PARAM,
+        RBS_CONDUIT_DIAMETER_PARAM,
+        RBS_CURVE_DIAMETER_PARAM,
+        RBS_CURVE_HEIGHT_PARAM,
+        RBS_CURVE_WIDTH_PARAM,
+        RBS_PIPE_DIAMETER_PARAM,
+        RBS_DUCT_SYSTEM_TYPE_PARAM,
+        RBS_PIPING_SYSTEM_TYPE_PARAM
     }
 
     public partial class Element
@@ -33,7 +42,7 @@ namespace Autodesk.Revit.DB
         private ParameterElement ParameterElement => Element?.Document?.Elements.Values.OfType<ParameterElement>().FirstOrDefault(x => x.Name == Name);
 
         /// <summary>The definition of the project, shared or global parameter of this name, else a built-in one.</summary>
-        public Definition Definition => ParameterElement?.GetDefinition() ?? new InternalDefinition(Name, new ForgeTypeId(string.Empty))
+        public Definition Definition => ParameterElement?.GetDefinition() ?? new InternalDefinition(Name, BuiltInSpecs.Of(Name))
         {
             Id = Enum.TryParse(Name, out BuiltInParameter builtIn) && builtIn != BuiltInParameter.INVALID ? new ElementId((long)builtIn) : ElementId.InvalidElementId
         };

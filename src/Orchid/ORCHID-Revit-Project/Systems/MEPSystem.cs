@@ -21,7 +21,7 @@ namespace Orchid.RevitProject.Systems
         }
 
         [NodeCategory("Query")]
-        public static List<Element> InDocument()
+        public static List<Revit.Elements.Element> InDocument()
         {
             var _document = InitProjectDocument();
 
@@ -32,7 +32,7 @@ namespace Orchid.RevitProject.Systems
             return _systemCollector.Select(x => x.ToDynamoType()).ToList();
         }
 
-        public static Element ByName(string name)
+        public static Revit.Elements.Element ByName(string name)
         {
             var _document = InitProjectDocument();
 
@@ -45,7 +45,7 @@ namespace Orchid.RevitProject.Systems
             return system.ToDynamoType();
         }
 
-        public static List<Element> ByDiscipline(string discipline = null)
+        public static List<Revit.Elements.Element> ByDiscipline(string discipline = null)
         {
             var _document = InitProjectDocument();
 
@@ -59,7 +59,7 @@ namespace Orchid.RevitProject.Systems
         }
 
         [NodeCategory("Query")]
-        public static string Class(Element system)
+        public static string Class(Revit.Elements.Element system)
         {
             dynamic _system = system.InternalElement;
 
@@ -69,7 +69,7 @@ namespace Orchid.RevitProject.Systems
         }
 
         [NodeCategory("Query")]
-        public static bool IsWellConnected(Element system)
+        public static bool IsWellConnected(Revit.Elements.Element system)
         {
             dynamic _system = system.InternalElement;
 
@@ -79,19 +79,19 @@ namespace Orchid.RevitProject.Systems
         }
 
         [NodeCategory("Query")]
-        public static List<Element> Mechanical(List<Element> system)
+        public static List<Revit.Elements.Element> Mechanical(List<Revit.Elements.Element> system)
         {
             return system.Where(x => x.InternalElement.GetType() == typeof(Autodesk.Revit.DB.Mechanical.MechanicalSystem)).ToList();
         }
 
         [NodeCategory("Query")]
-        public static List<Element> Piping(List<Element> system)
+        public static List<Revit.Elements.Element> Piping(List<Revit.Elements.Element> system)
         {
             return system.Where(x => x.InternalElement.GetType() == typeof(Autodesk.Revit.DB.Plumbing.PipingSystem)).ToList();
         }
 
         [NodeCategory("Query")]
-        public static List<Element> Electrical(List<Element> system)
+        public static List<Revit.Elements.Element> Electrical(List<Revit.Elements.Element> system)
         {
             return system.Where(x => x.InternalElement.GetType() == typeof(Autodesk.Revit.DB.Electrical.ElectricalSystem)).ToList();
         }

@@ -21,18 +21,18 @@ namespace Orchid.RevitProject.Systems
         }
 
         [NodeCategory("Query")]
-        public static List<Element> InDocument()
+        public static List<Revit.Elements.Element> InDocument()
         {
             var _document = InitProjectDocument();
 
             ElementClassFilter _systemFilter = new ElementClassFilter(typeof(Autodesk.Revit.DB.MEPSystemType));
 
-            List<Element> _systemCollector = new FilteredElementCollector(_document).WherePasses(_systemFilter).Select(x => x.ToDynamoType()).ToList();
+            List<Revit.Elements.Element> _systemCollector = new FilteredElementCollector(_document).WherePasses(_systemFilter).Select(x => x.ToDynamoType()).ToList();
 
             return _systemCollector;
         }
 
-        public static Element ByName(string name)
+        public static Revit.Elements.Element ByName(string name)
         {
             var _document = InitProjectDocument();
 

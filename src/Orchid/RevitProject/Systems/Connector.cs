@@ -30,5 +30,13 @@ namespace Orchid.RevitProject.Systems
         {
             return familyInstance.MEPModel?.ConnectorManager;
         }
+
+        /// <summary>
+        /// The connector manager of an MEP curve (duct, pipe, cable tray, conduit).
+        /// </summary>
+        internal static Autodesk.Revit.DB.ConnectorManager GetConnectorManager(Autodesk.Revit.DB.MEPCurve mepCurve)
+        {
+            return mepCurve.ConnectorManager;
+        }
     }
 }

@@ -126,19 +126,19 @@ namespace Orchid.RevitProject.Systems
     {
         internal static void IsMechanicalSystem(Autodesk.Revit.DB.Element system)
         {
-            if (system.GetType() != typeof(MechanicalSystem))
+            if (system?.GetType() != typeof(MechanicalSystem))
                 throw new Exception(OrchidBase.InvalidType);
         }
 
         internal static void IsPipingSystem(Autodesk.Revit.DB.Element system)
         {
-            if (system.GetType() != typeof(PipingSystem))
+            if (system?.GetType() != typeof(PipingSystem))
                 throw new Exception(OrchidBase.InvalidType);
         }
 
         internal static void IsElectricalSystem(Autodesk.Revit.DB.Element system)
         {
-            if (system.GetType() != typeof(ElectricalSystem))
+            if (system?.GetType() != typeof(ElectricalSystem))
                 throw new Exception(OrchidBase.InvalidType);
         }
 

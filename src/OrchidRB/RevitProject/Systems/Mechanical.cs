@@ -14,7 +14,8 @@ using Orchid.RevitProject.Common;
 using Orchid.Extension;
 using Orchid.Internals;
 
-using Connector = Revit.Connector;
+using Connector = Orchid.RevitProject.Systems.Connector;
+using Document = Autodesk.Revit.DB.Document;
 
 namespace Orchid.RevitProject.Systems
 {
@@ -156,7 +157,7 @@ namespace Orchid.RevitProject.Systems
             SystemServices.IsMechanicalSystem(system);
 
             var compo = system.DuctNetwork
-                .OfType<FamilyInstance>()
+                .OfType<Autodesk.Revit.DB.FamilyInstance>()
                 .Where(x => x.MEPModel.GetType() != typeof(MechanicalFitting));
             if (!include)
             {
@@ -189,7 +190,7 @@ namespace Orchid.RevitProject.Systems
             SystemServices.IsMechanicalSystem(system);
 
             var fitting = system.DuctNetwork
-                .OfType<FamilyInstance>()
+                .OfType<Autodesk.Revit.DB.FamilyInstance>()
                 .Where(x => x.MEPModel.GetType() == typeof(MechanicalFitting))
                 .Select(x => Internals.Convert.ToDynamoType(x));
             return condense ? Services.SingleOrSeveral(fitting) : fitting.ToList() as dynamic;
@@ -211,7 +212,7 @@ namespace Orchid.RevitProject.Systems
             SystemServices.IsMechanicalSystem(system);
 
             var accessory = system.DuctNetwork
-                .OfType<FamilyInstance>()
+                .OfType<Autodesk.Revit.DB.FamilyInstance>()
                 .Where(x => x.Category.Name.Contains("Accessories"))
                 .Select(x => Internals.Convert.ToDynamoType(x));
             return condense ? Services.SingleOrSeveral(accessory) : accessory.ToList() as dynamic;
@@ -233,7 +234,7 @@ namespace Orchid.RevitProject.Systems
             SystemServices.IsMechanicalSystem(system);
 
             var terminal = system.DuctNetwork
-                .OfType<FamilyInstance>()
+                .OfType<Autodesk.Revit.DB.FamilyInstance>()
                 .Where(x => x.MEPModel.GetType() != typeof(MechanicalFitting)
                     && x.MEPModel.GetType() != typeof(MechanicalEquipment)
                     && !x.Category.Name.Contains("Accessories"))
@@ -257,7 +258,7 @@ namespace Orchid.RevitProject.Systems
             SystemServices.IsMechanicalSystem(system);
 
             var equipment = system.DuctNetwork
-                .OfType<FamilyInstance>()
+                .OfType<Autodesk.Revit.DB.FamilyInstance>()
                 .Where(x => x.MEPModel.GetType() == typeof(MechanicalEquipment))
                 .Select(x => Internals.Convert.ToDynamoType(x));
             return condense ? Services.SingleOrSeveral(equipment) : equipment.ToList() as dynamic;
@@ -279,7 +280,7 @@ namespace Orchid.RevitProject.Systems
             SystemServices.IsMechanicalSystem(system);
 
             var handlingUnit = system.Elements
-                .OfType<FamilyInstance>()
+                .OfType<Autodesk.Revit.DB.FamilyInstance>()
                 .Where(x => x.MEPModel.ConnectorManager.Connectors.Size >= 2
                         && x.MEPModel.ConnectorManager.Connectors
                                 .OfType<Autodesk.Revit.DB.Connector>()
@@ -308,7 +309,7 @@ namespace Orchid.RevitProject.Systems
                 throw new Exception(Notifications.DynamoBase.TypeNotFound);
 
             var familyInstance = system.Elements
-                .OfType<FamilyInstance>()
+                .OfType<Autodesk.Revit.DB.FamilyInstance>()
                 .Where(x => x.Symbol.Family
                                 .get_Parameter(BuiltInParameter.FAMILY_CONTENT_PART_TYPE)
                                 .AsInteger() == (int)_partType)
@@ -332,7 +333,7 @@ namespace Orchid.RevitProject.Systems
             var system = mechanicalSystem.InternalElement as MechanicalSystem;
             SystemServices.IsMechanicalSystem(system);
 
-            var network = system.DuctNetwork.OfType<Element>();
+            var network = system.DuctNetwork.OfType<Autodesk.Revit.DB.Element>();
             if (!insulation)
             {
                 network = network.Where(x => x.GetType() != typeof(DuctInsulation));
@@ -366,7 +367,7 @@ namespace Orchid.RevitProject.Systems
         {
             Document document = Common.Document.InitProjectDocument();
             var _mechanicalSystem = mechanicalSystem.InternalElement as MechanicalSystem;
-            var _handlingUnit = handlingUnit.InternalElement as FamilyInstance;
+            var _handlingUnit = handlingUnit.InternalElement as Autodesk.Revit.DB.FamilyInstance;
             SystemTree systemBase = new SystemTree(document, _mechanicalSystem, _handlingUnit);
             systemBase.Traverse();
 

@@ -8,7 +8,6 @@ using System;
 using System.Linq;
 using System.Reflection;
 using SystemIO = System.IO;
-using Element = Revit.Elements.Element;
 using Parameter = Autodesk.Revit.DB.Parameter;
 
 using static Orchid.Internals.Services;
@@ -17,6 +16,8 @@ using static Orchid.Internals.Specimens;
 
 namespace Orchid.RevitProject.Systems.Networks
 {
+    using Element = Revit.Elements.Element;
+
     public class Conduit
     {
         private Conduit()

@@ -9,7 +9,6 @@ using System.Linq;
 using System.Collections.Generic;
 using System.Reflection;
 using SystemIO = System.IO;
-using Element = Revit.Elements.Element;
 using Parameter = Autodesk.Revit.DB.Parameter;
 
 using Revit.GeometryConversion;
@@ -19,6 +18,8 @@ using static Orchid.Internals.Specimens;
 
 namespace Orchid.RevitProject.Systems.Networks
 {
+    using Element = Revit.Elements.Element;
+
     public class Duct
     {
         private Duct()
@@ -51,7 +52,7 @@ namespace Orchid.RevitProject.Systems.Networks
 
             TransactionEnsure(_document, transName);
 
-            var _duct = Autodesk.Revit.DB.Mechanical.Duct.Create(_document, _system.Id, _systemType.Id, _level.Id, line.StartPoint.ToXyz(true), line.EndPoint.ToXyz(true));
+            var _duct = Autodesk.Revit.DB.Mechanical.Duct.Create(_document, _system.GetTypeId(), _systemType.Id, _level.Id, line.StartPoint.ToXyz(true), line.EndPoint.ToXyz(true));
 
             TransactionClose();
 

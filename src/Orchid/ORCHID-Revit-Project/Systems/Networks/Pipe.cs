@@ -10,7 +10,6 @@ using System.Linq;
 using System.Collections.Generic;
 using System.Reflection;
 using SystemIO = System.IO;
-using Element = Revit.Elements.Element;
 using Parameter = Autodesk.Revit.DB.Parameter;
 
 using Revit.GeometryConversion;
@@ -21,6 +20,8 @@ using Autodesk.Revit.DB.Plumbing;
 
 namespace Orchid.RevitProject.Systems.Networks
 {
+    using Element = Revit.Elements.Element;
+
     public class Pipe
     {
         private Pipe()
@@ -53,7 +54,7 @@ namespace Orchid.RevitProject.Systems.Networks
 
             TransactionEnsure(_document, transName);
 
-            var _duct = Autodesk.Revit.DB.Plumbing.Pipe.Create(_document, _system.Id, _systemType.Id, _level.Id, line.StartPoint.ToXyz(true), line.EndPoint.ToXyz(true));
+            var _duct = Autodesk.Revit.DB.Plumbing.Pipe.Create(_document, _system.GetTypeId(), _systemType.Id, _level.Id, line.StartPoint.ToXyz(true), line.EndPoint.ToXyz(true));
 
             TransactionClose();
 
