@@ -206,9 +206,8 @@ namespace Autodesk.Revit.DB
         /// <summary>The system's equipment (a circuit's panel); set in the model file.</summary>
         public FamilyInstance BaseEquipment { get; set; }
 
-        /// <summary>The system's components: its family instances that are neither fittings nor accessories.</summary>
-        public ElementSet Elements => new ElementSet(Members.OfType<FamilyInstance>()
-            .Where(x => !(x.MEPModel is MechanicalFitting) && x.Category?.BuiltInCategory is not (BuiltInCategory.OST_DuctAccessory or BuiltInCategory.OST_PipeAccessory)));
+        /// <summary>The system's components: its family instances that are not fittings.</summary>
+        public ElementSet Elements => new ElementSet(Members.OfType<FamilyInstance>().Where(x => !(x.MEPModel is MechanicalFitting)));
 
         // Every member and the insulation on them.
         internal ElementSet Network

@@ -50,3 +50,53 @@ var pipe = Watch(Warn(() => Pipe.ByLine(Select(511), Select(631), Select(311), l
 Watch(Pipe.SetSystemType(new List<Revit.Elements.Element> { pipe }, Select(612)).Select(x => x.InternalElement.get_Parameter(DB.BuiltInParameter.RBS_PIPING_SYSTEM_TYPE_PARAM)?.AsElementId()));
 Watch(Value(Pipe.Dimension(pipe, 50), DB.BuiltInParameter.RBS_PIPE_DIAMETER_PARAM));
 Watch(Warn(() => Pipe.Dimension(pipe, 50, 50)));
+
+// 3. Electrical circuits
+var circuits = Electrical.InDocument();
+Watch(circuits);
+Watch(Electrical.ByPanel(Select(901)));
+Watch(Electrical.PanelByView((Revit.Elements.Views.View)Select(951)));
+Watch(Electrical.ByType(circuits, "PowerCircuit"));
+Watch(Warn(() => Electrical.ByType(circuits, "Lighting")));
+var circuit = Electrical.Create(new List<Revit.Elements.Element> { Select(912), Select(913) }, "PowerCircuit");
+Watch(circuit);
+Watch(Electrical.Panel(circuit));
+Watch(Electrical.Panel(Electrical.AddPanel(circuit, Select(901))));
+Watch(Electrical.ByPanel(Select(901)));
+Watch(Electrical.Component(Select(521)));
+Watch(Electrical.Accessory(Select(521)));
+Watch(Electrical.Equipment(Select(521)));
+Watch(Electrical.LightingDevice(Select(521)));
+Watch(Electrical.LightingFixture(circuit));
+Watch(Electrical.ByPartType(Select(521), "Switch"));
+Watch(Warn(() => Electrical.Component(Select(501))));
+
+// 4. Duct systems
+Watch(Mechanical.InDocument());
+Watch(Mechanical.ByType(Mechanical.InDocument(), "SupplyAir"));
+Watch(Warn(() => Mechanical.ByType(Mechanical.InDocument(), "Supply")));
+var supply = Select(501);
+Watch(Mechanical.Network(supply));
+Watch(Mechanical.Network(supply, true));
+Watch(Mechanical.Duct(supply));
+Watch(Mechanical.Fitting(supply));
+Watch(Mechanical.Accessory(supply));
+Watch(Mechanical.Terminal(supply));
+Watch(Mechanical.Equipment(supply));
+Watch(Mechanical.HandlingUnit(supply));
+Watch(Mechanical.Component(supply));
+Watch(Mechanical.Component(supply, false));
+Watch(Mechanical.ByPartType(supply, "Damper"));
+var grille = ((IEnumerable<Connector>)Orchid.RevitProject.Systems.FamilyInstance.Connector((Revit.Elements.FamilyInstance)Select(843), false)).ToList();
+var exhaust = Mechanical.Create(null, grille, "ExhaustAir");
+Watch(exhaust);
+Watch(Mechanical.Terminal(exhaust));
+Watch(Mechanical.Duplicate(supply, null));
+Watch(Mechanical.Duplicate(supply, null));
+Watch(Warn(() => Mechanical.Duplicate(Select(511), null)));
+var tree = Mechanical.SystemTree(supply, Select(801));
+Watch(tree);
+Watch(Mechanical.ToList(tree));
+Watch(Mechanical.SystemBranch(tree, Select(841)));
+Watch(Mechanical.BranchElement(tree, Select(842)));
+Watch(Warn(() => Mechanical.BranchElement(tree, Select(813))));

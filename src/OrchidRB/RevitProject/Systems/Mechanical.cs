@@ -378,7 +378,7 @@ namespace Orchid.RevitProject.Systems
                 if (Services.NotValidFileName(ductName))
                     throw new Exception(string.Format(Notifications.OrchidBase.InvalidFileName, ductName));
 
-                systemBase.DumpIntoXML($@"{pwd}\{ductName}.xml");
+                systemBase.DumpIntoXML(Path.Combine(pwd, $"{ductName}.xml"));
             }
             return systemBase;
         }
