@@ -100,3 +100,25 @@ Watch(Mechanical.ToList(tree));
 Watch(Mechanical.SystemBranch(tree, Select(841)));
 Watch(Mechanical.BranchElement(tree, Select(842)));
 Watch(Warn(() => Mechanical.BranchElement(tree, Select(813))));
+
+// 5. Piping systems
+Watch(Piping.InDocument());
+Watch(Piping.ByType(Piping.InDocument(), "DomesticColdWater"));
+Watch(Warn(() => Piping.ByType(Piping.InDocument(), "ColdWater")));
+var water = Select(511);
+Watch(Piping.Network(water));
+Watch(Piping.Pipe(water));
+Watch(Piping.Fitting(water));
+Watch(Piping.Accessory(water));
+Watch(Piping.Equipment(water));
+Watch(Piping.HandlingUnit(water));
+Watch(Piping.Component(water));
+Watch(Piping.Component(water, false));
+Watch(Piping.ByPartType(water, "MultiPort"));
+var loose = ((System.Collections.IEnumerable)Orchid.RevitProject.Systems.Element.Connector(Select(873))).Cast<Connector>().ToList();
+var hot = Piping.Create(loose[0], loose, "DomesticHotWater");
+Watch(hot);
+Watch(Piping.Pipe(hot));
+Watch(Piping.Duplicate(water, "Cold Water"));
+Watch(Piping.Duplicate(water, "Cold Water"));
+Watch(Warn(() => Piping.Pipe(supply)));
