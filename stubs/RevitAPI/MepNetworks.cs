@@ -46,32 +46,6 @@ namespace Autodesk.Revit.DB
         Data
     }
 
-    public partial class Category
-    {
-        // Revit's (English) names of the built-in categories whose name is not their enum name.
-        private static readonly Dictionary<BuiltInCategory, string> Names = new Dictionary<BuiltInCategory, string>
-        {
-            [BuiltInCategory.OST_LightingFixtures] = "Lighting Fixtures",
-            [BuiltInCategory.OST_ElectricalEquipment] = "Electrical Equipment",
-            [BuiltInCategory.OST_ElectricalFixtures] = "Electrical Fixtures",
-            [BuiltInCategory.OST_MechanicalEquipment] = "Mechanical Equipment",
-            [BuiltInCategory.OST_DuctCurves] = "Ducts",
-            [BuiltInCategory.OST_DuctFitting] = "Duct Fittings",
-            [BuiltInCategory.OST_DuctTerminal] = "Air Terminals",
-            [BuiltInCategory.OST_DuctSystem] = "Duct Systems",
-            [BuiltInCategory.OST_DuctAccessory] = "Duct Accessories",
-            [BuiltInCategory.OST_ElectricalCircuit] = "Electrical Circuits",
-            [BuiltInCategory.OST_PipingSystem] = "Piping Systems",
-            [BuiltInCategory.OST_PipeCurves] = "Pipes",
-            [BuiltInCategory.OST_PipeFitting] = "Pipe Fittings",
-            [BuiltInCategory.OST_PipeAccessory] = "Pipe Accessories",
-            [BuiltInCategory.OST_LightingDevices] = "Lighting Devices",
-            [BuiltInCategory.OST_DuctInsulations] = "Duct Insulations",
-            [BuiltInCategory.OST_CableTray] = "Cable Trays",
-            [BuiltInCategory.OST_Conduit] = "Conduits"
-        };
-    }
-
     /// <summary>The specs of the built-in parameters that hold a measure; the others have none.</summary>
     internal static class BuiltInSpecs
     {
