@@ -5,6 +5,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Autodesk.Revit.DB.Electrical;
 using Autodesk.Revit.DB.Mechanical;
 using Autodesk.Revit.DB.Plumbing;
@@ -128,9 +129,10 @@ namespace Autodesk.Revit.DB
 
     public partial class MEPModel
     {
-        internal MEPModel() : this(new List<Connector>()) { }
-
         internal FamilyInstance Owner { get; private set; }
+
+        // The connectors as the model file states them, so that a saved model keeps them.
+        internal List<Connector> Connectors => ConnectorManager.Connectors.Cast<Connector>().ToList();
 
         // The class of MEP model a family instance of this category has in Revit.
         private static Type KindOf(Category category) => (category?.BuiltInCategory ?? BuiltInCategory.INVALID) switch
@@ -149,8 +151,7 @@ namespace Autodesk.Revit.DB
             var model = this;
             if (GetType() != KindOf(owner.Category))
             {
-                model = (MEPModel)Activator.CreateInstance(KindOf(owner.Category), true);
-                model.ConnectorManager = ConnectorManager;
+                model = (MEPModel)Activator.CreateInstance(KindOf(owner.Category), BindingFlags.Instance | BindingFlags.NonPublic, null, new object[] { Connectors }, null);
             }
             model.Owner = owner;
             foreach (Connector connector in model.ConnectorManager.Connectors) connector.Owner = owner;
@@ -353,12 +354,12 @@ namespace Autodesk.Revit.DB.Mechanical
 
     public partial class MechanicalFitting : MEPModel
     {
-        internal MechanicalFitting() { }
+        internal MechanicalFitting(List<Connector> connectors) : base(connectors) { }
     }
 
     public partial class MechanicalEquipment : MEPModel
     {
-        internal MechanicalEquipment() { }
+        internal MechanicalEquipment(List<Connector> connectors) : base(connectors) { }
     }
 
     public partial class DuctType : MEPCurveType
@@ -486,17 +487,17 @@ namespace Autodesk.Revit.DB.Electrical
 
     public partial class ElectricalEquipment : MEPModel
     {
-        internal ElectricalEquipment() { }
+        internal ElectricalEquipment(List<Connector> connectors) : base(connectors) { }
     }
 
     public partial class LightingDevice : MEPModel
     {
-        internal LightingDevice() { }
+        internal LightingDevice(List<Connector> connectors) : base(connectors) { }
     }
 
     public partial class LightingFixture : MEPModel
     {
-        internal LightingFixture() { }
+        internal LightingFixture(List<Connector> connectors) : base(connectors) { }
     }
 
     public partial class CableTrayType : MEPCurveType

@@ -145,9 +145,13 @@ namespace Autodesk.Revit.DB
             {
                 var parameters = made.GetParameters().ToList();
                 while (parameters.Count > 1 && parameters[^1].IsOptional && Equals(parameters[^1].DefaultValue, Argument(type, parameters[^1], value))) parameters.RemoveAt(parameters.Count - 1);
-                var arguments = parameters.Select(p => ValueNode(p.ParameterType, Argument(type, p, value))).ToList();
-                if (arguments.Count > 1 && arguments.All(x => x != null)) return new JsonArray(arguments.ToArray());
+                var values = parameters.Select(p => Argument(type, p, value)).ToList();
+                var arguments = parameters.Select((p, i) => ValueNode(p.ParameterType, values[i])).ToList();
+                // A null argument reads back as null (a connector in no system); any other must be written.
+                if (arguments.Count > 1 && arguments.Select((x, i) => x != null || values[i] == null).All(x => x)) return new JsonArray(arguments.ToArray());
                 if (arguments.Count == 1 && arguments[0] is JsonArray) return arguments[0];
+                // The first of several arguments, the others left at their defaults: [id] for a connector in no system.
+                if (arguments.Count == 1 && arguments[0] != null && made.GetParameters().Length > 1) return new JsonArray(arguments[0]);
             }
             return IsRecord(type) ? Node(value, type) : null;
         }

@@ -38,6 +38,8 @@ namespace Orchid.Tests
             Assert.False(MEPSystem.IsWellConnected(Select(502)));
             Assert.Equal(611, Id(MEPSystemType.ByName("Domestic Cold Water")));
 
+            Assert.Equal(2, ((IEnumerable)Orchid.RevitProject.Systems.Element.Connector(Select(811))).Cast<Connector>().Count());
+            Assert.IsType<Connector>(Orchid.RevitProject.Systems.Element.Connector(Select(841)));
             var duct = Orchid.RevitProject.Systems.Element.MEPSystem(Select(811));
             Assert.Equal(501, Id(duct["d0"]));
             Assert.Equal("SupplyAir", duct["d1"]);

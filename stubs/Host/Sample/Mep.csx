@@ -14,6 +14,7 @@ double Value(Revit.Elements.Element e, DB.BuiltInParameter p) => e.InternalEleme
 var systems = MEPSystem.InDocument();
 Watch(systems);
 Watch(MEPSystem.ByName("Supply Air 1"));
+Watch(MEPSystem.ByName("Supply Air 9"));
 Watch(MEPSystem.ByDiscipline("Piping"));
 Watch(Warn(() => MEPSystem.ByDiscipline("Plumbing")));
 Watch(MEPSystem.Class(Select(501)));
@@ -22,6 +23,7 @@ Watch(new[] { MEPSystem.Mechanical(systems), MEPSystem.Piping(systems), MEPSyste
 Watch(MEPSystemType.InDocument());
 Watch(MEPSystemType.ByName("Domestic Cold Water"));
 Watch(Orchid.RevitProject.Systems.Element.Connector(Select(811), false));
+Watch(Orchid.RevitProject.Systems.Element.Connector(Select(841)));
 Watch(Orchid.RevitProject.Systems.Element.MEPSystem(Select(811)));
 Watch(Orchid.RevitProject.Systems.Element.MEPSystemType(Select(811)));
 Watch(Orchid.RevitProject.Systems.Element.MEPSystem(Select(801)));

@@ -58,7 +58,9 @@ namespace Orchid.RevitProject.Systems
 
             if (t == typeof(Autodesk.Revit.DB.FamilyInstance))
             {
-                return FamilyInstance.GetConnector(_element as Autodesk.Revit.DB.FamilyInstance);
+                var value = FamilyInstance.GetConnector(_element as Autodesk.Revit.DB.FamilyInstance);
+
+                return condense == true ? value.SingleOrSeveral() : value;
             }
             else if (t.BaseType == typeof(MEPCurve))
             {
