@@ -15,6 +15,8 @@ using ModelDocument = Orchid.RevitProject.Common.Document;
 using Orchid.RevitProject.Elements;
 using Orchid.Internals;
 using Orchid.Resources;
+using DynamoServices;
+using Element = Revit.Elements.Element;
 
 namespace Orchid.Common
 {
@@ -57,7 +59,7 @@ namespace Orchid.Common
             return new(item);
         }
 
-        private static bool Exists(String name, DB.Document document)
+        private static bool Exists(string name, DB.Document document)
         {
             var existingsetting = DB.ExportPDFSettings.FindByName(document, name);
             return existingsetting is not null;
@@ -86,7 +88,7 @@ namespace Orchid.Common
 
         internal static DB.PDFExportOptions DefaultOption(
             DB.PDFExportOptions option,
-            String unitSystem,
+            string unitSystem,
             Enum paperZize,
             Enum pageOrientation,
             Enum paperPlacement,
@@ -346,7 +348,7 @@ namespace Orchid.Common
         /// </summary>
         /// <returns>PDF PaperSize</returns>
         [NodeCategory("Query")]
-        public static String[] PaperSize()
+        public static string[] PaperSize()
             => Enum.GetNames(typeof(DB.ExportPaperFormat));
 
         /// <summary>
@@ -361,8 +363,8 @@ namespace Orchid.Common
         public static void ByView(
             [DefaultArgument("null")] List<Element> view,
             [DefaultArgument("false")] Boolean combine,
-            [DefaultArgument("null")] String fileName,
-            [DefaultArgument("null")] String pathName,
+            [DefaultArgument("null")] string fileName,
+            [DefaultArgument("null")] string pathName,
             [DefaultArgument("PDFexport.ByName(\"<in-session>\")")] PDFexport exportSetting,
             [DefaultArgument("Enums.Revit(\"PDFExportQualityType.DPI600\")")] Enum exportQuality)
         {
@@ -370,7 +372,7 @@ namespace Orchid.Common
 
             var document = exportSetting.WrappedType.Document;
 
-            view ??= [AlterElement.ToDynamoType(document.ActiveView)];
+            view ??= [Internals.Convert.ToDynamoType(document.ActiveView)];
 
             var exportViews = view.
                 Select(x => x.InternalElement.Id).
@@ -403,8 +405,8 @@ namespace Orchid.Common
         public static void ByViewSheetSet(
             Element viewSheetSet,
             [DefaultArgument("false")] Boolean combine,
-            [DefaultArgument("null")] String fileName,
-            [DefaultArgument("null")] String pathName,
+            [DefaultArgument("null")] string fileName,
+            [DefaultArgument("null")] string pathName,
             [DefaultArgument("PDFexport.ByName(\"<in-session>\")")] PDFexport exportSetting,
             [DefaultArgument("Enums.Revit(\"PDFExportQualityType.DPI600\")")] Enum exportQuality)
         {

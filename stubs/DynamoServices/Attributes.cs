@@ -46,7 +46,7 @@ namespace Autodesk.DesignScript.Runtime
 namespace DynamoServices
 {
     /// <summary>Marks a node whose elements Dynamo binds to it between runs; held here so that the namespace Orchid imports exists.</summary>
-    [AttributeUsage(AttributeTargets.Method | AttributeTargets.Constructor)]
+    [AttributeUsage(AttributeTargets.Class | AttributeTargets.Method | AttributeTargets.Constructor)]
     public sealed class RegisterForTraceAttribute : Attribute
     {
     }

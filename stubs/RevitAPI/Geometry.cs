@@ -93,7 +93,7 @@ namespace Autodesk.Revit.DB
 
         public static Transform CreateTranslation(XYZ vector) => new Transform(vector, new XYZ(1, 0, 0), new XYZ(0, 1, 0), new XYZ(0, 0, 1));
 
-        internal XYZ Origin { get; }
+        public XYZ Origin { get; }
 
         internal XYZ BasisX { get; }
 

@@ -74,21 +74,23 @@ namespace Autodesk.Revit.DB
             ActiveWorksetId = Workset.Create(this, worksetName).Id;
         }
 
-        public bool Export(string folder, string name, ICollection<ElementId> views, DWGExportOptions options) => ExportFile(folder, name, "dwg", views);
+        public bool Export(string folder, string name, ICollection<ElementId> views, DWGExportOptions options) => ExportFile(folder, name, "dwg", views, options);
 
-        public bool Export(string folder, string name, ICollection<ElementId> views, DXFExportOptions options) => ExportFile(folder, name, "dxf", views);
+        public bool Export(string folder, string name, ICollection<ElementId> views, DXFExportOptions options) => ExportFile(folder, name, "dxf", views, options);
 
-        public bool Export(string folder, string name, ICollection<ElementId> views, DGNExportOptions options) => ExportFile(folder, name, "dgn", views);
+        public bool Export(string folder, string name, ICollection<ElementId> views, DGNExportOptions options) => ExportFile(folder, name, "dgn", views, options);
 
-        public bool Export(string folder, string name, ViewSet views, DWFExportOptions options) => ExportFile(folder, name, "dwf", views.OfType<View>().Select(x => x.Id));
+        public bool Export(string folder, string name, ViewSet views, DWFExportOptions options) => ExportFile(folder, name, "dwf", views.OfType<View>().Select(x => x.Id), options);
 
-        public bool Export(string folder, string name, ViewSet views, DWFXExportOptions options) => ExportFile(folder, name, "dwfx", views.OfType<View>().Select(x => x.Id));
+        public bool Export(string folder, string name, ViewSet views, DWFXExportOptions options) => ExportFile(folder, name, "dwfx", views.OfType<View>().Select(x => x.Id), options);
 
-        /// <summary>Exporting needs Revit: writes a small text file naming the model and the views asked for.</summary>
-        private bool ExportFile(string folder, string name, string extension, IEnumerable<ElementId> views)
+        /// <summary>Exporting needs Revit: writes a small text file naming the model, the views asked for and the options given.</summary>
+        private bool ExportFile(string folder, string name, string extension, IEnumerable<ElementId> views, object options)
         {
             var names = views.Select(id => $"{GetElement(id)?.Name} [{id}]");
-            File.WriteAllText(Path.Combine(folder, $"{name}.{extension}"), $"{extension.ToUpperInvariant()} export of {Title}: {string.Join(", ", names)}{Environment.NewLine}");
+            var settings = options?.GetType().GetProperties().Where(p => p.GetIndexParameters().Length == 0).Select(p => $"{p.Name}={p.GetValue(options)}");
+            File.WriteAllText(Path.Combine(folder, $"{name}.{extension}"), $"{extension.ToUpperInvariant()} export of {Title}: {string.Join(", ", names)}{Environment.NewLine}"
+                + (settings == null ? string.Empty : $"Options: {string.Join("; ", settings)}{Environment.NewLine}"));
             return true;
         }
     }
@@ -253,9 +255,9 @@ namespace Autodesk.Revit.DB
     {
         public static ExportDWGSettings GetActivePredefinedSettings(Document document) => document.Elements.Values.OfType<ExportDWGSettings>().FirstOrDefault();
 
-        public DWGExportOptions GetDWGExportOptions() => new DWGExportOptions();
+        public DWGExportOptions GetDWGExportOptions() => Options.CopyTo(new DWGExportOptions());
 
-        public DXFExportOptions GetDXFExportOptions() => new DXFExportOptions();
+        public DXFExportOptions GetDXFExportOptions() => Options.CopyTo(new DXFExportOptions());
     }
 
     /// <summary>A named DGN export setup kept in the document; the active one is the first.</summary>
@@ -263,7 +265,7 @@ namespace Autodesk.Revit.DB
     {
         public static ExportDGNSettings GetActivePredefinedSettings(Document document) => document.Elements.Values.OfType<ExportDGNSettings>().FirstOrDefault();
 
-        public DGNExportOptions GetDGNExportOptions() => new DGNExportOptions();
+        public DGNExportOptions GetDGNExportOptions() => Options.CopyTo(new DGNExportOptions());
     }
 }
 

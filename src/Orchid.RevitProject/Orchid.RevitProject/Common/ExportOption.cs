@@ -72,7 +72,7 @@ namespace Orchid.RevitProject.Common
         [NodeCategory("Create")]
         // ReSharper disable once InconsistentNaming
         public static Element CreateAcadOption(
-            [DefaultArgument("null")] Document document, string name,
+            [DefaultArgument("null")] Revit.Application.Document document, string name,
             [DefaultArgument("null")]
             string propOverride,
             [DefaultArgument("null")] string layerMapping
@@ -117,7 +117,7 @@ namespace Orchid.RevitProject.Common
         /// <returns name="ExportOption">Aocad ExportOption with settings</returns>
         // ReSharper disable once InconsistentNaming
         public static Element AcadOptionSettings(
-            [DefaultArgument("null")] Document document, Element option,
+            [DefaultArgument("null")] Revit.Application.Document document, Element option,
             [DefaultArgument("Util.Def(\"LineScaling.ViewScale\")")]
             object lineScaling,
             [DefaultArgument("null")]
@@ -192,7 +192,7 @@ namespace Orchid.RevitProject.Common
         /// <param name="fileVersion">Select the Autodesk file version for output.</param>
         /// <returns name="ExportOption">ExportOption</returns>
         public static Element AcadOptionGenerel(
-            [DefaultArgument("null")] Document document, Element option,
+            [DefaultArgument("null")] Revit.Application.Document document, Element option,
             [DefaultArgument("false")] bool exportingAreas,
             [DefaultArgument("null")] string nonplotSuffix,
             [DefaultArgument("true")] bool hideScopeBox,
@@ -254,7 +254,7 @@ namespace Orchid.RevitProject.Common
         /// <param name="name">Name of the ExportOption</param>
         /// <returns name="ExportOption">ExportOption, null if not found</returns>
         // ReSharper disable once InconsistentNaming
-        public static Element AcadByName([DefaultArgument("null")] Document document, string name)
+        public static Element AcadByName([DefaultArgument("null")] Revit.Application.Document document, string name)
         {
             var doc = Document.InitProjectDocument(document);
             var filter = new ElementClassFilter(typeof(ExportDWGSettings));
@@ -270,7 +270,7 @@ namespace Orchid.RevitProject.Common
         #region Deprecated DWG Options
 
         [Obsolete("\"ExportOption.CreateDWGOption\" is deprecated, please use another Acad ExportOption node!")]
-        public static Element CreateDWGOption([DefaultArgument("null")] Document document, string name,
+        public static Element CreateDWGOption([DefaultArgument("null")] Revit.Application.Document document, string name,
             [DefaultArgument("false")] bool mergedViews,
             [DefaultArgument("\"Default\"")]
             object fileVersion)
@@ -292,7 +292,7 @@ namespace Orchid.RevitProject.Common
         }
 
         [Obsolete("\"ExportOption.CreateDWGOption\" is deprecated, please use another Acad ExportOption node!")]
-        public static Element CreateDWGOption([DefaultArgument("null")] Document document, string name,
+        public static Element CreateDWGOption([DefaultArgument("null")] Revit.Application.Document document, string name,
             [DefaultArgument("false")] bool mergedViews,
             [DefaultArgument("\"Default\"")]
             object fileVersion,
@@ -336,7 +336,7 @@ namespace Orchid.RevitProject.Common
         }
 
         [Obsolete("\"ExportOption.CreateDXFOption\" is deprecated, please use another Acad ExportOption node!")]
-        public static Element CreateDXFOption([DefaultArgument("null")] Document document, string name,
+        public static Element CreateDXFOption([DefaultArgument("null")] Revit.Application.Document document, string name,
             [DefaultArgument("false")] bool mergedViews,
             [DefaultArgument("\"Default\"")]
             object fileVersion)
@@ -359,7 +359,7 @@ namespace Orchid.RevitProject.Common
         }
 
         [Obsolete("\"ExportOption.CreateDXFOption\" is deprecated, please use another Acad ExportOption node!")]
-        public static Element CreateDXFOption([DefaultArgument("null")] Document document, string name,
+        public static Element CreateDXFOption([DefaultArgument("null")] Revit.Application.Document document, string name,
             [DefaultArgument("false")] bool mergedViews,
             [DefaultArgument("\"Default\"")]
             object fileVersion,
@@ -414,7 +414,7 @@ namespace Orchid.RevitProject.Common
         }
 
         [Obsolete("\"ExportOption.DWGByName\" is deprecated, please use another Acad ExportOption node!")]
-        public static Element DWGByName([DefaultArgument("null")] Document document, string name)
+        public static Element DWGByName([DefaultArgument("null")] Revit.Application.Document document, string name)
         {
             // ReSharper disable once InconsistentNaming
             var doc = Document.InitProjectDocument(document);
@@ -457,7 +457,7 @@ namespace Orchid.RevitProject.Common
         [NodeCategory("Create")]
         // ReSharper disable once InconsistentNaming
         public static Element CreateDGNOption(
-            [DefaultArgument("null")] Document document, string name,
+            [DefaultArgument("null")] Revit.Application.Document document, string name,
             [DefaultArgument("false")] bool mergedViews,
             [DefaultArgument("null")]
             object fileVersion
@@ -496,7 +496,7 @@ namespace Orchid.RevitProject.Common
         [NodeCategory("Create")]
         // ReSharper disable once InconsistentNaming
         public static Element CreateDGNOption(
-            [DefaultArgument("null")] Document document, string name,
+            [DefaultArgument("null")] Revit.Application.Document document, string name,
             [DefaultArgument("false")] bool mergedViews,
             [DefaultArgument("null")]
             object fileVersion,
@@ -555,7 +555,7 @@ namespace Orchid.RevitProject.Common
         /// <param name="document">Pass Revit document, using null, will operate on active document; using elements within project, will operate on active document; Otherwise, open a new app</param>
         /// <param name="name">Name of the ExportOption</param>
         /// <returns name="ExportOption">ExportOption, null if not found</returns>
-        public static Element DGNByName([DefaultArgument("null")] Document document, string name)
+        public static Element DGNByName([DefaultArgument("null")] Revit.Application.Document document, string name)
         {
             // ReSharper disable once InconsistentNaming
             var doc = Document.InitProjectDocument(document);

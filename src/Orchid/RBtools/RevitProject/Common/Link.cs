@@ -406,7 +406,7 @@ namespace Orchid.RevitProject.Common
         case nameof (RevitLinkType):
           extResType = ExtResType.RevitLink;
           break;
-        case "CADLink":
+        case nameof (CADLinkType):
           extResType = ExtResType.CADLink;
           break;
         case "PointCloudType":
