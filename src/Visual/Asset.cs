@@ -84,7 +84,7 @@ namespace Orchid.RevitMaterial.Visual
                 .FirstOrDefault();
 
             Asset asset = new Asset(found);
-            if (asset == null)
+            if (found == null)
             {
                 throw new Exception(DynamoBase.TypeNotFound);
             }

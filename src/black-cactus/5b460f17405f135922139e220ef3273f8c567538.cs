@@ -12,6 +12,7 @@ using RevitServices.Persistence;
 using DBColor = Autodesk.Revit.DB.Color;
 using DSColor = DSCore.Color;
 using Material = Autodesk.Revit.DB.Material;
+using FillPatternElement = Autodesk.Revit.DB.FillPatternElement;
 using Specimens = Orchid.Internals.Specimens;
 using Parameter = Autodesk.Revit.DB.Parameter;
 using Convert = System.Convert;
@@ -51,23 +52,23 @@ namespace Orchid.RevitMaterial
         }
 
 
-        internal static Material MaterialCheck(object item)
+        internal static Autodesk.Revit.DB.Material MaterialCheck(object item)
         {
             var document = RevitProject.Common.Document.InitGenericDocument(null);
-            Material material = null;
+            Autodesk.Revit.DB.Material material = null;
 
             switch (item) {
                 case string _:
                 {
-                    var filter = new ElementClassFilter(typeof(Material));
+                    var filter = new ElementClassFilter(typeof(Autodesk.Revit.DB.Material));
                     var elem = new FilteredElementCollector(document).WherePasses(filter)
                         .Where(x => x.Name == item.ToString()).FirstOrDefault();
-                    material = elem as Material;
+                    material = elem as Autodesk.Revit.DB.Material;
                     break;
                 }
                 case Element _: {
                     var eItem = item as Element;
-                    material = document.GetElement(eItem.InternalElement.Id) as Material;
+                    material = document.GetElement(eItem.InternalElement.Id) as Autodesk.Revit.DB.Material;
                     break;
                 }
             }
@@ -256,7 +257,7 @@ namespace Orchid.RevitMaterial
                     Services.TransactionClose();
                     return Internals.Convert.ToDynamoType(result as Autodesk.Revit.DB.Element);
                 }
-                catch (Exception) {
+                catch (Autodesk.Revit.Exceptions.ArgumentException) {
                     Services.TransactionClose();
                 }
             }
@@ -276,7 +277,7 @@ namespace Orchid.RevitMaterial
                     Services.TransactionClose();
                     return Internals.Convert.ToDynamoType(result as Autodesk.Revit.DB.Element);
                 }
-                catch (Exception) {
+                catch (Autodesk.Revit.Exceptions.ArgumentException) {
                     Services.TransactionClose();
                 }
             }

@@ -25,6 +25,7 @@ namespace Autodesk.Revit.DB
         public static ForgeTypeId Length => new ForgeTypeId("autodesk.spec.aec:length-2.0.0");
         public static ForgeTypeId Area => new ForgeTypeId("autodesk.spec.aec:area-2.0.0");
         public static ForgeTypeId Volume => new ForgeTypeId("autodesk.spec.aec:volume-2.0.0");
+        public static ForgeTypeId MassDensity => new ForgeTypeId("autodesk.spec.aec:massDensity-2.0.0");
     }
 
     public static partial class GroupTypeId
@@ -43,6 +44,8 @@ namespace Autodesk.Revit.DB
         public static ForgeTypeId SquareMeters => new ForgeTypeId("autodesk.unit.unit:squareMeters-1.0.1");
         public static ForgeTypeId CubicFeet => new ForgeTypeId("autodesk.unit.unit:cubicFeet-1.0.1");
         public static ForgeTypeId CubicMeters => new ForgeTypeId("autodesk.unit.unit:cubicMeters-1.0.1");
+        public static ForgeTypeId KilogramsPerCubicMeter => new ForgeTypeId("autodesk.unit.unit:kilogramsPerCubicMeter-1.0.1");
+        public static ForgeTypeId PoundsMassPerCubicFoot => new ForgeTypeId("autodesk.unit.unit:poundsMassPerCubicFoot-1.0.1");
     }
 
     public static partial class UnitUtils
@@ -58,7 +61,10 @@ namespace Autodesk.Revit.DB
             { UnitTypeId.SquareFeet, 1 },
             { UnitTypeId.SquareMeters, MetersPerFoot * MetersPerFoot },
             { UnitTypeId.CubicFeet, 1 },
-            { UnitTypeId.CubicMeters, MetersPerFoot * MetersPerFoot * MetersPerFoot }
+            { UnitTypeId.CubicMeters, MetersPerFoot * MetersPerFoot * MetersPerFoot },
+            // Mass density is kept in kg/ft³.
+            { UnitTypeId.KilogramsPerCubicMeter, 1 / (MetersPerFoot * MetersPerFoot * MetersPerFoot) },
+            { UnitTypeId.PoundsMassPerCubicFoot, 1 / 0.45359237 }
         };
 
         public static double ConvertToInternalUnits(double value, ForgeTypeId unitTypeId) => value / PerInternal[unitTypeId];
@@ -87,7 +93,8 @@ namespace Autodesk.Revit.DB
             {
                 { SpecTypeId.Length, metric ? UnitTypeId.Millimeters : UnitTypeId.Feet },
                 { SpecTypeId.Area, metric ? UnitTypeId.SquareMeters : UnitTypeId.SquareFeet },
-                { SpecTypeId.Volume, metric ? UnitTypeId.CubicMeters : UnitTypeId.CubicFeet }
+                { SpecTypeId.Volume, metric ? UnitTypeId.CubicMeters : UnitTypeId.CubicFeet },
+                { SpecTypeId.MassDensity, metric ? UnitTypeId.KilogramsPerCubicMeter : UnitTypeId.PoundsMassPerCubicFoot }
             };
         }
 

@@ -36,6 +36,7 @@ namespace Autodesk.Revit.DB
                 ElementId id => new[] { id },
                 Element element => new[] { element.Id },
                 IEnumerable<ElementId> ids => ids,
+                IEnumerable<MaterialQuantity> quantities => quantities.Select(x => x.MaterialId),
                 _ => Enumerable.Empty<ElementId>()
             });
 

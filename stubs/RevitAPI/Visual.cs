@@ -27,23 +27,27 @@ namespace Autodesk.Revit.DB.Visual
     {
         internal AssetPropertyString(string name, string value) : base(name) { Value = value; }
 
-        public string Value { get; }
+        public string Value { get; set; }
     }
 
-    /// <summary>A rendering asset: named string properties (schema, category, ...).</summary>
-    public partial class Asset
+    /// <summary>Named properties, in the model file's order.</summary>
+    public partial class AssetProperties
     {
-        private readonly IDictionary<string, string> properties;
+        internal List<AssetProperty> Properties = new List<AssetProperty>();
 
-        internal Asset(string name, IDictionary<string, string> properties)
+        public AssetProperty FindByName(string name) => Properties.FirstOrDefault(x => x.Name == name);
+    }
+
+    /// <summary>A rendering asset: its named properties (schema, category, colours, numbers, ...).</summary>
+    public partial class Asset : AssetProperties
+    {
+        internal Asset(string name, IDictionary<string, object> properties)
         {
             Name = name;
-            this.properties = properties;
+            Properties = properties.Select(x => AssetProperty.FromModel(x.Key, x.Value)).ToList();
         }
 
         public string Name { get; }
-
-        public AssetProperty FindByName(string name) => properties.TryGetValue(name, out var value) ? new AssetPropertyString(name, value) : null;
     }
 }
 
@@ -52,7 +56,7 @@ namespace Autodesk.Revit.DB
     /// <summary>An appearance asset of the document; its asset's properties are the model file field AssetProperties.</summary>
     public partial class AppearanceAssetElement : Element
     {
-        public Dictionary<string, string> AssetProperties { get; set; } = new Dictionary<string, string>();
+        public Dictionary<string, object> AssetProperties { get; set; } = new Dictionary<string, object>();
 
         internal Visual.Asset Asset => new Visual.Asset(Name, AssetProperties);
     }

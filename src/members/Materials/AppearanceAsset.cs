@@ -51,7 +51,7 @@ namespace Orchid.RevitMaterial
         [NodeCategory("Query")]
         public static IEnumerable All()
         {
-            _document = Orchid.RevitProject.Common.Document.Current.WrappedType;
+            _document = Orchid.RevitProject.Common.Document.Current.ToRevitType();
 
             return new FilteredElementCollector(_document)
                 .WherePasses(new ElementClassFilter(typeof(AppearanceAssetElement)))
@@ -61,7 +61,7 @@ namespace Orchid.RevitMaterial
         [NodeCategory("Actions")]
         public static object Duplicate(object appearanceAsset, [DefaultArgument("null")] string name)
         {
-            var appearanceAssetElement = MaterialServices.AssetCheck(appearanceAsset);
+            var appearanceAssetElement = Orchid.Internals.MaterialServices.AssetCheck(appearanceAsset);
 
             name = name ?? appearanceAssetElement.Name;
 
@@ -81,7 +81,7 @@ namespace Orchid.RevitMaterial
         [NodeCategory("Create")]
         public static object Create(string name, string schema, bool uniqueName = true)
         {
-            _document = Orchid.RevitProject.Common.Document.Current.WrappedType;
+            _document = Orchid.RevitProject.Common.Document.Current.ToRevitType();
             string assetName = null;
             if (uniqueName)
             {
@@ -101,7 +101,7 @@ namespace Orchid.RevitMaterial
 
             if (appAsset == null)
             {
-                var id = MaterialServices.AppearanceAssetTransfer(_document, schema, assetName);
+                var id = Orchid.Internals.MaterialServices.AppearanceAssetTransfer(_document, schema, assetName);
                 appAsset = _document.GetElement(new ElementId(id)) as AppearanceAssetElement;
             }
             TransactionManager.Instance.ForceCloseTransaction();
@@ -115,7 +115,7 @@ namespace Orchid.RevitMaterial
             [DefaultArgument("null")]string keywords
             )
         {
-            _document = Orchid.RevitProject.Common.Document.Current.WrappedType;
+            _document = Orchid.RevitProject.Common.Document.Current.ToRevitType();
             var elementId = Orchid.Internals.MaterialServices.AssetIdCheck(appearanceAsset);
             var appAsset = (_document.GetElement(elementId) as AppearanceAssetElement);
             TransactionManager.Instance.EnsureInTransaction(_document);
@@ -162,7 +162,7 @@ namespace Orchid.RevitMaterial
             DSCore.Color color
             )
         {
-            _document = Orchid.RevitProject.Common.Document.Current.WrappedType;
+            _document = Orchid.RevitProject.Common.Document.Current.ToRevitType();
             var elementId = Orchid.Internals.MaterialServices.AssetIdCheck(appearanceAsset);
             var appAsset = (_document.GetElement(elementId) as AppearanceAssetElement);
 
@@ -196,7 +196,7 @@ namespace Orchid.RevitMaterial
             string imagePath
             )
         {
-            _document = Orchid.RevitProject.Common.Document.Current.WrappedType;
+            _document = Orchid.RevitProject.Common.Document.Current.ToRevitType();
             var elementId = Orchid.Internals.MaterialServices.AssetIdCheck(appearanceAsset);
             var appAsset = (_document.GetElement(elementId) as AppearanceAssetElement);
 
@@ -212,7 +212,7 @@ namespace Orchid.RevitMaterial
 
                 if (BumpMapAssetProperty == null && imagePath != null)
                 {
-                    prop.AddConnectedAsset("UnifiedBitmap");
+                    prop.AddConnectedAsset("UnifiedBitmapSchema");
                     BumpMapAssetProperty = prop.GetSingleConnectedAsset();
                 }
 
@@ -241,7 +241,7 @@ namespace Orchid.RevitMaterial
         [MultiReturn("Description", "Keywords")]
         public static IDictionary GetInformation(Object appearanceAsset)
         {
-            _document = Orchid.RevitProject.Common.Document.Current.WrappedType;
+            _document = Orchid.RevitProject.Common.Document.Current.ToRevitType();
             var elementId = Orchid.Internals.MaterialServices.AssetIdCheck(appearanceAsset);
             var appAsset = (_document.GetElement(elementId) as AppearanceAssetElement);
             Asset asset = appAsset.GetRenderingAsset();
