@@ -62,6 +62,7 @@ namespace Autodesk.Revit.DB
             { UnitTypeId.SquareMeters, MetersPerFoot * MetersPerFoot },
             { UnitTypeId.CubicFeet, 1 },
             { UnitTypeId.CubicMeters, MetersPerFoot * MetersPerFoot * MetersPerFoot },
+            { UnitTypeId.General, 1 },
             // Mass density is kept in kg/ft³.
             { UnitTypeId.KilogramsPerCubicMeter, 1 / (MetersPerFoot * MetersPerFoot * MetersPerFoot) },
             { UnitTypeId.PoundsMassPerCubicFoot, 1 / 0.45359237 }
@@ -98,7 +99,8 @@ namespace Autodesk.Revit.DB
             };
         }
 
-        public FormatOptions GetFormatOptions(ForgeTypeId specTypeId) => new FormatOptions(units[specTypeId]);
+        /// <summary>A spec the stand-in knows no measure of (a built-in parameter's) is shown as a plain number.</summary>
+        public FormatOptions GetFormatOptions(ForgeTypeId specTypeId) => new FormatOptions(units.TryGetValue(specTypeId, out var unit) ? unit : UnitTypeId.General);
     }
 
     /// <summary>A parameter's definition: its name and its spec.</summary>
