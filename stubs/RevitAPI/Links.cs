@@ -270,21 +270,26 @@ namespace Autodesk.Revit.DB
     public partial class Document
     {
         /// <summary>
-        /// Links a drawing: a CAD link type named after the file, with a category of its own under Imports in Families,
-        /// and a linked import of it at the reference point (owned by the view when only in that view).
+        /// Links a drawing: a CAD link type named after the file, with a category of its own under Imports in Families
+        /// (the one already there for that file), and a linked import of it at the reference point (owned by the view
+        /// when only in that view).
         /// </summary>
         public bool Link(string file, DWGImportOptions options, View pDBView, out ElementId elementId)
         {
             if (!File.Exists(file)) throw new Autodesk.Revit.Exceptions.ArgumentException($"The file {file} is not there.");
             var name = System.IO.Path.GetFileName(file);
-            var imports = Settings.Categories.get_Item(BuiltInCategory.OST_ImportObjectStyles);
-            var style = new GraphicsStyle { Name = name, Category = imports, GraphicsStyleType = GraphicsStyleType.Projection };
-            Add(style);
-            var category = new Category(style.Id, name, imports);
-            imports?.SubCategories.Categories.Add(category);
-            var type = new CADLinkType { Name = name, Path = System.IO.Path.GetFullPath(file), Category = category };
-            Add(type);
-            var instance = new ImportInstance { Name = name, IsLinked = true, TypeId = type.Id, Category = category, Location = new LocationPoint(options.ReferencePoint ?? new XYZ(0, 0, 0)) };
+            var type = Elements.Values.OfType<CADLinkType>().FirstOrDefault(x => x.FullPath == System.IO.Path.GetFullPath(file));
+            if (type == null)
+            {
+                var imports = Settings.Categories.get_Item(BuiltInCategory.OST_ImportObjectStyles);
+                var style = new GraphicsStyle { Name = name, Category = imports, GraphicsStyleType = GraphicsStyleType.Projection };
+                Add(style);
+                var category = new Category(style.Id, name, imports);
+                imports?.SubCategories.Categories.Add(category);
+                type = new CADLinkType { Name = name, Path = System.IO.Path.GetFullPath(file), Category = category };
+                Add(type);
+            }
+            var instance = new ImportInstance { Name = name, IsLinked = true, TypeId = type.Id, Category = type.Category, Location = new LocationPoint(options.ReferencePoint ?? new XYZ(0, 0, 0)) };
             if (options.ThisViewOnly && pDBView != null) instance.OwnerViewId = pDBView.Id;
             Add(instance);
             elementId = instance.Id;
