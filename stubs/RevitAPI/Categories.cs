@@ -29,7 +29,15 @@ namespace Autodesk.Revit.DB
                 [BuiltInCategory.OST_Levels] = (CategoryType.Annotation, true, false, false),
                 [BuiltInCategory.OST_Lines] = (CategoryType.Model, false, true, false),
                 [BuiltInCategory.OST_ImportObjectStyles] = (CategoryType.Model, false, false, false),
-                [BuiltInCategory.OST_LightingFixtures] = (CategoryType.Model, true, true, false)
+                [BuiltInCategory.OST_LightingFixtures] = (CategoryType.Model, true, true, false),
+                [BuiltInCategory.OST_Doors] = (CategoryType.Model, true, true, true),
+                [BuiltInCategory.OST_Windows] = (CategoryType.Model, true, true, true),
+                [BuiltInCategory.OST_Floors] = (CategoryType.Model, true, true, true),
+                [BuiltInCategory.OST_GenericModel] = (CategoryType.Model, true, true, true),
+                [BuiltInCategory.OST_CurtainWallPanels] = (CategoryType.Model, true, true, true),
+                [BuiltInCategory.OST_Assemblies] = (CategoryType.Model, true, false, false),
+                [BuiltInCategory.OST_Materials] = (CategoryType.Internal, true, false, false),
+                [BuiltInCategory.OST_WallTags] = (CategoryType.Annotation, true, false, false)
             };
 
         internal Category(ElementId id, string name, Category parent)

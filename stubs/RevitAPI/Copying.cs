@@ -33,6 +33,8 @@ namespace Autodesk.Revit.DB
         {
             var copy = (Element)Activator.CreateInstance(GetType(), true);
             foreach (var p in Settable(GetType())) p.SetValue(copy, p.GetValue(this));
+            // A copy is a new element: nobody owns it or asks for it yet.
+            copy.WorksharingInfo = null;
             foreach (var p in ParameterTable.Values) copy.SetParameter(p.Name, p.StorageType, p.Value);
             if (Location is LocationPoint point) copy.Location = new LocationPoint(point.Point);
             if (Location is LocationCurve curve) copy.Location = new LocationCurve(curve.Curve);
@@ -98,9 +100,38 @@ namespace Autodesk.Revit.DB
         public static ICollection<ElementId> CopyElements(Document sourceDocument, ICollection<ElementId> elementsToCopy, Document destinationDocument, Transform transform, CopyPasteOptions options) =>
             Copy(sourceDocument, elementsToCopy, destinationDocument, transform, options, null);
 
-        /// <summary>Copies view-specific elements from one view into another, which becomes their owner view.</summary>
-        public static ICollection<ElementId> CopyElements(View sourceView, ICollection<ElementId> elementsToCopy, View destinationView, Transform additionalTransform, CopyPasteOptions options) =>
-            Copy(sourceView.Document, elementsToCopy, destinationView.Document, additionalTransform, options, destinationView.Id);
+        /// <summary>
+        /// Copies view-specific elements from one view into another, which becomes their owner view; model elements go
+        /// from the source view's level to the destination view's level (raised by the difference of their elevations).
+        /// </summary>
+        public static ICollection<ElementId> CopyElements(View sourceView, ICollection<ElementId> elementsToCopy, View destinationView, Transform additionalTransform, CopyPasteOptions options)
+        {
+            var source = sourceView.Document;
+            bool IsModel(ElementId id) => source.GetElement(id) is Element e && (e.OwnerViewId == null || e.OwnerViewId == ElementId.InvalidElementId);
+            var (from, to) = (sourceView.GenLevel, destinationView.GenLevel);
+            var rise = Transform.CreateTranslation(new XYZ(0, 0, from != null && to != null ? to.Elevation - from.Elevation : 0));
+            var copies = new Dictionary<ElementId, ElementId>();
+            var models = elementsToCopy.Where(IsModel).ToList();
+            if (models.Count > 0)
+            {
+                foreach (var (original, copy) in models.Zip(Copy(source, models, destinationView.Document, rise.Multiply(additionalTransform), options, null)))
+                {
+                    copies[original] = copy;
+                    var element = destinationView.Document.GetElement(copy);
+                    if (from == null || to == null) continue;
+                    if (element.LevelId == from.Id) element.LevelId = to.Id;
+                    foreach (var p in element.ParameterTable.Values.Where(x => x.Value is ElementId id ? id == from.Id : x.Value is int i && i == from.Id.IntegerValue).ToList())
+                        element.SetParameter(p.Name, p.StorageType, p.Value is int ? to.Id.IntegerValue : to.Id);
+                }
+            }
+            var details = elementsToCopy.Where(x => !IsModel(x)).ToList();
+            if (details.Count > 0)
+            {
+                foreach (var (original, copy) in details.Zip(Copy(source, details, destinationView.Document, additionalTransform, options, destinationView.Id)))
+                    copies[original] = copy;
+            }
+            return elementsToCopy.Where(copies.ContainsKey).Select(x => copies[x]).ToList();
+        }
 
         /// <summary>
         /// Copies the elements with their references: references to copied elements go to the copies; into another document,

@@ -37,7 +37,15 @@ namespace Autodesk.Revit.DB
         OST_Lines = -2000051,
         OST_Levels = -2000240,
         OST_ImportObjectStyles = -2000947,
-        OST_LightingFixtures = -2001120
+        OST_LightingFixtures = -2001120,
+        OST_Doors = -2000023,
+        OST_Windows = -2000014,
+        OST_Floors = -2000032,
+        OST_GenericModel = -2000151,
+        OST_CurtainWallPanels = -2000170,
+        OST_Assemblies = -2000267,
+        OST_Materials = -2000700,
+        OST_WallTags = -2005020
     }
 
     public partial class Category
@@ -113,10 +121,8 @@ namespace Autodesk.Revit.DB
         public double Elevation { get; set; }
     }
 
-    public partial class Wall : Element
+    public partial class Wall : HostObject
     {
-        public ElementId LevelId { get; set; }
-
         /// <summary>Thickness in feet.</summary>
         public double Width { get; set; }
     }

@@ -23,9 +23,9 @@ namespace Autodesk.Revit.DB
 
         internal double DotProduct(XYZ other) => X * other.X + Y * other.Y + Z * other.Z;
 
-        internal XYZ CrossProduct(XYZ o) => new XYZ(Y * o.Z - Z * o.Y, Z * o.X - X * o.Z, X * o.Y - Y * o.X);
+        public XYZ CrossProduct(XYZ o) => new XYZ(Y * o.Z - Z * o.Y, Z * o.X - X * o.Z, X * o.Y - Y * o.X);
 
-        internal XYZ Normalize()
+        public XYZ Normalize()
         {
             var length = Math.Sqrt(DotProduct(this));
             return new XYZ(X / length, Y / length, Z / length);
@@ -93,13 +93,13 @@ namespace Autodesk.Revit.DB
 
         public static Transform CreateTranslation(XYZ vector) => new Transform(vector, new XYZ(1, 0, 0), new XYZ(0, 1, 0), new XYZ(0, 0, 1));
 
-        internal XYZ Origin { get; }
+        public XYZ Origin { get; }
 
-        internal XYZ BasisX { get; }
+        public XYZ BasisX { get; }
 
-        internal XYZ BasisY { get; }
+        public XYZ BasisY { get; }
 
-        internal XYZ BasisZ { get; }
+        public XYZ BasisZ { get; }
 
         public XYZ OfPoint(XYZ point) => Origin + BasisX.Multiply(point.X) + BasisY.Multiply(point.Y) + BasisZ.Multiply(point.Z);
     }

@@ -94,7 +94,14 @@ namespace Autodesk.Revit.DB
             ["FAMILY_CONTENT_PART_TYPE"] = "Part Type",
             ["VIEWPORT_SHEET_NUMBER"] = "Sheet Number",
             ["VIEW_PHASE"] = "Phase",
-            ["SPATIAL_ELEMENT_HAS_CALCULATION_POINT"] = "Room Calculation Point"
+            ["SPATIAL_ELEMENT_HAS_CALCULATION_POINT"] = "Room Calculation Point",
+            ["PHASE_CREATED"] = "Phase Created",
+            ["PHASE_DEMOLISHED"] = "Phase Demolished",
+            ["ELEM_PARTITION_PARAM"] = "Workset",
+            ["LEADER_LINE"] = "Leader Line",
+            ["WALL_BASE_CONSTRAINT"] = "Base Constraint",
+            ["FAMILY_LEVEL_PARAM"] = "Level",
+            ["LEVEL_PARAM"] = "Level"
         };
 
         /// <summary>The parameter's label; its name where the stand-in knows no label.</summary>

@@ -18,7 +18,14 @@ namespace Autodesk.Revit.DB
         SPATIAL_ELEMENT_HAS_CALCULATION_POINT,
         VIEW_PHASE,
         VIEWPORT_SHEET_NUMBER,
-        DEFAULT_VIEW_TEMPLATE
+        DEFAULT_VIEW_TEMPLATE,
+        PHASE_CREATED,
+        PHASE_DEMOLISHED,
+        ELEM_PARTITION_PARAM,
+        LEADER_LINE,
+        WALL_BASE_CONSTRAINT,
+        FAMILY_LEVEL_PARAM,
+        LEVEL_PARAM
     }
 
     public partial class Element

@@ -58,7 +58,10 @@ namespace Autodesk.Revit.DB
             { UnitTypeId.SquareFeet, 1 },
             { UnitTypeId.SquareMeters, MetersPerFoot * MetersPerFoot },
             { UnitTypeId.CubicFeet, 1 },
-            { UnitTypeId.CubicMeters, MetersPerFoot * MetersPerFoot * MetersPerFoot }
+            { UnitTypeId.CubicMeters, MetersPerFoot * MetersPerFoot * MetersPerFoot },
+            // Thermal mass: internally kg·ft²/(s²·K); one kJ/K is 1000 J/K, one BTU/°F is 1899.1005 J/K.
+            { UnitTypeId.KilojoulesPerKelvin, MetersPerFoot * MetersPerFoot / 1000 },
+            { UnitTypeId.BritishThermalUnitsPerDegreeFahrenheit, MetersPerFoot * MetersPerFoot / 1899.1005 }
         };
 
         public static double ConvertToInternalUnits(double value, ForgeTypeId unitTypeId) => value / PerInternal[unitTypeId];
@@ -87,7 +90,8 @@ namespace Autodesk.Revit.DB
             {
                 { SpecTypeId.Length, metric ? UnitTypeId.Millimeters : UnitTypeId.Feet },
                 { SpecTypeId.Area, metric ? UnitTypeId.SquareMeters : UnitTypeId.SquareFeet },
-                { SpecTypeId.Volume, metric ? UnitTypeId.CubicMeters : UnitTypeId.CubicFeet }
+                { SpecTypeId.Volume, metric ? UnitTypeId.CubicMeters : UnitTypeId.CubicFeet },
+                { SpecTypeId.ThermalMass, metric ? UnitTypeId.KilojoulesPerKelvin : UnitTypeId.BritishThermalUnitsPerDegreeFahrenheit }
             };
         }
 

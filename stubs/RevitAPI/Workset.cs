@@ -113,11 +113,31 @@ namespace Autodesk.Revit.DB
 
     public partial class RelinquishOptions
     {
-        public RelinquishOptions(bool relinquishEverything) { Worksets = relinquishEverything; CheckedOutElements = relinquishEverything; }
+        public RelinquishOptions(bool relinquishEverything)
+        {
+            UserWorksets = StandardWorksets = FamilyWorksets = ViewWorksets = relinquishEverything;
+            CheckedOutElements = relinquishEverything;
+        }
 
         public bool CheckedOutElements { get; set; }
 
-        internal bool Worksets { get; }
+        public bool UserWorksets { get; set; }
+
+        public bool StandardWorksets { get; set; }
+
+        public bool FamilyWorksets { get; set; }
+
+        public bool ViewWorksets { get; set; }
+
+        /// <summary>Whether worksets of the kind are relinquished.</summary>
+        internal bool Worksets(WorksetKind kind) => kind switch
+        {
+            WorksetKind.UserWorkset => UserWorksets,
+            WorksetKind.StandardWorkset => StandardWorksets,
+            WorksetKind.FamilyWorkset => FamilyWorksets,
+            WorksetKind.ViewWorkset => ViewWorksets,
+            _ => false
+        };
     }
 
     public partial class RelinquishedItems
@@ -143,9 +163,14 @@ namespace Autodesk.Revit.DB
         public static RelinquishedItems RelinquishOwnership(Document document, RelinquishOptions generalCategories, TransactWithCentralOptions options)
         {
             var user = Workshared(document).Application.Username;
-            var worksets = generalCategories.Worksets ? document.Worksets.Where(x => x.Owner == user).ToList() : new List<Workset>();
+            var worksets = document.Worksets.Where(x => x.Owner == user && generalCategories.Worksets(x.Kind)).ToList();
             worksets.ForEach(x => x.Owner = string.Empty);
-            return new RelinquishedItems(worksets.Select(x => x.Id));
+            // Elements the user has checked out (owns) outside worksets the user owns.
+            var elements = generalCategories.CheckedOutElements
+                ? document.Elements.Values.Where(x => x.WorksharingInfo?.Owner == user).ToList()
+                : new List<Element>();
+            elements.ForEach(x => x.WorksharingInfo.Owner = string.Empty);
+            return new RelinquishedItems(worksets.Select(x => x.Id)) { Elements = elements.Select(x => x.Id).ToList() };
         }
 
         private static Document Workshared(Document document) => document.IsWorkshared ? document : throw new ArgumentException("The document is not workshared.");

@@ -128,6 +128,7 @@ namespace Revit.Elements
                 case DB.FamilySymbol x: return new FamilyType(x);
                 case DB.Family x: return new Family(x);
                 case DB.Level x: return new Level(x);
+                case DB.Wall x: return new Wall(x);
                 case DB.View x: return new Views.View(x);
                 case DB.FillPatternElement x: return new FillPatternElement(x);
                 case DB.LinePatternElement x: return new LinePatternElement(x);

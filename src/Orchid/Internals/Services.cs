@@ -100,6 +100,13 @@ namespace Orchid.Internals
             return Enum.Parse(enumType, value.ToString(), true);
         }
 
+        /// <summary>Whether a value is a number of any numeric type.</summary>
+        internal static bool IsNumber(this object value)
+        {
+            return value is sbyte || value is byte || value is short || value is ushort || value is int || value is uint
+                || value is long || value is ulong || value is float || value is double || value is decimal;
+        }
+
         internal static bool IsWithin(double value, double min, double max)
         {
             return value >= min && value <= max;

@@ -123,7 +123,7 @@ namespace Orchid.RevitProject.Elements
         public static string FamilyName(global::Revit.Elements.Element element)
         {
             var elementType = element.ElementType;
-            var _elementType = elementType.InternalElement as ElementType;
+            var _elementType = elementType.InternalElement as Autodesk.Revit.DB.ElementType;
             return _elementType.FamilyName;
         }
 
@@ -443,13 +443,13 @@ namespace Orchid.RevitProject.Elements
                 .Where(x => x.IsValidObject);
             Autodesk.Revit.DB.Document _document = _element.FirstOrDefault().Document;
 
-            int _ok = element.Count;
+            int _ok = _element.Count();
             int _ng = element.Count - _element.Count();
 
-            var _wallOwnerIds = _element.OfType<Wall>()
+            var _wallOwnerIds = _element.OfType<Autodesk.Revit.DB.Wall>()
                 .Select(x => x.IsStackedWallMember ? x.StackedWallOwnerId : x.Id);
 
-            var _elementIds = _element.Where(x => x.GetType() != typeof(Wall))
+            var _elementIds = _element.Where(x => x.GetType() != typeof(Autodesk.Revit.DB.Wall))
                 .Select(x => x.Id)
                 .Distinct();
 

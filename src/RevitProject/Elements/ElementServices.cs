@@ -7,9 +7,9 @@ using Converter = Orchid.Internals.Convert;
 
 namespace Orchid.RevitProject.Elements
 {
-    internal class ElementServices
+    internal static class ElementServices
     {
-        internal static IEnumerable<Element> Collector(Document document)
+        internal static IEnumerable<Autodesk.Revit.DB.Element> Collector(Document document)
         {
             var structurals = new FilteredElementCollector(document).WhereElementIsNotElementType();
             var structuralTypes = new FilteredElementCollector(document).WhereElementIsElementType();
@@ -53,17 +53,17 @@ namespace Orchid.RevitProject.Elements
             });
         }
 
-        internal static IEnumerable<Category> MaterialCategories(Document document)
+        internal static IEnumerable<Autodesk.Revit.DB.Category> MaterialCategories(this Document document)
         {
-            return document.Settings.Categories.OfType<Category>().Where(x => x.HasMaterialQuantities);
+            return document.Settings.Categories.OfType<Autodesk.Revit.DB.Category>().Where(x => x.HasMaterialQuantities);
         }
 
-        internal static IEnumerable<Element> ElementsByCategory(Document document, IEnumerable<Category> categories)
+        internal static IEnumerable<Autodesk.Revit.DB.Element> ElementsByCategory(this Document document, IEnumerable<Autodesk.Revit.DB.Category> categories)
         {
             return categories.SelectMany(x => new FilteredElementCollector(document).WherePasses(new ElementCategoryFilter(x.Id)).WhereElementIsNotElementType()).Where(x => x.Category != null && x.Location != null && x.get_Geometry(new Options()) != null);
         }
 
-        internal static IEnumerable<Element> ElementTypesByCategory(Document document, IEnumerable<Category> categories)
+        internal static IEnumerable<Autodesk.Revit.DB.Element> ElementTypesByCategory(this Document document, IEnumerable<Autodesk.Revit.DB.Category> categories)
         {
             return categories.SelectMany(x => new FilteredElementCollector(document).WherePasses(new ElementCategoryFilter(x.Id)).WhereElementIsElementType()).Where(x => x.Category != null);
         }
@@ -71,7 +71,7 @@ namespace Orchid.RevitProject.Elements
         #region Common Methods
         #region ElementGrouping
 
-        internal static (System.Collections.IEnumerable elements, System.Collections.IEnumerable categories) ElementGrouping(IEnumerable<Element> elements)
+        internal static (System.Collections.IEnumerable elements, System.Collections.IEnumerable categories) ElementGrouping(this IEnumerable<Autodesk.Revit.DB.Element> elements)
         {
             var members = elements.GroupBy(x => x.Category.Id).Select(x => x.Select(y => Converter.ToDynamoType(y)));
             var categories = members.Select(x => x.Select(y => y.GetCategory).FirstOrDefault());
@@ -81,7 +81,7 @@ namespace Orchid.RevitProject.Elements
         #endregion
 
         #region ElementTypeGrouping
-        internal static (System.Collections.IEnumerable elements, System.Collections.IEnumerable categories, System.Collections.IEnumerable names) ElementTypeGrouping(IEnumerable<Element> elements)
+        internal static (System.Collections.IEnumerable elements, System.Collections.IEnumerable categories, System.Collections.IEnumerable names) ElementTypeGrouping(this IEnumerable<Autodesk.Revit.DB.Element> elements)
         {
             var members = elements.GroupBy(x => x.Category.CategoryType.ToString()).Select(x => x.GroupBy(y => y.Category.Id).Select(y => y.Select(z => Converter.ToDynamoType(z))));
             var categories = members.Select(x => x.Select(y => y.Select(z => z.GetCategory).FirstOrDefault()));

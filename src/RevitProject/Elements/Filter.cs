@@ -104,7 +104,7 @@ namespace Orchid.RevitProject.Elements
       }
     }
 
-    public static IEnumerable ByName(IEnumerable<Element> element, string ruleType, string value)
+    public static IEnumerable ByName(IEnumerable<Revit.Elements.Element> element, string ruleType, string value)
     {
       var elementName = element.Select(x => x.Name);
 
@@ -115,7 +115,7 @@ namespace Orchid.RevitProject.Elements
       return result;
     }
 
-    public static List<Element> ByCategory(List<Element> element, string ruleType, object value)
+    public static List<Revit.Elements.Element> ByCategory(List<Revit.Elements.Element> element, string ruleType, object value)
     {
       string nameValue = null;
 
@@ -125,7 +125,7 @@ namespace Orchid.RevitProject.Elements
       }
       else
       {
-        nameValue = (value as Category).Name; 
+        nameValue = (value as Revit.Elements.Category).Name; 
       }
 
       var categoryName = element.Select(x => x.GetCategory.Name);
@@ -137,7 +137,7 @@ namespace Orchid.RevitProject.Elements
       return result;
     }
 
-    public static List<Element> ByParameter(List<Element> element, string ruleType, string parameterName, object value)
+    public static List<Revit.Elements.Element> ByParameter(List<Revit.Elements.Element> element, string ruleType, string parameterName, object value)
     {
       IEnumerable<bool> booleans = null;
 

@@ -15,7 +15,7 @@ namespace Orchid.RevitProject.Elements
     /// Query if floor type is foundation slab.
     /// </summary>
     [NodeCategory("Query")]
-    public static bool IsFoundationSlab(Element FloorType)
+    public static bool IsFoundationSlab(Revit.Elements.Element FloorType)
     {
       var internalFloorType = FloorType.InternalElement as Autodesk.Revit.DB.FloorType;
       return internalFloorType.IsFoundationSlab;
@@ -26,7 +26,7 @@ namespace Orchid.RevitProject.Elements
     ///  that this floor type uses for graphical (Coarse and partial medium) detail level display.
     /// </summary>
     [NodeCategory("Query")]
-    public static Element StructuralMaterial(Element FloorType)
+    public static Revit.Elements.Element StructuralMaterial(Revit.Elements.Element FloorType)
     {
       var internalFloorType = FloorType.InternalElement as Autodesk.Revit.DB.FloorType;
       return internalFloorType.StructuralMaterialId.ToDynamoType();

@@ -19,8 +19,8 @@ namespace Orchid.RevitProject.Elements
 
         internal static IReadOnlyList<Type> types = new List<Type>()
         {
-            typeof(WallType),
-            typeof(FloorType),
+            typeof(Autodesk.Revit.DB.WallType),
+            typeof(Autodesk.Revit.DB.FloorType),
             typeof(RoofType),
             typeof(CeilingType),
             typeof(StairsType),
@@ -31,7 +31,7 @@ namespace Orchid.RevitProject.Elements
         /// </summary>
         /// <param name="element"></param>
         /// <returns>Object</returns>
-        internal static object VerifyType(Element element)
+        internal static object VerifyType(Autodesk.Revit.DB.Element element)
         {
             Type castType = element.GetType();
             if (!types.Contains(castType)) throw new Exception(OrchidBase.InvalidType);

@@ -94,7 +94,7 @@ namespace Orchid.RevitProject.Elements
             var doc = Document.InitProjectDocument(document);
 
             IEnumerable<Category> materialCategories = ElementServices.MaterialCategories(doc);
-            IEnumerable<Element> elementTypes = ElementServices.ElementTypesByCategory(doc, materialCategories);
+            IEnumerable<Autodesk.Revit.DB.Element> elementTypes = ElementServices.ElementTypesByCategory(doc, materialCategories);
 
             var (d0, d1) = ElementServices.ElementGrouping(elementTypes);
 
@@ -134,7 +134,7 @@ namespace Orchid.RevitProject.Elements
                 categories = doc.Settings.Categories.OfType<Category>();
             }
 
-            IEnumerable<Element> elementTypes = ElementServices.ElementTypesByCategory(doc, categories);
+            IEnumerable<Autodesk.Revit.DB.Element> elementTypes = ElementServices.ElementTypesByCategory(doc, categories);
 
             var (d0, d1) = ElementServices.ElementGrouping(elementTypes);
 
@@ -195,7 +195,7 @@ namespace Orchid.RevitProject.Elements
             if (categoryType == null)
             {
                 IEnumerable<Category> categories = doc.Settings.Categories.OfType<Category>();
-                IEnumerable<Element> elementTypes = ElementServices.ElementTypesByCategory(doc, categories);
+                IEnumerable<Autodesk.Revit.DB.Element> elementTypes = ElementServices.ElementTypesByCategory(doc, categories);
 
                 var (elementNames, categoryTypeNames, keepValues) = ElementServices.ElementTypeGrouping(elementTypes);
 
@@ -208,7 +208,7 @@ namespace Orchid.RevitProject.Elements
                 IEnumerable<Category> categories = doc.Settings.Categories.OfType<Category>()
                     .Where(x => categoryType == x.CategoryType.ToString());
 
-                IEnumerable<Element> elementTypes = ElementServices.ElementTypesByCategory(doc, categories);
+                IEnumerable<Autodesk.Revit.DB.Element> elementTypes = ElementServices.ElementTypesByCategory(doc, categories);
 
                 var (elementNames, categoryTypeNames) = ElementServices.ElementGrouping(elementTypes);
 

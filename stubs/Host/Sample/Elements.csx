@@ -1,0 +1,89 @@
+// Elements: queries, edits, clashes, filters, walls, curtain panels and layered types, on Elements.json.
+using Orchid.RevitProject.Elements;
+using RN = Revit.Elements;
+
+// A node that fails shows its message as Dynamo shows a node's warning.
+object Warn(Func<object> node) { try { return node(); } catch (Exception e) { return "Warning: " + (e.InnerException ?? e).Message; } }
+
+var wall = Element.ById(401);
+var wallWest = Element.ById(402);
+var wallCross = Element.ById(403);
+var door = Element.ById(411);
+var level1 = Element.ById(311);
+
+// 1. Element queries
+Watch(Element.ClassOf(new List<object> { wall, door, level1 }, typeof(Autodesk.Revit.DB.Wall), true));
+Watch(Element.TypeOf(new List<object> { wall, door }, typeof(Autodesk.Revit.DB.FamilyInstance), true));
+Watch(Element.OfClass(null, typeof(Autodesk.Revit.DB.FloorType)));
+Watch(Element.OfType(null, typeof(Autodesk.Revit.DB.Phase)));
+Watch(Element.ByName("Footing 600"));
+Watch(Warn(() => Element.ByName("No such thing")));
+Watch(Element.NameById(212));
+Watch(Warn(() => Element.NameById(99999)));
+Watch(Element.FamilyName(wall));
+Watch(Element.ModelElement(null, true));
+Watch(Element.HasMaterial(null, true));
+Watch(Element.ByCategory(null, new List<RN.Category> { RN.Category.ByName("Doors") }, true));
+Watch(Element.ByCategory(RN.Category.ByName("Walls"), false));
+Watch(Element.ByCategoryType(null, "Model", true));
+Watch(Element.ByLevel(level1, null, false, true));
+Watch(Element.ByFamily((RN.Family)Element.ById(232)));
+Watch(Element.Info(wall));
+Watch(Element.ElementType(door));
+Watch(Element.HasLocation(wall));
+Watch(Element.HasLocation(level1));
+Watch(Element.OwnerView(Element.ById(801)));
+Watch(Element.OwnerViewType(Element.ById(801)));
+Watch(Element.IsPinned(wallWest));
+Watch(Element.IsPinned(wallCross));
+Watch(Element.IsGroupMember(wallCross));
+Watch(Element.GetGroup(wallCross));
+Watch(Element.GetGroup(wall));
+Watch(Element.IsValid(wall));
+Watch(Element.Valid(new List<RN.Element> { wall, door }, true));
+Watch(Element.CanBeHost(wall));
+Watch(Element.CanBeHost(door));
+Watch(Element.GetPhase(wall));
+Watch(Element.GetPhase(level1));
+Watch(Element.GetWorkset(wall, false));
+Watch(Element.GetDesignOption(wallCross));
+Watch(Element.HasDesignOption(wall));
+Watch(Element.IsCopyMonitored(wallCross));
+Watch(Element.PhaseByName("Existing"));
+Watch(Element.GetLinePattern());
+Watch(Element.Reference(wall));
+Watch(Element.ReferenceType());
+Watch(Element.ReferenceTypeByName("REFERENCE_TYPE_SURFACE"));
+Watch(Element.GetTag(door, (RN.Views.View)Element.ById(351), true));
+Watch(Element.ToRevitType(wall));
+Watch(Element.ToDynamoType(Element.ToRevitType(door)));
+Watch(Element.OrderByPoints(new List<object> { door, Element.ById(601) }, new List<object> { Element.ById(601).GetLocation(), door.GetLocation() }));
+
+// 2. Element edits
+var plan1 = (RN.Views.View)Element.ById(351);
+Watch(Element.SetName(Element.ById(212), "Footing 800"));
+Watch(Element.RoomBounding(wall, false).GetParameterValueByName("Room Bounding"));
+Watch(Element.RoomBounding(level1, true));
+Watch((((RN.Element)Element.CopyToLocation(new List<RN.Element> { wallCross }, Autodesk.DesignScript.Geometry.Point.ByCoordinates(0, 3048, 0), true)).GetLocation() as Autodesk.DesignScript.Geometry.Line).StartPoint);
+Watch(Element.CopyToLocation(new List<RN.Element> { wallCross, door }, Autodesk.DesignScript.Geometry.Vector.ByCoordinates(0, 0, 1), true));
+Watch((((RN.Element)Element.CopyToLevel(new List<RN.Element> { wall }, (RN.Level)Element.ById(312), true)).GetLocation() as Autodesk.DesignScript.Geometry.Line).StartPoint);
+Watch((Element.Move(new List<RN.Element> { wallCross }, Autodesk.DesignScript.Geometry.Point.ByCoordinates(1000, 0, 0))[0].GetLocation() as Autodesk.DesignScript.Geometry.Line).StartPoint);
+Watch(Element.Rotate(new List<RN.Element> { door }, Autodesk.DesignScript.Geometry.Point.ByCoordinates(0, 0, 0), 90)[0].GetLocation());
+Watch(Element.MoveTagToLocation(door, plan1, false));
+Watch(((Autodesk.Revit.DB.IndependentTag)Element.ById(801).InternalElement).TagHeadPosition);
+Watch(((Autodesk.Revit.DB.IndependentTag)Element.ById(801).InternalElement).HasLeader);
+Watch(Element.Pin(new List<RN.Element> { wall, door }).Select(x => x.InternalElement.Pinned));
+Watch(Element.UnPin(new List<RN.Element> { wall }).Select(x => x.InternalElement.Pinned));
+Watch(Element.SetPhase(new List<RN.Element> { wall, door }, Element.PhaseByName("Existing"), Element.PhaseByName("New Construction")).Select(x => Element.GetPhase(x)));
+Watch(Element.SetWorkset(door, Orchid.RevitProject.Common.Workset.ByName("Interior")));
+Watch(Element.GetWorkset(door, true));
+Watch(Element.CopyMonitorInstance(wallCross));
+Watch(Element.CopyMonitorInstance(wall));
+RevitServices.Persistence.DocumentManager.Instance.CurrentUIApplication.Application.Username = "anna";
+Watch(Element.Relinquish(new List<object> { 1 }));
+Watch(Element.Info(wall));
+Watch(Element.Delete(new List<RN.Element> { Element.ById(406), wallWest }));
+Watch(Element.ById(405));
+Watch(Element.IsValid(wallWest));
+Watch(Element.Valid(new List<RN.Element> { wallWest, wall }, true));
+Watch(Element.Delete(new List<RN.Element> { wallWest, (RN.Element)Element.CopyToLocation(new List<RN.Element> { door }, Autodesk.DesignScript.Geometry.Point.ByCoordinates(0, 0, 0), true) }));
