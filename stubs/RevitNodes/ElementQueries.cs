@@ -11,11 +11,11 @@ namespace Revit.Elements
         /// <summary>The element's type, or null.</summary>
         public Element ElementType => InternalElement.Document.GetElement(InternalElement.GetTypeId()).ToDSType(true);
 
-        /// <summary>The value of the parameter of that name: text, integer, an element, or a number in the document's display units.</summary>
+        /// <summary>The value of the parameter of that name: text, integer, an element, or a number in the document's display units; empty text when there is no such parameter or it has no value.</summary>
         public object GetParameterValueByName(string parameterName)
         {
             var parameter = InternalElement.LookupParameter(parameterName);
-            if (parameter == null) return null;
+            if (parameter == null || !parameter.HasValue) return string.Empty;
             switch (parameter.StorageType)
             {
                 case DB.StorageType.String: return parameter.AsString();

@@ -58,7 +58,7 @@ namespace Orchid.RevitProject.Elements
     {
       var rule = ProjectServices.RuleString(ruleType);
 
-      var dynValue = System.Convert.ChangeType(value, value.GetType());
+      dynamic dynValue = System.Convert.ChangeType(value, value.GetType());
 
       switch (rule)
       {

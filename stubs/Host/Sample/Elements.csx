@@ -59,6 +59,48 @@ Watch(Element.ToRevitType(wall));
 Watch(Element.ToDynamoType(Element.ToRevitType(door)));
 Watch(Element.OrderByPoints(new List<object> { door, Element.ById(601) }, new List<object> { Element.ById(601).GetLocation(), door.GetLocation() }));
 
+// 3. Element solids and clashes
+Watch(((Autodesk.DesignScript.Geometry.Solid)Element.Solid(wall, true)).Faces.Length);
+Watch(Orchid.Geometry.OcSolid.Volumne((Orchid.Geometry.OcSolid)Element.OcSolid(wall, true)));
+Watch(Element.Intersect(wall, true));
+Watch(Element.Intersect(wall, new List<RN.Element> { door, Element.ById(404) }, true));
+Watch(Element.IntersectCategory(wall, new List<RN.Category> { RN.Category.ByName("Doors") }, true));
+Watch(Element.IntersectCategory(wall, null, false));
+Watch(Element.DoesIntersectOther(Element.ById(404)));
+Watch(Element.DoesIntersect(wall, new List<RN.Element> { door }));
+Watch(Warn(() => Element.Intersect(wall, new List<RN.Element>(), true)));
+
+// 4. Assemblies, floor types and element filters
+Watch(Assembly.Members(Element.ById(901), true));
+Watch(FloorType.IsFoundationSlab(Element.ById(212)));
+Watch(FloorType.IsFoundationSlab(Element.ById(211)));
+Watch(FloorType.StructuralMaterial(Element.ById(211)));
+var some = new List<RN.Element> { wall, door, Element.ById(404), Element.ById(601) };
+Watch(Filter.ByName(some, "BeginsWith", "ext"));
+Watch(Filter.ByName(some, "!=", "Exterior 300"));
+Watch(Warn(() => Filter.ByName(some, "Between", "a")));
+Watch(Filter.ByCategory(some, "Equals", "Doors"));
+Watch(Filter.ByCategory(some, "NotEquals", RN.Category.ByName("Walls")));
+Watch(Filter.ByParameter(some, "Contains", "Comments", "nor"));
+Watch(Filter.ByParameter(new List<RN.Element> { wall, wallCross, Element.ById(404) }, ">=", "Room Bounding", 1));
+Watch(Filter.ByParameter(new List<RN.Element> { wall, wallCross, Element.ById(404) }, "Equals", "Room Bounding", 0));
+
+// 5. Selection and class lookup
+Watch(Selection.ElementHasMaterial(null, true)["d1"]);
+Watch(Selection.ElementTypeHasMaterial(null, true)["d1"]);
+Watch(Selection.ElementByCategory(null, new List<RN.Category> { RN.Category.ByName("Doors") }, true));
+Watch(Selection.ElementTypeByCategory(null, new List<RN.Category> { RN.Category.ByName("Floors") }, true));
+Watch(Selection.ElementByCategoryType(null, "Model", true)["d1"]);
+Watch(Selection.ElementTypeByCategoryType(null, "Model", true)["d1"]);
+Watch(Selection.ElementByLevel(Element.ById(312), new List<string> { "Model" }, false, true));
+Watch(Selection.ModelElement(null, true)["d1"]);
+Watch(Selection.ElementByFamily((RN.Family)Element.ById(242)));
+Watch(Class.ByName("WallType"));
+Watch(Class.Name(Class.ByName("FloorType")));
+Watch(Warn(() => Class.ByName("NoSuchClass")));
+Watch(Types.ByName("AssemblyInstance"));
+Watch(Types.Name(typeof(string)));
+
 // 2. Element edits
 var plan1 = (RN.Views.View)Element.ById(351);
 Watch(Element.SetName(Element.ById(212), "Footing 800"));
