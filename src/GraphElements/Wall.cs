@@ -32,8 +32,8 @@ namespace Orchid.RevitProject.Elements
                 .OfType<CTG.Wall>()
                 .Select(x => x.StackedWallOwnerId)
                 .Where(x => x != ElementId.InvalidElementId)
-                .Select(x => Orchid.Internals.Convert.ToDynamoType(x))
-                .Distinct();
+                .Distinct()
+                .Select(x => Orchid.Internals.Convert.ToDynamoType(x));
             return condense ? Orchid.Internals.Services.SingleOrSeveral(walls) : walls.ToList();
         }
 

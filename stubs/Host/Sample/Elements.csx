@@ -101,6 +101,52 @@ Watch(Warn(() => Class.ByName("NoSuchClass")));
 Watch(Types.ByName("AssemblyInstance"));
 Watch(Types.Name(typeof(string)));
 
+// 6. Walls and wall types
+Watch(Orchid.RevitProject.Elements.Wall.StackedWalls(true));
+Watch(Orchid.RevitProject.Elements.Wall.IsFlipped((RN.Wall)wallWest));
+Watch(Orchid.RevitProject.Elements.Wall.Flipped(new List<RN.Wall> { (RN.Wall)wall, (RN.Wall)wallWest, (RN.Wall)wallCross }));
+Watch(Orchid.RevitProject.Elements.Wall.Orientation((RN.Wall)wall));
+Watch(Orchid.RevitProject.Elements.Wall.Orientation((RN.Wall)wallWest));
+Watch(Orchid.RevitProject.Elements.WallType.Function(Element.ById(201)));
+Watch(Orchid.RevitProject.Elements.WallType.Kind(Element.ById(202)));
+Watch(Orchid.RevitProject.Elements.WallType.Width(Element.ById(201)));
+Watch(Orchid.RevitProject.Elements.WallType.Width(Element.ById(203)));
+
+// 7. Curtain panels
+Watch(CurtainPanel.InDocument(true));
+Watch(CurtainPanel.FamilyInstances(true));
+Watch(CurtainPanel.Doors(true));
+Watch(CurtainPanel.Windows(true));
+Watch(CurtainPanel.Walls(true));
+
+// 8. Compound layers of system family types
+var wallType = Element.ById(201);
+var concrete = Element.ById(701);
+var plaster = Element.ById(702);
+Watch(SystemFamilyType.ThermalProperties(wallType));
+Watch(SystemFamilyType.GetCompoundLayerMaterial(wallType));
+Watch(SystemFamilyType.GetCompoundLayerWidth(wallType));
+Watch(Warn(() => SystemFamilyType.GetCompoundLayerWidth(Element.ById(231))));
+SystemFamilyType.CreateCompoundLayer(wallType, new List<string> { "Insulation", "Finish1" }, new List<RN.Element> { Element.ById(703), plaster },
+    new List<double> { 100, 10 }, new List<bool> { true, true }, new List<bool> { false, false }, new List<bool> { false, false },
+    new List<string> { "Exterior", "Exterior" }, new List<int> { 1, 0 });
+Watch(SystemFamilyType.GetCompoundLayerMaterial(wallType));
+Watch(SystemFamilyType.GetCompoundLayerWidth(wallType));
+SystemFamilyType.SetCompoundLayerMaterial(wallType, new List<RN.Element> { concrete }, new List<int> { 0 });
+SystemFamilyType.SetCompoundLayerWidth(wallType, new List<double> { 250 }, new List<int> { 3 });
+Watch(SystemFamilyType.GetCompoundLayerMaterial(wallType));
+Watch(SystemFamilyType.GetCompoundLayerWidth(wallType));
+SystemFamilyType.SetCompoundLayerWrapping(wallType, new List<bool> { false, true }, new List<int> { 0, 4 });
+SystemFamilyType.SetCompoundLayerVariable(wallType, new List<bool> { true }, new List<int> { 3 });
+SystemFamilyType.SetCompoundLayerStructural(wallType, new List<bool> { true }, new List<int> { 3 });
+var structure = ((Autodesk.Revit.DB.WallType)wallType.InternalElement).GetCompoundStructure();
+Watch(new List<object> { structure.Wrapping, structure.VariableLayerIndex, structure.StructuralMaterialIndex, structure.GetFirstCoreLayerIndex(), structure.GetLastCoreLayerIndex() });
+SystemFamilyType.DeleteCompoundLayer(wallType, new List<int> { 0, 1 });
+Watch(SystemFamilyType.GetCompoundLayerMaterial(wallType));
+Watch(SystemFamilyType.GetCompoundLayerWidth(wallType));
+Watch(Orchid.RevitProject.Elements.WallType.Width(wallType));
+Watch(SystemFamilyType.GetCompoundLayerWidth(Element.ById(211)));
+
 // 2. Element edits
 var plan1 = (RN.Views.View)Element.ById(351);
 Watch(Element.SetName(Element.ById(212), "Footing 800"));

@@ -216,7 +216,7 @@ namespace Orchid.RevitProject.Elements
             var inA = compoundStructure.GetNumberOfShellLayers(ShellLayerType.Exterior);
             var inB = compoundStructure.GetNumberOfShellLayers(ShellLayerType.Interior);
 
-            foreach (var i in index)
+            foreach (var i in index.OrderByDescending(x => x))
             {
                 participation.RemoveAt(i);
                 compoundStructure.DeleteLayer(i);
