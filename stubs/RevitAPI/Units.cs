@@ -59,6 +59,7 @@ namespace Autodesk.Revit.DB
             { UnitTypeId.SquareMeters, MetersPerFoot * MetersPerFoot },
             { UnitTypeId.CubicFeet, 1 },
             { UnitTypeId.CubicMeters, MetersPerFoot * MetersPerFoot * MetersPerFoot },
+            { UnitTypeId.General, 1 },
             // Thermal mass: internally kg·ft²/(s²·K); one kJ/K is 1000 J/K, one BTU/°F is 1899.1005 J/K.
             { UnitTypeId.KilojoulesPerKelvin, MetersPerFoot * MetersPerFoot / 1000 },
             { UnitTypeId.BritishThermalUnitsPerDegreeFahrenheit, MetersPerFoot * MetersPerFoot / 1899.1005 }
@@ -95,7 +96,8 @@ namespace Autodesk.Revit.DB
             };
         }
 
-        public FormatOptions GetFormatOptions(ForgeTypeId specTypeId) => new FormatOptions(units[specTypeId]);
+        /// <summary>A spec the stand-in knows no measure of (a built-in parameter's) is shown as a plain number.</summary>
+        public FormatOptions GetFormatOptions(ForgeTypeId specTypeId) => new FormatOptions(units.TryGetValue(specTypeId, out var unit) ? unit : UnitTypeId.General);
     }
 
     /// <summary>A parameter's definition: its name and its spec.</summary>
