@@ -39,8 +39,7 @@ namespace Autodesk.Revit.DB
                 [BuiltInCategory.OST_GenericModel] = (CategoryType.Model, true, true, true),
                 [BuiltInCategory.OST_CurtainWallPanels] = (CategoryType.Model, true, true, true),
                 [BuiltInCategory.OST_Assemblies] = (CategoryType.Model, true, false, false),
-                [BuiltInCategory.OST_Materials] = (CategoryType.Internal, true, false, false),
-                [BuiltInCategory.OST_WallTags] = (CategoryType.Annotation, true, false, false)
+                [BuiltInCategory.OST_Materials] = (CategoryType.Internal, true, false, false)
             };
 
         internal Category(ElementId id, string name, Category parent)

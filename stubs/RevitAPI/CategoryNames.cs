@@ -25,8 +25,7 @@ namespace Autodesk.Revit.DB
             [BuiltInCategory.OST_CableTray] = "Cable Trays",
             [BuiltInCategory.OST_Conduit] = "Conduits",
             [BuiltInCategory.OST_Rebar] = "Structural Rebar",
-            [BuiltInCategory.OST_CurtainWallPanels] = "Curtain Panels",
-            [BuiltInCategory.OST_WallTags] = "Wall Tags"
+            [BuiltInCategory.OST_CurtainWallPanels] = "Curtain Panels"
         };
     }
 }

@@ -67,8 +67,7 @@ namespace Autodesk.Revit.DB
         OST_Rebar = -2009000,
         OST_CurtainWallPanels = -2000170,
         OST_Assemblies = -2000267,
-        OST_Materials = -2000700,
-        OST_WallTags = -2005020
+        OST_Materials = -2000700
     }
 
     public partial class Category
