@@ -19,6 +19,15 @@ namespace Autodesk.Revit.DB
         VIEW_PHASE,
         VIEWPORT_SHEET_NUMBER,
         DEFAULT_VIEW_TEMPLATE,
+        RBS_CABLETRAY_HEIGHT_PARAM,
+        RBS_CABLETRAY_WIDTH_PARAM,
+        RBS_CONDUIT_DIAMETER_PARAM,
+        RBS_CURVE_DIAMETER_PARAM,
+        RBS_CURVE_HEIGHT_PARAM,
+        RBS_CURVE_WIDTH_PARAM,
+        RBS_PIPE_DIAMETER_PARAM,
+        RBS_DUCT_SYSTEM_TYPE_PARAM,
+        RBS_PIPING_SYSTEM_TYPE_PARAM,
         PHASE_CREATED,
         PHASE_DEMOLISHED,
         ELEM_PARTITION_PARAM,
@@ -40,7 +49,7 @@ namespace Autodesk.Revit.DB
         private ParameterElement ParameterElement => Element?.Document?.Elements.Values.OfType<ParameterElement>().FirstOrDefault(x => x.Name == Name);
 
         /// <summary>The definition of the project, shared or global parameter of this name, else a built-in one.</summary>
-        public Definition Definition => ParameterElement?.GetDefinition() ?? new InternalDefinition(Name, new ForgeTypeId(string.Empty))
+        public Definition Definition => ParameterElement?.GetDefinition() ?? new InternalDefinition(Name, BuiltInSpecs.Of(Name))
         {
             Id = Enum.TryParse(Name, out BuiltInParameter builtIn) && builtIn != BuiltInParameter.INVALID ? new ElementId((long)builtIn) : ElementId.InvalidElementId
         };
