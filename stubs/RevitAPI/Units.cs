@@ -25,6 +25,7 @@ namespace Autodesk.Revit.DB
         public static ForgeTypeId Length => new ForgeTypeId("autodesk.spec.aec:length-2.0.0");
         public static ForgeTypeId Area => new ForgeTypeId("autodesk.spec.aec:area-2.0.0");
         public static ForgeTypeId Volume => new ForgeTypeId("autodesk.spec.aec:volume-2.0.0");
+        public static ForgeTypeId MassDensity => new ForgeTypeId("autodesk.spec.aec:massDensity-2.0.0");
     }
 
     public static partial class GroupTypeId
@@ -43,6 +44,8 @@ namespace Autodesk.Revit.DB
         public static ForgeTypeId SquareMeters => new ForgeTypeId("autodesk.unit.unit:squareMeters-1.0.1");
         public static ForgeTypeId CubicFeet => new ForgeTypeId("autodesk.unit.unit:cubicFeet-1.0.1");
         public static ForgeTypeId CubicMeters => new ForgeTypeId("autodesk.unit.unit:cubicMeters-1.0.1");
+        public static ForgeTypeId KilogramsPerCubicMeter => new ForgeTypeId("autodesk.unit.unit:kilogramsPerCubicMeter-1.0.1");
+        public static ForgeTypeId PoundsMassPerCubicFoot => new ForgeTypeId("autodesk.unit.unit:poundsMassPerCubicFoot-1.0.1");
     }
 
     public static partial class UnitUtils
@@ -62,7 +65,10 @@ namespace Autodesk.Revit.DB
             { UnitTypeId.General, 1 },
             // Thermal mass: internally kg·ft²/(s²·K); one kJ/K is 1000 J/K, one BTU/°F is 1899.1005 J/K.
             { UnitTypeId.KilojoulesPerKelvin, MetersPerFoot * MetersPerFoot / 1000 },
-            { UnitTypeId.BritishThermalUnitsPerDegreeFahrenheit, MetersPerFoot * MetersPerFoot / 1899.1005 }
+            { UnitTypeId.BritishThermalUnitsPerDegreeFahrenheit, MetersPerFoot * MetersPerFoot / 1899.1005 },
+            // Mass density is kept in kg/ft³.
+            { UnitTypeId.KilogramsPerCubicMeter, 1 / (MetersPerFoot * MetersPerFoot * MetersPerFoot) },
+            { UnitTypeId.PoundsMassPerCubicFoot, 1 / 0.45359237 }
         };
 
         public static double ConvertToInternalUnits(double value, ForgeTypeId unitTypeId) => value / PerInternal[unitTypeId];
@@ -92,7 +98,8 @@ namespace Autodesk.Revit.DB
                 { SpecTypeId.Length, metric ? UnitTypeId.Millimeters : UnitTypeId.Feet },
                 { SpecTypeId.Area, metric ? UnitTypeId.SquareMeters : UnitTypeId.SquareFeet },
                 { SpecTypeId.Volume, metric ? UnitTypeId.CubicMeters : UnitTypeId.CubicFeet },
-                { SpecTypeId.ThermalMass, metric ? UnitTypeId.KilojoulesPerKelvin : UnitTypeId.BritishThermalUnitsPerDegreeFahrenheit }
+                { SpecTypeId.ThermalMass, metric ? UnitTypeId.KilojoulesPerKelvin : UnitTypeId.BritishThermalUnitsPerDegreeFahrenheit },
+                { SpecTypeId.MassDensity, metric ? UnitTypeId.KilogramsPerCubicMeter : UnitTypeId.PoundsMassPerCubicFoot }
             };
         }
 

@@ -79,8 +79,6 @@ namespace Autodesk.Revit.DB
 
         public static XYZ BasisZ => new XYZ(0, 0, 1);
 
-        public XYZ Subtract(XYZ source) => this - source;
-
         public XYZ Negate() => new XYZ(-X, -Y, -Z);
     }
 

@@ -138,7 +138,7 @@ namespace Orchid.RevitProject.Elements
 
             foreach (var mat in material)
             {
-                var materialElement = mat.InternalElement as Material;
+                var materialElement = mat.InternalElement as Autodesk.Revit.DB.Material;
 
                 var thi = thickness[i0];
 
@@ -307,7 +307,7 @@ namespace Orchid.RevitProject.Elements
 
             foreach (var mat in material)
             {
-                var materialElement = mat.InternalElement as Material;
+                var materialElement = mat.InternalElement as Autodesk.Revit.DB.Material;
 
                 compoundStructure.SetMaterialId(index[i], materialElement.Id);
                 i++;
