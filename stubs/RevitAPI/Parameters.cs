@@ -28,7 +28,14 @@ namespace Autodesk.Revit.DB
         RBS_PIPE_DIAMETER_PARAM,
         RBS_DUCT_SYSTEM_TYPE_PARAM,
         RBS_PIPING_SYSTEM_TYPE_PARAM,
-        PROPERTY_SET_ANALYSIS_TYPE_PARAM
+        PROPERTY_SET_ANALYSIS_TYPE_PARAM,
+        PHASE_CREATED,
+        PHASE_DEMOLISHED,
+        ELEM_PARTITION_PARAM,
+        LEADER_LINE,
+        WALL_BASE_CONSTRAINT,
+        FAMILY_LEVEL_PARAM,
+        LEVEL_PARAM
     }
 
     public partial class Element

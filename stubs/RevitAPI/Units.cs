@@ -63,6 +63,9 @@ namespace Autodesk.Revit.DB
             { UnitTypeId.CubicFeet, 1 },
             { UnitTypeId.CubicMeters, MetersPerFoot * MetersPerFoot * MetersPerFoot },
             { UnitTypeId.General, 1 },
+            // Thermal mass: internally kg·ft²/(s²·K); one kJ/K is 1000 J/K, one BTU/°F is 1899.1005 J/K.
+            { UnitTypeId.KilojoulesPerKelvin, MetersPerFoot * MetersPerFoot / 1000 },
+            { UnitTypeId.BritishThermalUnitsPerDegreeFahrenheit, MetersPerFoot * MetersPerFoot / 1899.1005 },
             // Mass density is kept in kg/ft³.
             { UnitTypeId.KilogramsPerCubicMeter, 1 / (MetersPerFoot * MetersPerFoot * MetersPerFoot) },
             { UnitTypeId.PoundsMassPerCubicFoot, 1 / 0.45359237 }
@@ -95,6 +98,7 @@ namespace Autodesk.Revit.DB
                 { SpecTypeId.Length, metric ? UnitTypeId.Millimeters : UnitTypeId.Feet },
                 { SpecTypeId.Area, metric ? UnitTypeId.SquareMeters : UnitTypeId.SquareFeet },
                 { SpecTypeId.Volume, metric ? UnitTypeId.CubicMeters : UnitTypeId.CubicFeet },
+                { SpecTypeId.ThermalMass, metric ? UnitTypeId.KilojoulesPerKelvin : UnitTypeId.BritishThermalUnitsPerDegreeFahrenheit },
                 { SpecTypeId.MassDensity, metric ? UnitTypeId.KilogramsPerCubicMeter : UnitTypeId.PoundsMassPerCubicFoot }
             };
         }
