@@ -71,7 +71,7 @@ namespace Orchid.RevitFamily
             /// After R23, this was throwing a "Argument exception" when failing
              try
             {
-                FamilyParameter parameter = document.FamilyManager.get_Parameter(parameterName);
+                Autodesk.Revit.DB.FamilyParameter parameter = document.FamilyManager.get_Parameter(parameterName);
                 document.FamilyManager.SetFormula(parameter, value);
             }
             catch (Autodesk.Revit.Exceptions.ArgumentNullException)
@@ -104,7 +104,7 @@ namespace Orchid.RevitFamily
             bool result = false;
             try
             {
-                FamilyParameter parameter = document.FamilyManager.get_Parameter(parameterName);
+                Autodesk.Revit.DB.FamilyParameter parameter = document.FamilyManager.get_Parameter(parameterName);
                 document.FamilyManager.SetFormula(parameter, null);
                 result = true;
             }

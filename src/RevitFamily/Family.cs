@@ -86,7 +86,7 @@ namespace Orchid.RevitFamily
         public static Revit.Elements.Family Load(Revit.Elements.Family family)
         {
             var doc = FamilyDocument.InitFamilyDocument();
-            var _family = family.InternalElement as Autodesk.Revit.DB.FamilySymbol;
+            var _family = family.InternalElement as Autodesk.Revit.DB.Family;
             Services.KillTransactionManager();
             _family.Document.LoadFamily(doc, new Internals.FamilyOption());
             return family;

@@ -34,8 +34,12 @@ namespace Autodesk.Revit.DB
     {
         INVALID = -1,
         OST_Walls = -2000011,
+        OST_Doors = -2000023,
         OST_Lines = -2000051,
+        OST_Furniture = -2000080,
+        OST_GenericModel = -2000151,
         OST_Levels = -2000240,
+        OST_Dimensions = -2000260,
         OST_ImportObjectStyles = -2000947,
         OST_LightingFixtures = -2001120
     }

@@ -218,6 +218,7 @@ namespace Autodesk.Revit.DB
             var type = new FamilyType { Name = typeName };
             document.Add(type);
             foreach (var p in CurrentType?.ParameterTable.Values.ToList() ?? new List<Parameter>()) type.SetParameter(p.Name, p.StorageType, p.Value);
+            type.TakeLightOf(CurrentType);
             return currentType = type;
         }
 
@@ -365,6 +366,7 @@ namespace Autodesk.Revit.DB
         PG_GEOMETRY,
         PG_GRAPHICS,
         PG_IDENTITY_DATA,
+        PG_IFC,
         PG_LIGHT_PHOTOMETRICS,
         PG_MATERIALS,
         PG_MECHANICAL,

@@ -555,7 +555,7 @@ namespace Orchid.RevitFamily
             VerifyIsFamily(document);
 
             // Convert BIP Path into Full Path
-            file = Environment.ExpandEnvironmentVariables(file);
+            if (file != null) file = Environment.ExpandEnvironmentVariables(file);
 
             // Transaction
             Services.TransactionEnsure(document, transactionName);

@@ -1215,12 +1215,12 @@ namespace Orchid.RevitFamily
                 else if (_style == RevitProject.Elements.InitialIntensity.Illuminance)
                 {
                     var distance = valueB * Specimens.ToInternalUnits("Length", ConvertBy.SpecType);
-                    var _ill = new InitialIlluminanceIntensity(valueA, distance);
+                    var _ill = new InitialIlluminanceIntensity(distance, valueA);
                     lt.SetInitialIntensity(_ill);
                 }
                 else
                 {
-                    var _watt = new InitialWattageIntensity(valueA, valueB);
+                    var _watt = new InitialWattageIntensity(valueB, valueA);
                     lt.SetInitialIntensity(_watt);
                 }
             }

@@ -12,7 +12,6 @@ using Revit.Elements.Views;
 
 using Orchid.Internals;
 using Orchid.RevitProject.Datums;
-using Orchid.Utilities;
 
 using Element = Revit.Elements.Element;
 using View = Revit.Elements.Views.View;

@@ -59,7 +59,7 @@ namespace Orchid.RevitFamily
                 _family,
                 parameterName,
                 groupName,
-                8,
+                _type,
                 _group,
                 tooltip,
                 instance,

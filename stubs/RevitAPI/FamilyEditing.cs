@@ -1,0 +1,49 @@
+// Stand-in for Revit's family editing: family parameter formulas (the text kept on its family parameter, not evaluated),
+// the parameter groups family parameters go in, and a new family type taking the light of the type it is made from.
+namespace Autodesk.Revit.DB
+{
+    public partial class FamilyParameter
+    {
+        /// <summary>The parameter's formula; null when it has none.</summary>
+        public string Formula { get; set; }
+    }
+
+    public partial class FamilyManager
+    {
+        /// <summary>Sets the parameter's formula; null or empty removes it.</summary>
+        public void SetFormula(FamilyParameter familyParameter, string formula)
+        {
+            if (familyParameter == null) throw new Autodesk.Revit.Exceptions.ArgumentNullException(nameof(familyParameter));
+            if (familyParameter.IsReporting && !string.IsNullOrEmpty(formula))
+                throw new Autodesk.Revit.Exceptions.InvalidOperationException($"The reporting parameter \"{familyParameter.Name}\" cannot have a formula.");
+            familyParameter.Formula = string.IsNullOrEmpty(formula) ? null : formula;
+        }
+    }
+
+    public static partial class GroupTypeId
+    {
+        public static ForgeTypeId Constraints => new ForgeTypeId("autodesk.parameter.group:constraints-1.0.0");
+        public static ForgeTypeId Geometry => new ForgeTypeId("autodesk.parameter.group:geometry-1.0.0");
+        public static ForgeTypeId Graphics => new ForgeTypeId("autodesk.parameter.group:graphics-1.0.0");
+        public static ForgeTypeId Ifc => new ForgeTypeId("autodesk.parameter.group:ifc-1.0.0");
+        public static ForgeTypeId LightPhotometrics => new ForgeTypeId("autodesk.parameter.group:lightPhotometrics-1.0.0");
+        public static ForgeTypeId Materials => new ForgeTypeId("autodesk.parameter.group:materials-1.0.0");
+    }
+
+    public partial class FamilyType
+    {
+        /// <summary>A new type starts with the photometrics of the type it was made from.</summary>
+        internal void TakeLightOf(FamilyType source)
+        {
+            if (source?.light != null) light = source.light.Copy();
+        }
+    }
+}
+
+namespace Autodesk.Revit.DB.Lighting
+{
+    public partial class LightType
+    {
+        internal LightType Copy() => (LightType)MemberwiseClone();
+    }
+}
