@@ -22,12 +22,7 @@ namespace Autodesk.Revit.DB
 
     public static partial class GroupTypeId
     {
-        public static ForgeTypeId Constraints => new ForgeTypeId("autodesk.parameter.group:constraints-1.0.0");
-        public static ForgeTypeId Geometry => new ForgeTypeId("autodesk.parameter.group:geometry-1.0.0");
-        public static ForgeTypeId Graphics => new ForgeTypeId("autodesk.parameter.group:graphics-1.0.0");
-        public static ForgeTypeId Ifc => new ForgeTypeId("autodesk.parameter.group:ifc-1.0.0");
         public static ForgeTypeId LightPhotometrics => new ForgeTypeId("autodesk.parameter.group:lightPhotometrics-1.0.0");
-        public static ForgeTypeId Materials => new ForgeTypeId("autodesk.parameter.group:materials-1.0.0");
     }
 
     public partial class FamilyType

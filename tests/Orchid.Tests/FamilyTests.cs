@@ -43,7 +43,7 @@ namespace Orchid.Tests
         [Fact]
         public void FamilyDocumentBasics()
         {
-            Assert.Equal("GenericModel", FamilyDocument.GetCategory(null).ToString());
+            Assert.Equal("Generic Models", FamilyDocument.GetCategory(null).ToString());
             FamilyDocument.SetCategory(null, Category.ByName("Furniture"));
             Assert.Equal("Furniture", FamilyDocument.GetCategory(null).ToString());
             Assert.Equal(new[] { "Width", "Count", "Note", "Code" }, Items(FamilyDocument.Parameters(null)).Select(x => ((FamilyParameter)x).Name));
@@ -182,7 +182,7 @@ namespace Orchid.Tests
         {
             var lamps = FamilyType.InDocument();
             Assert.Equal("The family is not a light family.", Assert.Throws<Exception>(() => FamilyParameter.GetLightIntensity(null, lamps)).Message);
-            FamilyDocument.SetCategory(null, Category.ByName("LightingFixtures"));
+            FamilyDocument.SetCategory(null, Category.ByName("Lighting Fixtures"));
 
             // SetLightIntensity takes the values in the order GetLightIntensity gives them back.
             FamilyParameter.SetLightIntensity(null, lamps.Take(1).ToList(), "Wattage", 20, 80);

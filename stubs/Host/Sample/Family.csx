@@ -114,7 +114,7 @@ Watch(FamilyDocument.SharedParameters(null));
 // 8. Lighting photometrics (the family made a lighting fixture first)
 var lamps = Orchid.RevitFamily.FamilyType.InDocument();
 Watch(Warn(() => Orchid.RevitFamily.FamilyParameter.GetLightIntensity(null, lamps)));
-FamilyDocument.SetCategory(null, Category.ByName("LightingFixtures"));
+FamilyDocument.SetCategory(null, Category.ByName("Lighting Fixtures"));
 Watch(Orchid.RevitFamily.FamilyParameter.GetLightIntensity(null, lamps));
 Watch(Orchid.RevitFamily.FamilyParameter.SetLightWattageIntensity(null, lamps.Take(1).ToList(), 10, 100));
 Watch(Orchid.RevitFamily.FamilyParameter.SetLightIntensity(null, lamps.Skip(1).ToList(), "Illuminance", 50, 1000));
