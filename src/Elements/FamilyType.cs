@@ -653,12 +653,12 @@ namespace Orchid.RevitProject.Elements
             else if (initialIntensity == InitialIntensity.Illuminance)
             {
                 valueB *= Specimens.ToInternalUnits("Length", ConvertBy.SpecType);
-                var illuminance = new Autodesk.Revit.DB.Lighting.InitialIlluminanceIntensity(valueA, valueB);
+                var illuminance = new Autodesk.Revit.DB.Lighting.InitialIlluminanceIntensity(valueB, valueA);
                 lightType.SetInitialIntensity(illuminance);
             }
             else
             {
-                var wattage = new Autodesk.Revit.DB.Lighting.InitialWattageIntensity(valueA, valueB);
+                var wattage = new Autodesk.Revit.DB.Lighting.InitialWattageIntensity(valueB, valueA);
                 lightType.SetInitialIntensity(wattage);
             }
 

@@ -141,7 +141,7 @@ namespace Autodesk.Revit.DB
         public double Elevation { get; set; }
     }
 
-    public partial class Wall : Element
+    public partial class Wall : HostObject
     {
         public ElementId LevelId { get; set; }
 

@@ -27,6 +27,9 @@ namespace Autodesk.Revit.DB
         /// <summary>The family's named references (reference planes marked "Is Reference"): name to FamilyInstanceReferenceType name.</summary>
         public Dictionary<string, string> References { get; set; } = new Dictionary<string, string>();
 
+        /// <summary>Where the named references lie: their offset (feet) from the family's origin along their axis (hand, facing or up).</summary>
+        public Dictionary<string, double> ReferenceOffsets { get; set; }
+
         /// <summary>Room calculation point, in the family's coordinates; null when the family has none.</summary>
         public XYZ SpatialElementCalculationPoint { get; set; }
 
@@ -109,7 +112,7 @@ namespace Autodesk.Revit.DB
         public IList<Reference> GetReferences(FamilyInstanceReferenceType referenceType) =>
             (Symbol?.Family?.References ?? new Dictionary<string, string>())
             .Where(r => Enum.Parse<FamilyInstanceReferenceType>(r.Value) == referenceType)
-            .Select(r => new Reference(Id, ElementReferenceType.REFERENCE_TYPE_NONE, r.Key, PlaneOf(referenceType)))
+            .Select(r => new Reference(Id, ElementReferenceType.REFERENCE_TYPE_NONE, r.Key, PlaneOf(referenceType, r.Key)))
             .ToList();
 
         public string GetReferenceName(Reference reference) => reference.ElementId == Id ? reference.Name ?? string.Empty : string.Empty;
@@ -119,14 +122,23 @@ namespace Autodesk.Revit.DB
                 ? Enum.Parse<FamilyInstanceReferenceType>(type)
                 : FamilyInstanceReferenceType.NotAReference;
 
-        // Only the centre references lie at a known place (through the family's origin); the model states no offset for the others.
-        private Plane PlaneOf(FamilyInstanceReferenceType type) => type switch
+        // The centre references lie through the family's origin; the others where the family's ReferenceOffsets put them (else the model states no place).
+        private Plane PlaneOf(FamilyInstanceReferenceType type, string name)
         {
-            FamilyInstanceReferenceType.CenterLeftRight => new Plane(Origin, HandOrientation),
-            FamilyInstanceReferenceType.CenterFrontBack => new Plane(Origin, FacingOrientation),
-            FamilyInstanceReferenceType.CenterElevation => new Plane(Origin, new XYZ(0, 0, 1)),
-            _ => null
-        };
+            double? offset = Symbol?.Family?.ReferenceOffsets?.TryGetValue(name, out var stated) == true ? stated
+                : type is FamilyInstanceReferenceType.CenterLeftRight or FamilyInstanceReferenceType.CenterFrontBack or FamilyInstanceReferenceType.CenterElevation ? 0 : null;
+            if (offset == null) return null;
+            return type switch
+            {
+                FamilyInstanceReferenceType.Left or FamilyInstanceReferenceType.CenterLeftRight or FamilyInstanceReferenceType.Right =>
+                    new Plane(Origin + HandOrientation.Normalize().Multiply(offset.Value), HandOrientation),
+                FamilyInstanceReferenceType.Front or FamilyInstanceReferenceType.CenterFrontBack or FamilyInstanceReferenceType.Back =>
+                    new Plane(Origin + FacingOrientation.Multiply(offset.Value), FacingOrientation),
+                FamilyInstanceReferenceType.Bottom or FamilyInstanceReferenceType.CenterElevation or FamilyInstanceReferenceType.Top =>
+                    new Plane(Origin + new XYZ(0, 0, offset.Value), new XYZ(0, 0, 1)),
+                _ => null
+            };
+        }
     }
 
     public partial class Element
@@ -181,12 +193,14 @@ namespace Autodesk.Revit.DB
                     targetDocument.Add(symbol);
                 }
                 if (!isNew && !overwrite) continue;
+                symbol.TakeLightOf(type);
                 foreach (var parameter in FamilyManager.Parameters.Cast<FamilyParameter>().Where(p => !p.IsInstance))
                 {
                     var value = type.LookupParameter(parameter.Name);
                     if (value != null) symbol.SetParameter(parameter.Name, value.StorageType, value.Value);
                 }
             }
+            if (!string.IsNullOrEmpty(PathName)) family.FileName = PathName;
             return family;
         }
     }
@@ -327,7 +341,7 @@ namespace Autodesk.Revit.DB
         /// <summary>Place in the family's parameter order.</summary>
         internal int Order { get; set; } = int.MaxValue;
 
-        public ParameterSet AssociatedParameters => new ParameterSet(Associated);
+        public ParameterSet AssociatedParameters => new ParameterSet(ResolvedAssociated());
     }
 
     public partial class FamilyParameterSet : IEnumerable

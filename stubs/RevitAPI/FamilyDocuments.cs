@@ -13,6 +13,9 @@ namespace Autodesk.Revit.DB
         /// <summary>In-place families cannot be opened as family documents.</summary>
         public bool IsEditable => !IsInPlace;
 
+        /// <summary>The family's own model file (a family document), relative to the project's model file; loading a family document sets it.</summary>
+        public string FileName { get; set; }
+
         /// <summary>The family's lookup tables: name (the imported file's name without extension) to CSV text.</summary>
         public Dictionary<string, string> SizeTables { get; set; }
     }
@@ -20,14 +23,30 @@ namespace Autodesk.Revit.DB
     public partial class Document
     {
         /// <summary>
-        /// A new family document for a family loaded in this document, made from what the document states: the family's
-        /// name and category, a family type for each of its symbols with their values, and family parameters for the
+        /// A new family document for a family loaded in this document: the family's model file when it names one, else one made
+        /// from what the document states: the family's name and category, a family type for each of its symbols with their values, and family parameters for the
         /// values its symbols (type parameters) and instances (instance parameters) carry.
         /// </summary>
         public Document EditFamily(Family loadedFamily)
         {
             if (loadedFamily == null || loadedFamily.Document != this) throw new Autodesk.Revit.Exceptions.ArgumentException("The family is not in this document.");
             if (!loadedFamily.IsEditable) throw new Autodesk.Revit.Exceptions.ArgumentException("The family is not editable.");
+            var symbols = Elements.Values.OfType<FamilySymbol>().Where(s => s.Family == loadedFamily).ToList();
+            if (!string.IsNullOrEmpty(loadedFamily.FileName))
+            {
+                // The family's own model file, opened afresh; its types take the lights the project's types hold.
+                var opened = ModelFile.Read(Path.Combine(Path.GetDirectoryName(PathName ?? string.Empty) ?? string.Empty, loadedFamily.FileName), Application);
+                opened.IsFamilyDocument = true;
+                opened.PathName = string.Empty;
+                opened.Title = loadedFamily.Name;
+                foreach (var type in opened.FamilyManager.Types.Cast<FamilyType>())
+                {
+                    var symbol = symbols.FirstOrDefault(s => s.Name == type.Name);
+                    if (symbol != null) type.TakeLightOf(symbol);
+                }
+                Application?.Documents.Documents.Add(opened);
+                return opened;
+            }
             var family = new Document
             {
                 Application = Application,
@@ -38,7 +57,6 @@ namespace Autodesk.Revit.DB
             };
             family.Add(family.OwnerFamily = new Family { Name = loadedFamily.Name, FamilyCategory = loadedFamily.FamilyCategory });
 
-            var symbols = Elements.Values.OfType<FamilySymbol>().Where(s => s.Family == loadedFamily).ToList();
             var instances = Elements.Values.OfType<FamilyInstance>().Where(i => symbols.Contains(i.Symbol)).ToList();
             var parameters = symbols.SelectMany(s => s.ParameterTable.Values.Select(p => (p, instance: false)))
                 .Concat(instances.SelectMany(i => i.ParameterTable.Values.Select(p => (p, instance: true))))
@@ -49,6 +67,7 @@ namespace Autodesk.Revit.DB
                 var type = new FamilyType { Name = symbol.Name };
                 family.Add(type);
                 foreach (var p in symbol.ParameterTable.Values) type.SetParameter(p.Name, p.StorageType, p.Value);
+                type.TakeLightOf(symbol);
             }
             Application?.Documents.Documents.Add(family);
             return family;

@@ -1,11 +1,39 @@
 // Stand-in for Revit's family editing: family parameter formulas (the text kept on its family parameter, not evaluated),
 // the parameter groups family parameters go in, and a new family type taking the light of the type it is made from.
+using System.Collections.Generic;
+using System.Linq;
+
 namespace Autodesk.Revit.DB
 {
     public partial class FamilyParameter
     {
         /// <summary>The parameter's formula; null when it has none.</summary>
         public string Formula { get; set; }
+
+        private Dictionary<string, string> statedAssociations;
+
+        /// <summary>The element parameters the family parameter drives, as the model file states them: element id to parameter name.</summary>
+        public Dictionary<string, string> Associations
+        {
+            get => ResolvedAssociated().Where(p => p.Element != null).ToDictionary(p => p.Element.Id.ToString(), p => p.Name);
+            set
+            {
+                Associated.Clear();
+                statedAssociations = value;
+            }
+        }
+
+        // The stated associations are looked up once all elements have their parameters.
+        internal List<Parameter> ResolvedAssociated()
+        {
+            foreach (var (id, name) in statedAssociations ?? new Dictionary<string, string>())
+            {
+                var parameter = Document?.GetElement(new ElementId(long.Parse(id, System.Globalization.CultureInfo.InvariantCulture)))?.LookupParameter(name);
+                if (parameter != null) Associated.Add(parameter);
+            }
+            statedAssociations = null;
+            return Associated;
+        }
     }
 
     public partial class FamilyManager

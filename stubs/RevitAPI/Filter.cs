@@ -26,7 +26,7 @@ namespace Autodesk.Revit.DB
 
         public ElementClassFilter(Type type) { this.type = type; }
 
-        internal override bool Passes(Element element) => type.IsInstanceOfType(element);
+        internal override bool Passes(Element element) => type.IsInstanceOfType(element) != inverted;
     }
 
     public partial class ElementCategoryFilter : ElementQuickFilter

@@ -139,7 +139,8 @@ namespace Orchid.Tests
             var chair = Revit.Elements.ElementSelector.ByElementId(40, true);
             FamilyParameter.Associate(null, "Width", chair, "Depth");
             Assert.True(FamilyParameter.HasAssociated(null, "Width"));
-            Assert.False(FamilyParameter.HasAssociated(null, "Count"));
+            Assert.True(FamilyParameter.HasAssociated(null, "Count"));
+            Assert.False(FamilyParameter.HasAssociated(null, "Note"));
             Assert.Equal("Chair-A", ((Revit.Elements.Element)FamilyParameter.GetAssociated(null, "Width")["d0"]).Name);
             Assert.Throws<Exception>(() => FamilyParameter.Associate(null, "Width", chair, "Nope"));
 

@@ -9,7 +9,6 @@ using Dynamo.Graph.Nodes;
 using Revit.Elements;
 using Orchid.Notifications;
 using Orchid.RevitProject.Common;
-using Orchid.Properties;
 using static Orchid.Internals.Constants;
 using C = Orchid.Internals.Convert;
 using Orchid.Internals;
@@ -29,7 +28,7 @@ namespace Orchid.RevitProject.Elements
         };
 
         internal static void VerifyType(DB.Element t) {
-            if (!Types.Contains(t.GetType()))
+            if (!Types.Any(x => x.IsInstanceOfType(t)))
             {
                 throw new System.Exception(OrchidBase.InvalidType);
             }
@@ -40,7 +39,7 @@ namespace Orchid.RevitProject.Elements
         {
             var document = Document.InitProjectDocument();
             var _element = element.InternalElement;            
-            if (Types.Contains(_element.GetType())) return true;
+            if (Types.Any(x => x.IsInstanceOfType(_element))) return true;
             return false;
         }
 
@@ -54,7 +53,7 @@ namespace Orchid.RevitProject.Elements
             foreach (var hosted in element)
             {
                 var _hosted = hosted.InternalElement;
-                if (Types.Contains(_hosted.GetType()))
+                if (Types.Any(x => x.IsInstanceOfType(_hosted)))
                 {
                     systemList.Add(hosted);
                 }
@@ -120,8 +119,8 @@ namespace Orchid.RevitProject.Elements
             {
                 { "topofelement", DB.Structure.SurfaceElementProjectionZ.TopOrExterior },
                 { "bottomofelement", DB.Structure.SurfaceElementProjectionZ.BottomOrInterior },
-                { "interiorfaceofelement", DB.Structure.SurfaceElementProjectionZ.TopOrExterior },
-                { "exteriorfaceofelement", DB.Structure.SurfaceElementProjectionZ.BottomOrInterior },
+                { "interiorfaceofelement", DB.Structure.SurfaceElementProjectionZ.BottomOrInterior },
+                { "exteriorfaceofelement", DB.Structure.SurfaceElementProjectionZ.TopOrExterior },
                 { "centerofcore", DB.Structure.SurfaceElementProjectionZ.CenterOfCore },
                 { "centerofelement", DB.Structure.SurfaceElementProjectionZ.CenterOfElement },
             };

@@ -191,7 +191,7 @@ namespace Orchid.RevitProject.Elements
         public static Revit.Elements.Family Load(Revit.Elements.Family family)
         {
             var doc = Document.InitProjectDocument();
-            var elem = family.InternalElement as FamilySymbol;
+            var elem = family.InternalElement as Autodesk.Revit.DB.Family;
 
             Services.KillTransactionManager();
             elem.Document.LoadFamily(doc, new FamilyOption());
