@@ -168,11 +168,14 @@ namespace Orchid.Tests
             Assert.Equal(2, Items(Orchid.RevitFamily.SharedParameter.Create(null, new List<string> { "P2", "P3" }, "Orchid", "Length", "PG_GEOMETRY", "new")).Count);
             Assert.Contains("\tP2\tLENGTH\t", File.ReadAllText(document.Application.SharedParametersFilename));
             Assert.Throws<Exception>(() => Orchid.RevitFamily.SharedParameter.Add(null, new List<string> { "P1" }, "Nope", "PG_DATA"));
+            Assert.Equal("\"P9\" No shared parameter was found.", Assert.Throws<Exception>(() => Orchid.RevitFamily.SharedParameter.Add(null, new List<string> { "P9" }, "Orchid", "PG_DATA")).Message);
             var byGroup = Orchid.RevitFamily.SharedParameter.AddByGroup(null, new List<string> { "Orchid" }, new List<object> { "PG_DATA" }, null, null);
             Assert.Equal(new[] { "P1", "Code", "Note", "P2", "P3" }, Items(Items(byGroup["d0"])[0]).Select(x => ((FamilyParameter)x).Name));
             var byFile = Orchid.RevitFamily.SharedParameter.AddByFile(null, document.Application.SharedParametersFilename, new List<string> { "Orchid" }, new List<object> { "PG_DATA" }, null, null);
             Assert.Equal(new object[] { "Orchid" }, Items(byFile["d1"]));
             Assert.Equal(new[] { "Code", "P1", "P2", "P3" }, Items(FamilyDocument.SharedParameters(null)).Select(x => ((FamilyParameter)x).Name));
+            // AddIFC takes the IFC groups of Orchid's own shared parameter file.
+            Assert.Equal(new[] { 5, 2 }, Items(Orchid.RevitFamily.SharedParameter.AddIFC(null)).Select(x => Items(x).Count));
             Assert.Equal("ExternalDefinition : P1", Definition.GetExternal("P1").ToString());
             Assert.Equal("ExternalDefinition : P1", Definition.ByName("P1").ToString());
             Assert.Equal("InternalDefinition : Width", Definition.ByParameter(FamilyParameter.ByName("Width")).ToString());

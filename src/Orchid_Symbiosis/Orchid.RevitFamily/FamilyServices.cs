@@ -382,7 +382,7 @@ namespace Orchid.RevitFamily
                 });
 
                 // Collect Definitions
-                collection = parameterName.Select(x => definition[x]);
+                collection = parameterName.Select(x => definition[x]).Where(x => x != null);
             }
             else
             {

@@ -96,6 +96,7 @@ Watch(Warn(() => Orchid.RevitFamily.FamilyParameter.ChangeGroup(null, width, "PG
 Watch(Orchid.RevitFamily.SharedParameter.Add(null, new List<string> { "P1" }, "Orchid", "PG_DATA"));
 Watch(Orchid.RevitFamily.SharedParameter.Create(null, new List<string> { "P2", "P3" }, "Orchid", "Length", "PG_GEOMETRY", "new"));
 Watch(Warn(() => Orchid.RevitFamily.SharedParameter.Add(null, new List<string> { "P1" }, "Nope", "PG_DATA")));
+Watch(Warn(() => Orchid.RevitFamily.SharedParameter.Add(null, new List<string> { "P9" }, "Orchid", "PG_DATA")));
 Watch(Orchid.RevitFamily.SharedParameter.AddByFile(null, spf, new List<string> { "IFC Properties" }, new List<object> { "PG_IFC" }, null, null));
 Watch(Warn(() => Orchid.RevitFamily.SharedParameter.AddByGroup(null, new List<string> { "Orchid" }, new List<object> { "PG_DATA" }, null, null)));
 Watch(FamilyDocument.SharedParameters(null));
@@ -108,7 +109,7 @@ Watch(Orchid.RevitFamily.FamilyParameter.ToggleFamilyShared(null, Orchid.RevitFa
 Watch(Orchid.RevitFamily.FamilyParameter.ToggleFamilyShared(null, Orchid.RevitFamily.FamilyParameter.ByName("Depth"), false));
 Watch(Orchid.RevitFamily.SharedParameter.Convert(null, "Note"));
 Watch(Orchid.RevitFamily.FamilyParameter.Convert(null, Orchid.RevitFamily.Definition.GetExternal("Code")));
-Watch(Warn(() => Orchid.RevitFamily.SharedParameter.AddIFC(null)));
+Watch(Orchid.RevitFamily.SharedParameter.AddIFC(null));
 Watch(FamilyDocument.SharedParameters(null));
 
 // 8. Lighting photometrics (the family made a lighting fixture first)
