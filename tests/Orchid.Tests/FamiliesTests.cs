@@ -63,7 +63,9 @@ namespace Orchid.Tests
             Assert.ThrowsAny<Exception>(() => ProjectFamily.Load((Revit.Elements.Family)Element(10)));
 
             var folder = Directory.CreateTempSubdirectory("orchid-families").FullName;
-            Assert.Equal("2 File(s) Saved: Generic Models, Furniture", ProjectFamily.Save(new List<Revit.Elements.Family> { box, chair }, folder));
+            // The in-place sink is not saved, nor counted.
+            var sink = (Revit.Elements.Family)ProjectFamily.ByName(null, "Sink");
+            Assert.Equal("2 File(s) Saved: Generic Models, Furniture", ProjectFamily.Save(new List<Revit.Elements.Family> { box, chair, sink }, folder));
             Assert.True(File.Exists(folder + "\\Box.rfa"));
 
             Assert.Equal("Basic Wall", ElementType.FamilyName(Element(801)));

@@ -30,9 +30,9 @@ Watch(ProjectFamily.HasAssociated(families[0]));
 Watch(ProjectFamily.HasAssociated(families[1]));
 Watch(ProjectFamily.HasSpatialCalculationPoint(families[1]));
 Watch(ProjectFamily.HasSpatialCalculationPoint((Revit.Elements.Family)ProjectFamily.ByName(null, "Door-A")));
-Watch(ProjectFamily.Save(families, tmp, true));
+Watch(ProjectFamily.Save(families.Append((Revit.Elements.Family)ProjectFamily.ByName(null, "Sink")).ToList(), tmp, true));
 // (the node joins folders with "\\": on Linux the subfolder and file names hold the backslashes)
-Watch(System.IO.Directory.GetFiles(System.IO.Path.GetTempPath(), "orchid-families*.rfa").Select(System.IO.Path.GetFileName).OrderBy(x => x).ToList());
+Watch(System.IO.Directory.GetFiles(System.IO.Path.GetTempPath(), "*.rfa").Select(System.IO.Path.GetFileName).Where(x => x.StartsWith("orchid-families\\")).OrderBy(x => x).ToList());
 var shelf = Orchid.RevitProject.Common.Document.BackgroundOpen("stubs/Host/Sample/Shelf.json");
 Watch(ProjectFamily.Load(shelf));
 Watch(ProjectFamilyType.ByCategory("Furniture"));

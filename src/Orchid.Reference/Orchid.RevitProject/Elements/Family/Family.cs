@@ -264,7 +264,7 @@ namespace Orchid.RevitProject.Elements
                 editDoc.Close(false);
             }
 
-            var results = $"{families.Count()} File(s) Saved: {cats}";
+            var results = $"{families.Count(x => !x.IsInPlace)} File(s) Saved: {cats}";
 
             return results;
         }
