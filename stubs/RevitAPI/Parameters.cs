@@ -27,7 +27,8 @@ namespace Autodesk.Revit.DB
         RBS_CURVE_WIDTH_PARAM,
         RBS_PIPE_DIAMETER_PARAM,
         RBS_DUCT_SYSTEM_TYPE_PARAM,
-        RBS_PIPING_SYSTEM_TYPE_PARAM
+        RBS_PIPING_SYSTEM_TYPE_PARAM,
+        PROPERTY_SET_ANALYSIS_TYPE_PARAM
     }
 
     public partial class Element
