@@ -156,6 +156,6 @@ Watch(dim);
 Watch(((Autodesk.Revit.DB.Dimension)dim.InternalElement).References.Size);
 Watch(Warn(() => Orchid.RevitFamily.Dimension.ByReference(null, Autodesk.DesignScript.Geometry.Line.ByStartPointEndPoint(Autodesk.DesignScript.Geometry.Point.ByCoordinates(0, 0, 0), Autodesk.DesignScript.Geometry.Point.ByCoordinates(1000, 0, 0)), refs.Take(1).ToList(), null)));
 
-// 1. (last) Purge: nested families that no instance uses go
+// 1. (last) Purge: nested family types that no instance uses go
 FamilyDocument.Purge(null, true);
 Watch(Orchid.RevitFamily.FamilyType.GetNested(null));
