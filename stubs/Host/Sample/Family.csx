@@ -28,6 +28,7 @@ Watch(Orchid.RevitFamily.FamilyType.Rename(null, new List<string> { "Small", "La
 Watch(Orchid.RevitFamily.FamilyType.Delete(null, Orchid.RevitFamily.FamilyType.ByName("Medium")));
 Watch(Orchid.RevitFamily.FamilyType.InDocument());
 Watch(Orchid.RevitFamily.FamilyType.ToRevitType(Orchid.RevitFamily.FamilyType.ByName("S")).Name);
+Watch(Orchid.RevitFamily.FamilyType.ToOrchidType(Orchid.RevitFamily.FamilyType.ToRevitType(Orchid.RevitFamily.FamilyType.ByName("L"))));
 Watch(Warn(() => Orchid.RevitFamily.FamilyType.ByName("Nope")));
 
 // 3. Nested families and loading
@@ -58,6 +59,8 @@ Watch(FamilyDocument.Parameters(null));
 Watch(Orchid.RevitFamily.FamilyParameter.Delete(null, "H"));
 Watch(Orchid.RevitFamily.FamilyParameter.Delete(null, "H"));
 Watch(Orchid.RevitFamily.FamilyParameter.ToRevitType(Orchid.RevitFamily.FamilyParameter.ByName("Depth")).Id);
+Watch(Orchid.RevitFamily.FamilyParameter.ToOrchidType(Orchid.RevitFamily.FamilyParameter.ToRevitType(Orchid.RevitFamily.FamilyParameter.ByName("Count"))));
+Watch(Orchid.RevitFamily.Definition.ToOrchidType(Orchid.RevitFamily.FamilyParameter.ToRevitType(Orchid.RevitFamily.FamilyParameter.ByName("Count")).Definition));
 
 // 5. Values per family type
 var types = Orchid.RevitFamily.FamilyType.InDocument();
