@@ -47,6 +47,7 @@ namespace Autodesk.Revit.DB
         OST_Rooms = -2000160,
         OST_Grids = -2000220,
         OST_Levels = -2000240,
+        OST_Dimensions = -2000260,
         OST_ImportObjectStyles = -2000947,
         OST_ElectricalEquipment = -2001040,
         OST_ElectricalFixtures = -2001060,
