@@ -36,7 +36,7 @@ namespace Orchid.RevitProject.Elements
             var doc = Common.Document.InitProjectDocument();
             var filter = new ElementClassFilter(typeof(FamilySymbol));
             var collector = new FilteredElementCollector(doc).WherePasses(filter);
-            var indiItems = new List<Element>();
+            var indiItems = new List<Revit.Elements.Element>();
             var simCategories = new List<Revit.Elements.Category>();
             foreach (FamilySymbol familyType in collector)
             {
@@ -70,10 +70,10 @@ namespace Orchid.RevitProject.Elements
         /// <param name="name">The name of the family symbol to find in the project.</param>
         /// <returns name="FamilyType">The found family type.</returns>
         [NodeCategory("Query")]
-        public static Element ByName([DefaultArgument("null")] Application.Document document, string name)
+        public static Revit.Elements.Element ByName([DefaultArgument("null")] Application.Document document, string name)
         {
             var doc = Common.Document.InitProjectDocument(document);
-            Element returnFamilyType = null;
+            Revit.Elements.Element returnFamilyType = null;
             try
             {
                 var filter = new ElementClassFilter(typeof(FamilySymbol));
@@ -129,7 +129,7 @@ namespace Orchid.RevitProject.Elements
         /// <search>revitproject,revit,project,revitq,query,qtr,quick,revt,revit,family,symbol,type,edit</search>
         public static object Edit(List<Revit.Elements.FamilyType> familyType, bool condense = true)
         {
-            var familyTypes = familyType.Select(x => ((Element)x).InternalElement as FamilySymbol);
+            var familyTypes = familyType.Select(x => ((Revit.Elements.Element)x).InternalElement as FamilySymbol);
             var doc = familyTypes.FirstOrDefault().Document;
             Services.KillTransactionManager();
 
@@ -147,7 +147,7 @@ namespace Orchid.RevitProject.Elements
         [NodeCategory("Query")]
         public static bool HasAssociated(Revit.Elements.FamilyType familyType)
         {
-            var familySymbol = ((Element)familyType).InternalElement as FamilySymbol;
+            var familySymbol = ((Revit.Elements.Element)familyType).InternalElement as FamilySymbol;
             var doc = familySymbol.Document;
             Services.KillTransactionManager();
             var flag = false;
@@ -197,7 +197,7 @@ namespace Orchid.RevitProject.Elements
         [NodeCategory("Query")]
         public static string GetLightDimmingColor(Revit.Elements.FamilyType familyType)
         {
-            var famSymbol = ((Element)familyType).InternalElement as FamilySymbol;
+            var famSymbol = ((Revit.Elements.Element)familyType).InternalElement as FamilySymbol;
             var lightType = GetLightData(famSymbol);
             return lightType.DimmingColor.ToString();
         }
@@ -210,7 +210,7 @@ namespace Orchid.RevitProject.Elements
         [NodeCategory("Query")]
         public static Color GetLightColorFilter(Revit.Elements.FamilyType familyType)
         {
-            var famSymbol = ((Element)familyType).InternalElement as FamilySymbol;
+            var famSymbol = ((Revit.Elements.Element)familyType).InternalElement as FamilySymbol;
             var lightType = GetLightData(famSymbol);
             return Convert.ToDynamoType(lightType.ColorFilter);
         }
@@ -224,7 +224,7 @@ namespace Orchid.RevitProject.Elements
         [MultiReturn(new[] { "d0", "d1" })]
         public static Dictionary<string, object> GetLightShape(Revit.Elements.FamilyType familyType)
         {
-            var famSymbol = ((Element)familyType).InternalElement as FamilySymbol;
+            var famSymbol = ((Revit.Elements.Element)familyType).InternalElement as FamilySymbol;
             var lightType = GetLightData(famSymbol);
             var lightShape = lightType.GetLightShape();
             var items = new List<object>();
@@ -269,7 +269,7 @@ namespace Orchid.RevitProject.Elements
         [MultiReturn(new[] { "d0", "d1" })]
         public static Dictionary<string, object> GetLightDistribution(Revit.Elements.FamilyType familyType)
         {
-            var famSymbol = ((Element)familyType).InternalElement as FamilySymbol;
+            var famSymbol = ((Revit.Elements.Element)familyType).InternalElement as FamilySymbol;
             var lightType = GetLightData(famSymbol);
             var lightShape = lightType.GetLightDistribution();
             var items = new List<object>();
@@ -317,7 +317,7 @@ namespace Orchid.RevitProject.Elements
         [MultiReturn(new[] { "d0", "d1" })]
         public static Dictionary<string, object> GetLightColor(Revit.Elements.FamilyType familyType)
         {
-            var famSymbol = ((Element)familyType).InternalElement as FamilySymbol;
+            var famSymbol = ((Revit.Elements.Element)familyType).InternalElement as FamilySymbol;
             var lightType = GetLightData(famSymbol);
             var initialColor = lightType.GetInitialColor();
             var items = new List<object>();
@@ -350,7 +350,7 @@ namespace Orchid.RevitProject.Elements
         [MultiReturn(new[] { "d0", "d1" })]
         public static Dictionary<string, object> GetLightIntensity(Revit.Elements.FamilyType familyType)
         {
-            var famSymbol = ((Element)familyType).InternalElement as FamilySymbol;
+            var famSymbol = ((Revit.Elements.Element)familyType).InternalElement as FamilySymbol;
             var lightType = GetLightData(famSymbol);
             var initialIntensity = lightType.GetInitialIntensity();
             var items = new List<object>();
@@ -397,7 +397,7 @@ namespace Orchid.RevitProject.Elements
         [MultiReturn(new[] { "d0", "d1" })]
         public static Dictionary<string, object> GetLightLossFactor(Revit.Elements.FamilyType familyType)
         {
-            var famSymbol = ((Element)familyType).InternalElement as FamilySymbol;
+            var famSymbol = ((Revit.Elements.Element)familyType).InternalElement as FamilySymbol;
             var lightType = GetLightData(famSymbol);
             var lossFactor = lightType.GetLossFactor();
             var items = new List<object>();
@@ -439,7 +439,7 @@ namespace Orchid.RevitProject.Elements
         {
             var build = string.Format("{0}.{1}", MethodInfo.GetCurrentMethod().DeclaringType.Name,
                 MethodInfo.GetCurrentMethod().Name);
-            var famSymbol = ((Element)familyType).InternalElement as FamilySymbol;
+            var famSymbol = ((Revit.Elements.Element)familyType).InternalElement as FamilySymbol;
             var doc = famSymbol.Document;
             var lightType = GetLightData(famSymbol);
             var dimming = (Autodesk.Revit.DB.Lighting.LightDimmingColor)Services.ParseToEnum(
@@ -463,7 +463,7 @@ namespace Orchid.RevitProject.Elements
         {
             var build = string.Format("{0}.{1}", MethodInfo.GetCurrentMethod().DeclaringType.Name,
                 MethodInfo.GetCurrentMethod().Name);
-            var famSymbol = ((Element)familyType).InternalElement as FamilySymbol;
+            var famSymbol = ((Revit.Elements.Element)familyType).InternalElement as FamilySymbol;
             var lightType = GetLightData(famSymbol);
             var doc = famSymbol.Document;
             var filter = new Autodesk.Revit.DB.Color(color.Red, color.Green, color.Blue);
@@ -485,7 +485,7 @@ namespace Orchid.RevitProject.Elements
         {
             var build = string.Format("{0}.{1}", MethodInfo.GetCurrentMethod().DeclaringType.Name,
                 MethodInfo.GetCurrentMethod().Name);
-            var famSymbol = ((Element)familyType).InternalElement as FamilySymbol;
+            var famSymbol = ((Revit.Elements.Element)familyType).InternalElement as FamilySymbol;
             var doc = famSymbol.Document;
             var lightType = GetLightData(famSymbol);
             var shapeStyle = (Autodesk.Revit.DB.Lighting.LightShapeStyle)Services.ParseToEnum(
@@ -538,7 +538,7 @@ namespace Orchid.RevitProject.Elements
         {
             var build = string.Format("{0}.{1}", MethodInfo.GetCurrentMethod().DeclaringType.Name,
                 MethodInfo.GetCurrentMethod().Name);
-            var famSymbol = ((Element)familyType).InternalElement as FamilySymbol;
+            var famSymbol = ((Revit.Elements.Element)familyType).InternalElement as FamilySymbol;
             var doc = famSymbol.Document;
             var lightType = GetLightData(famSymbol);
             var distributionStyle =
@@ -596,7 +596,7 @@ namespace Orchid.RevitProject.Elements
         {
             var build = string.Format("{0}.{1}", MethodInfo.GetCurrentMethod().DeclaringType.Name,
                 MethodInfo.GetCurrentMethod().Name);
-            var famSymbol = ((Element)familyType).InternalElement as FamilySymbol;
+            var famSymbol = ((Revit.Elements.Element)familyType).InternalElement as FamilySymbol;
             var doc = famSymbol.Document;
             var lightType = GetLightData(famSymbol);
             var initialColor = (Orchid.RevitProject.Elements.InitialColor)Services.ParseToEnum(typeof(Orchid.RevitProject.Elements.InitialColor), style);
@@ -634,7 +634,7 @@ namespace Orchid.RevitProject.Elements
         {
             var build = string.Format("{0}.{1}", MethodInfo.GetCurrentMethod().DeclaringType.Name,
                 MethodInfo.GetCurrentMethod().Name);
-            var famSymbol = ((Element)familyType).InternalElement as FamilySymbol;
+            var famSymbol = ((Revit.Elements.Element)familyType).InternalElement as FamilySymbol;
             var doc = famSymbol.Document;
             var lightType = GetLightData(famSymbol);
             var initialIntensity = (InitialIntensity)Services.ParseToEnum(typeof(InitialIntensity), style);
@@ -688,7 +688,7 @@ namespace Orchid.RevitProject.Elements
         {
             var build = string.Format("{0}.{1}", MethodInfo.GetCurrentMethod().DeclaringType.Name,
                 MethodInfo.GetCurrentMethod().Name);
-            var famSymbol = ((Element)familyType).InternalElement as FamilySymbol;
+            var famSymbol = ((Revit.Elements.Element)familyType).InternalElement as FamilySymbol;
             var doc = famSymbol.Document;
             var lightType = GetLightData(famSymbol);
             var factorStyle = (LossFactor)Services.ParseToEnum(typeof(LossFactor), style);
@@ -722,7 +722,7 @@ namespace Orchid.RevitProject.Elements
         {
             var build = string.Format("{0}.{1}", MethodInfo.GetCurrentMethod().DeclaringType.Name,
                 MethodInfo.GetCurrentMethod().Name);
-            var famSymbol = ((Element)familyType).InternalElement as FamilySymbol;
+            var famSymbol = ((Revit.Elements.Element)familyType).InternalElement as FamilySymbol;
             var doc = famSymbol.Document;
             var lightType = GetLightData(famSymbol);
             var systemColor =
@@ -745,7 +745,7 @@ namespace Orchid.RevitProject.Elements
         {
             var build = string.Format("{0}.{1}", MethodInfo.GetCurrentMethod().DeclaringType.Name,
                 MethodInfo.GetCurrentMethod().Name);
-            var famSymbol = ((Element)familyType).InternalElement as FamilySymbol;
+            var famSymbol = ((Revit.Elements.Element)familyType).InternalElement as FamilySymbol;
             var doc = famSymbol.Document;
             var lightType = GetLightData(famSymbol);
             Services.TransactionEnsure(doc, build);
@@ -765,7 +765,7 @@ namespace Orchid.RevitProject.Elements
         {
             var build = string.Format("{0}.{1}", MethodInfo.GetCurrentMethod().DeclaringType.Name,
                 MethodInfo.GetCurrentMethod().Name);
-            var famSymbol = ((Element)familyType).InternalElement as FamilySymbol;
+            var famSymbol = ((Revit.Elements.Element)familyType).InternalElement as FamilySymbol;
             var doc = famSymbol.Document;
             var lightType = GetLightData(famSymbol);
             Services.TransactionEnsure(doc, build);
@@ -785,7 +785,7 @@ namespace Orchid.RevitProject.Elements
         {
             var build = string.Format("{0}.{1}", MethodInfo.GetCurrentMethod().DeclaringType.Name,
                 MethodInfo.GetCurrentMethod().Name);
-            var famSymbol = ((Element)familyType).InternalElement as FamilySymbol;
+            var famSymbol = ((Revit.Elements.Element)familyType).InternalElement as FamilySymbol;
             var doc = famSymbol.Document;
             var lightType = GetLightData(famSymbol);
             Services.TransactionEnsure(doc, build);
@@ -806,7 +806,7 @@ namespace Orchid.RevitProject.Elements
         {
             var build = string.Format("{0}.{1}", MethodInfo.GetCurrentMethod().DeclaringType.Name,
                 MethodInfo.GetCurrentMethod().Name);
-            var famSymbol = ((Element)familyType).InternalElement as FamilySymbol;
+            var famSymbol = ((Revit.Elements.Element)familyType).InternalElement as FamilySymbol;
             var doc = famSymbol.Document;
             var lightType = GetLightData(famSymbol);
             distance *= Specimens.ToInternalUnits("Length", ConvertBy.SpecType);
@@ -828,7 +828,7 @@ namespace Orchid.RevitProject.Elements
         {
             var build = string.Format("{0}.{1}", MethodInfo.GetCurrentMethod().DeclaringType.Name,
                 MethodInfo.GetCurrentMethod().Name);
-            var famSymbol = ((Element)familyType).InternalElement as FamilySymbol;
+            var famSymbol = ((Revit.Elements.Element)familyType).InternalElement as FamilySymbol;
             var doc = famSymbol.Document;
             var lightType = GetLightData(famSymbol);
             Services.TransactionEnsure(doc, build);
@@ -848,7 +848,7 @@ namespace Orchid.RevitProject.Elements
         {
             var build = string.Format("{0}.{1}", MethodInfo.GetCurrentMethod().DeclaringType.Name,
                 MethodInfo.GetCurrentMethod().Name);
-            var famSymbol = ((Element)familyType).InternalElement as FamilySymbol;
+            var famSymbol = ((Revit.Elements.Element)familyType).InternalElement as FamilySymbol;
             var doc = famSymbol.Document;
             var lightType = GetLightData(famSymbol);
             Services.TransactionEnsure(doc, build);
@@ -875,7 +875,7 @@ namespace Orchid.RevitProject.Elements
         {
             var build = string.Format("{0}.{1}", MethodInfo.GetCurrentMethod().DeclaringType.Name,
                 MethodInfo.GetCurrentMethod().Name);
-            var famSymbol = ((Element)familyType).InternalElement as FamilySymbol;
+            var famSymbol = ((Revit.Elements.Element)familyType).InternalElement as FamilySymbol;
             var doc = famSymbol.Document;
             var lightType = GetLightData(famSymbol);
             Services.TransactionEnsure(doc, build);

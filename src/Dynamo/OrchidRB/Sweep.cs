@@ -18,7 +18,7 @@ namespace Orchid.RevitProject.Elements
         private Sweep() { }
 
         [NodeCategory("Query")]
-        public static List<Element> InDocument()
+        public static List<Revit.Elements.Element> InDocument()
         {
             var document = Document.InitProjectDocument();
             var sweepFilter = new DB.ElementClassFilter(typeof(DB.HostedSweep), false);

@@ -35,7 +35,7 @@ namespace Orchid.RevitProject.Elements
         }
 
         [NodeCategory("Query")]
-        public static bool IsTypeOf(Element element)
+        public static bool IsTypeOf(Revit.Elements.Element element)
         {
             var document = Document.InitProjectDocument();
             var _element = element.InternalElement;            
@@ -45,7 +45,7 @@ namespace Orchid.RevitProject.Elements
 
         [NodeCategory("Query")]
         [MultiReturn(new[] { "d0", "d1" })]
-        public static Dictionary<string, Object> Hosting(List<Element> element)
+        public static Dictionary<string, Object> Hosting(List<Revit.Elements.Element> element)
         {
             var document = Document.InitProjectDocument();
             var systemList = new List<Object>();
@@ -70,13 +70,13 @@ namespace Orchid.RevitProject.Elements
         }
 
         [NodeCategory("Query")]
-        public static IEnumerable Inserts(Element element)
+        public static IEnumerable Inserts(Revit.Elements.Element element)
         {
             var _element = element.InternalElement as DB.HostObject;
             return from DB.ElementId x in _element.FindInserts(true, false, true, true) select C.ToDynamoType(x);
         }
 
-        private static DB.Structure.AnalyticalModelSurface GetAnalyticalElement(Element element)
+        private static DB.Structure.AnalyticalModelSurface GetAnalyticalElement(Revit.Elements.Element element)
         {
             var _element = element.InternalElement;
             VerifyType(_element); var hostObject = _element as DB.HostObject;
@@ -84,12 +84,12 @@ namespace Orchid.RevitProject.Elements
         }
 
         [NodeCategory("Query")]
-        public static object GetAnalytical(Element element)
+        public static object GetAnalytical(Revit.Elements.Element element)
         {
             return C.ToDynamoType(GetAnalyticalElement(element).Id);
         }
             
-        public static object SetAreaLoad(Element element, Element areaLoadType, List<double> value, bool condense = true)
+        public static object SetAreaLoad(Revit.Elements.Element element, Revit.Elements.Element areaLoadType, List<double> value, bool condense = true)
         {
             var method = MethodBase.GetCurrentMethod().DeclaringType.Name + "." + MethodBase.GetCurrentMethod().Name;
             var document = Document.InitProjectDocument();
@@ -110,7 +110,7 @@ namespace Orchid.RevitProject.Elements
             return condense ? Services.SingleOrSeveral(converted) : converted;
         }
 
-        public static object SetAnalyticalLocation(List<Element> element, string location)
+        public static object SetAnalyticalLocation(List<Revit.Elements.Element> element, string location)
         {
             var method = MethodBase.GetCurrentMethod().DeclaringType.Name + "." + MethodBase.GetCurrentMethod().Name;
             var document = Document.InitProjectDocument();
