@@ -1037,7 +1037,7 @@ namespace Orchid.RevitProject.Common
 
             Services.TransactionClose();
 
-            var elements = o.Select(x => x.ToDynamoType()).ToList();
+            var elements = o.Select(x => x.ToDynamoType(_target)).ToList();
 
             return elements;
         }
@@ -1064,7 +1064,7 @@ namespace Orchid.RevitProject.Common
 
             Services.TransactionClose();
 
-            return o.Select(x => x.ToDynamoType()).ToList();
+            return o.Select(x => x.ToDynamoType(_target)).ToList();
         }
 
         public static List<Element> CopySchedule(
@@ -1089,7 +1089,7 @@ namespace Orchid.RevitProject.Common
 
             Services.TransactionClose();
 
-            return o.Select(x => x.ToDynamoType()).ToList();
+            return o.Select(x => x.ToDynamoType(_target)).ToList();
         }
 
         public static List<Element> TransferByCategory
@@ -1130,7 +1130,7 @@ namespace Orchid.RevitProject.Common
 
             Services.TransactionClose();
 
-            return o.Select(x => x.ToDynamoType()).ToList();
+            return o.Select(x => x.ToDynamoType(_target)).ToList();
         }
 
         public static Element TransferByElementType(
@@ -1191,7 +1191,7 @@ namespace Orchid.RevitProject.Common
 
             var element_ = o.FirstOrDefault();
 
-            return element_.ToDynamoType();
+            return element_.ToDynamoType(_target);
         }
 
         public static Element TransferByFamily(
@@ -1283,8 +1283,8 @@ namespace Orchid.RevitProject.Common
 
             var parents = catG1.Select(x => x.Parent).GroupBy(x => x.Id).Select(x => x.First()).Distinct();
 
-            var catG2 = _target.Settings.Categories.OfType<DB.Category>().SelectMany(x =>
-            parents.Where(y => x.Id == y.Id))
+            var catG2 = _target.Settings.Categories.OfType<DB.Category>().Where(x =>
+            parents.Any(y => x.Id == y.Id))
             .SelectMany(x => x.SubCategories.OfType<DB.Category>()).Where(x => x.Id.IntegerValue > 0);
 
             var ids1 = catG1.Select(x => x.Id).ToList();
@@ -1318,7 +1318,7 @@ namespace Orchid.RevitProject.Common
 
             Services.TransactionClose();
 
-            var cat = ids.Select(x => DB.Category.GetCategory(_target, x)).Select(x => x.ToDynamoType()).ToList();
+            var cat = ids.Select(x => DB.Category.GetCategory(_target, x)).Select(x => x.ToDynamoType(_target)).ToList();
             return cat;
         }
 

@@ -114,7 +114,6 @@ namespace Autodesk.Revit.DB
             foreach (var copy in copies.Values)
             {
                 target.Add(copy);
-                if (ownerViewId != null) copy.OwnerViewId = ownerViewId;
                 Place(copy, transform.OfPoint);
             }
             var pending = new Queue<Element>(copies.Values);
@@ -133,6 +132,10 @@ namespace Autodesk.Revit.DB
                         p.SetValue(copy, Resolve(referenced, target, copies, pending, options));
                 }
             }
+            // Copied graphics styles bring their subcategories into the target's categories.
+            if (copies.Values.OfType<GraphicsStyle>().Any()) target.Settings.Document = target;
+            // The destination view is the target's: set after the source's references are mapped.
+            if (ownerViewId != null) originals.ForEach(x => copies[x.Id].OwnerViewId = ownerViewId);
             return originals.Select(x => copies[x.Id].Id).ToList();
         }
 

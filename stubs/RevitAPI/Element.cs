@@ -107,7 +107,7 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    public partial class Level : Element
+    public partial class Level : DatumPlane
     {
         /// <summary>Elevation in feet.</summary>
         public double Elevation { get; set; }

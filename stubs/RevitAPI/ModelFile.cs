@@ -2,7 +2,7 @@
 // Document fields first, then "Elements": each object's "Class" names the element type, every other key
 // sets the same-named property (numbers, strings, booleans, enum names, an Id for an ElementId or an
 // element, [x, y, z] for an XYZ or a point Location, [[x, y, z], [x, y, z]] for a Line, a list for an array, a name for a type built from an enum such as Category), and
-// "Parameters" holds values by built-in parameter name or parameter name. Values are in internal units.
+// "Parameters" holds values by built-in parameter name or parameter name ({"Id": n} for an element id). Values are in internal units.
 // A list is a JSON array of its items; a record (such as a Workset) is an object of its properties.
 // Document.Save/SaveAs write the same format back (Write), so a saved model opens again.
 using System;
@@ -41,7 +41,8 @@ namespace Autodesk.Revit.DB
                 if (!item.TryGetProperty("Parameters", out var parameters)) continue;
                 foreach (var p in parameters.EnumerateObject())
                 {
-                    if (p.Value.ValueKind == JsonValueKind.String) element.SetParameter(p.Name, StorageType.String, p.Value.GetString());
+                    if (p.Value.ValueKind == JsonValueKind.Object && p.Value.TryGetProperty("Id", out var valueId)) element.SetParameter(p.Name, StorageType.ElementId, new ElementId(valueId.GetInt64()));
+                    else if (p.Value.ValueKind == JsonValueKind.String) element.SetParameter(p.Name, StorageType.String, p.Value.GetString());
                     else if (p.Value.GetRawText().Contains('.')) element.SetParameter(p.Name, StorageType.Double, p.Value.GetDouble());
                     else element.SetParameter(p.Name, StorageType.Integer, p.Value.GetInt32());
                 }
@@ -154,6 +155,7 @@ namespace Autodesk.Revit.DB
 
         private static JsonNode ParameterNode(object value)
         {
+            if (value is ElementId id) return new JsonObject { ["Id"] = id.Value };
             if (value is not double d) return ValueNode(value.GetType(), value);
             // A number with a decimal point, so that it reads back as a double.
             var text = d.ToString("R", CultureInfo.InvariantCulture);

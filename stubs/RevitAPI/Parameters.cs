@@ -18,7 +18,8 @@ namespace Autodesk.Revit.DB
         SPATIAL_ELEMENT_HAS_CALCULATION_POINT,
         VIEW_PHASE,
         VIEWPORT_SHEET_NUMBER,
-        DEFAULT_VIEW_TEMPLATE
+        DEFAULT_VIEW_TEMPLATE,
+        OPTION_SET_ID
     }
 
     public partial class Element

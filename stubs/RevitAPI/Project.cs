@@ -35,6 +35,8 @@ namespace Autodesk.Revit.DB
 
         public ICollection<ElementId> Delete(ICollection<ElementId> elementIds)
         {
+            if (elementIds.Select(GetElement).OfType<RevisionCloud>().Any(x => (GetElement(x.RevisionId) as Revision)?.Issued == true))
+                throw new Autodesk.Revit.Exceptions.ArgumentException("A revision cloud of an issued revision cannot be deleted.");
             var deleted = elementIds.Where(id => Elements.Remove(id.Value)).ToList();
             foreach (var category in Settings.Categories) category.SubCategories.Categories.RemoveAll(x => deleted.Contains(x.Id));
             return deleted;
@@ -278,7 +280,13 @@ namespace Autodesk.Revit.ApplicationServices
         public Document OpenDocumentFile(ModelPath modelPath, OpenOptions openOptions)
         {
             var document = OpenDocumentFile(modelPath.Path);
-            if (openOptions.DetachFromCentralOption != DetachFromCentralOption.DoNotDetach) document.CentralPath = null;
+            if (openOptions.DetachFromCentralOption != DetachFromCentralOption.DoNotDetach)
+            {
+                // A detached model is a new, unsaved model.
+                document.CentralPath = null;
+                document.PathName = string.Empty;
+                document.Title += "_detached";
+            }
             if (openOptions.DetachFromCentralOption == DetachFromCentralOption.DetachAndDiscardWorksets)
             {
                 document.IsWorkshared = false;

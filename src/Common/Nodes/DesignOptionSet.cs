@@ -54,8 +54,8 @@ namespace Orchid.RevitProject.Common
 
             var designOptions = new FilteredElementCollector(doc)
                 .WherePasses(collector)
-                .Select(x => x.get_Parameter(BuiltInParameter.OPTION_SET_ID).AsElementId()
-                .ToDynamoType()).Distinct();
+                .Select(x => x.get_Parameter(BuiltInParameter.OPTION_SET_ID).AsElementId()).Distinct()
+                .Select(x => x.ToDynamoType());
 
 
             return designOptions.ToList();

@@ -5,7 +5,7 @@ using System.Reflection;
 using Dynamo.Graph.Nodes;
 using Orchid.Internals;
 
-using Document = Orchid.Internals.Document;
+using Document = Orchid.RevitProject.Common.Document;
 
 namespace Orchid.RevitProject.Common
 {
@@ -76,7 +76,7 @@ namespace Orchid.RevitProject.Common
             var revit_revisionClouds = revisionClouds.Select(x => x.InternalElement as Autodesk.Revit.DB.RevisionCloud);
 
             var revit_revisionCloudsIds = revit_revisionClouds.Select(x => x.Id).ToList();
-            var parentRevisions = revit_revisionClouds.Select(x => doc.GetElement(x.RevisionId) as Autodesk.Revit.DB.Revision).ToList();
+            var parentRevisions = revit_revisionClouds.Select(x => doc.GetElement(x.RevisionId) as Autodesk.Revit.DB.Revision).Distinct().ToList();
             var parentIssuances = parentRevisions.Select(x => x.Issued).ToList();
 
             var parentIssuance = parentRevisions.Zip(parentIssuances, (k, v) => new { k, v }).ToDictionary(x => x.k, x => x.v).ToList();
