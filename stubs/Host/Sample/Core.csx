@@ -34,9 +34,8 @@ Watch(Document.Close(detached, false));
 Watch(Document.NewProject(new List<string> { System.IO.Path.Combine(tmp, "New A.json"), System.IO.Path.Combine(tmp, "New B.json") }, new List<string> { System.IO.Path.Combine(sample, "CoreOther.json") }));
 Watch(Document.Name(Document.BackgroundOpen(System.IO.Path.Combine(tmp, "New B.json"))));
 Watch(Document.NewProject(new List<string> { "a", "b", "c" }, new List<string> { "x", "y" }));
-Watch(Document.ContainType(new List<object> { "Family" }));
 Watch(Document.LoadFamily(new List<Revit.Application.Document> { current }, new List<string> { System.IO.Path.Combine(sample, "CoreFamily.json") }));
-Watch(Document.ContainType(new List<object> { "Family" }));
+Watch(new Autodesk.Revit.DB.FilteredElementCollector(Document.ToRevitType(current)).OfType<Autodesk.Revit.DB.Family>().Select(x => x.Name));
 
 // 3. Document settings and contents
 Document.VolumeComputation(null, true);
