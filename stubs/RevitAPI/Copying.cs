@@ -105,18 +105,27 @@ namespace Autodesk.Revit.DB
         /// <summary>
         /// Copies the elements with their references: references to copied elements go to the copies; into another document,
         /// the types and families they use go along, unless the destination has ones of the same names (for types: if the
-        /// handler says to use those), and other references go to the destination's element of the same class and name.
+        /// handler says to use those; so too for the types and families copied), and other references go to the destination's
+        /// element of the same class and name.
         /// </summary>
         private static ICollection<ElementId> Copy(Document source, IEnumerable<ElementId> ids, Document target, Transform transform, CopyPasteOptions options, ElementId ownerViewId)
         {
             var originals = ids.Select(source.GetElement).Where(x => x != null).ToList();
-            var copies = originals.ToDictionary(x => x.Id, x => x.Clone());
-            foreach (var copy in copies.Values)
+            var copies = new Dictionary<ElementId, Element>();
+            var pending = new Queue<Element>();
+            foreach (var original in originals)
             {
+                // Types and families copied into another document meet the destination's of the same names as referenced ones do.
+                if (source != target && (original is ElementType || original is Family))
+                {
+                    Resolve(original, target, copies, pending, options);
+                    continue;
+                }
+                var copy = copies[original.Id] = original.Clone();
                 target.Add(copy);
                 Place(copy, transform.OfPoint);
+                pending.Enqueue(copy);
             }
-            var pending = new Queue<Element>(copies.Values);
             while (pending.Count > 0)
             {
                 var copy = pending.Dequeue();

@@ -128,6 +128,7 @@ namespace Orchid.Tests
             var wall = Document.TransferByCategory(null, target, new List<Revit.Elements.Category> { Revit.Elements.Category.ByName("Walls") }).Single();
             Assert.Same(targetDocument, wall.InternalElement.Document);
             Assert.Equal("Desk", Document.TransferByFamily(null, target, "Desk").Name);
+            Assert.Single(new DB.FilteredElementCollector(targetDocument).OfType<DB.FamilySymbol>(), x => x.Name == "1200 x 600");
             Assert.Equal("Hidden Edges", Document.TransferSubCategory(null, target, new List<Revit.Elements.Category> { Orchid.RevitProject.Categories.SubCategory.ByName("Walls", "Hidden Edges") }).Single().Name);
 
             Assert.Equal("The document is null.", Assert.Throws<Exception>(() => Document.CopyElement(null, null, new List<Element>())).Message);
