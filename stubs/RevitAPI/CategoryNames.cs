@@ -24,7 +24,14 @@ namespace Autodesk.Revit.DB
             [BuiltInCategory.OST_PipeFitting] = "Pipe Fittings",
             [BuiltInCategory.OST_CableTray] = "Cable Trays",
             [BuiltInCategory.OST_Conduit] = "Conduits",
-            [BuiltInCategory.OST_Rebar] = "Structural Rebar"
+            [BuiltInCategory.OST_Rebar] = "Structural Rebar",
+            [BuiltInCategory.OST_DuctSystem] = "Duct Systems",
+            [BuiltInCategory.OST_DuctAccessory] = "Duct Accessories",
+            [BuiltInCategory.OST_ElectricalCircuit] = "Electrical Circuits",
+            [BuiltInCategory.OST_PipingSystem] = "Piping Systems",
+            [BuiltInCategory.OST_PipeAccessory] = "Pipe Accessories",
+            [BuiltInCategory.OST_LightingDevices] = "Lighting Devices",
+            [BuiltInCategory.OST_DuctInsulations] = "Duct Insulations"
         };
     }
 }
