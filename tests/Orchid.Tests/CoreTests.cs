@@ -210,6 +210,7 @@ namespace Orchid.Tests
             Assert.Equal(new[] { "Shared Levels and Grids", "Facade", "Structure" }, Workset.Relinquish(new List<object> { 1 }).Select(x => x.Name));
             Assert.ThrowsAny<ArgumentException>(() => Workset.Create("Facade"));
             Assert.Null(Workset.ByName("Roof"));
+            Assert.Null(Workset.ById(-1));
         }
 
         [Fact]

@@ -144,6 +144,7 @@ Watch(Workset.Relinquish(new List<object> { 1 }));
 Watch(Workset.ToRevitType(Workset.ByName("Facade")).Name);
 try { Watch(Workset.Create("Facade")); } catch (Exception e) { Watch(e.Message); }
 Watch(Workset.ByName("Roof"));
+Watch(Workset.ById(-1));
 
 // 10. Revision clouds
 Watch(RevisionCloud.InDocument());

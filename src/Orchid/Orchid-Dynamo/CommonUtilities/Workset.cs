@@ -209,7 +209,7 @@ namespace Orchid.RevitProject.Common
                 revitWorkset = doc.GetWorksetTable().GetWorkset(revitWorksetId);
             }
 
-            return new Workset(revitWorkset);
+            return revitWorkset == null ? null : new Workset(revitWorkset);
         }
     }
 }
