@@ -1,5 +1,5 @@
-// Stand-in for Revit's datums (levels, grids, reference planes and the views they propagate to), design options,
-// phases, revisions and revision clouds: plain values kept on the elements of the model file.
+// Stand-in for Revit's datums (levels, grids, reference planes and the views they propagate to), design options
+// and their filter, revisions and revision clouds: plain values kept on the elements of the model file.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -91,12 +91,6 @@ namespace Autodesk.Revit.DB
         public bool IsPrimary { get; set; }
     }
 
-    public partial class Element
-    {
-        /// <summary>The design option the element belongs to, null for the main model.</summary>
-        public DesignOption DesignOption { get; set; }
-    }
-
     /// <summary>Passes the elements of one design option.</summary>
     public partial class ElementDesignOptionFilter : ElementQuickFilter
     {
@@ -105,27 +99,6 @@ namespace Autodesk.Revit.DB
         public ElementDesignOptionFilter(ElementId designOptionId) { this.designOptionId = designOptionId; }
 
         internal override bool Passes(Element element) => element.DesignOption?.Id == designOptionId;
-    }
-
-    public partial class Phase : Element
-    {
-    }
-
-    public partial class PhaseArray : IEnumerable
-    {
-        private readonly List<Phase> phases;
-
-        internal PhaseArray(IEnumerable<Phase> phases) { this.phases = phases.ToList(); }
-
-        public int Size => phases.Count;
-
-        public IEnumerator GetEnumerator() => phases.GetEnumerator();
-    }
-
-    public partial class Document
-    {
-        /// <summary>The phases of the project, in the order of the model.</summary>
-        public PhaseArray Phases => new PhaseArray(Elements.Values.OfType<Phase>());
     }
 
     public partial class Revision : Element

@@ -1,4 +1,4 @@
-// Stand-in for RevitNodes' revision cloud wrapper and the rule kinds of its filter rules.
+// Stand-in for RevitNodes' revision cloud wrapper.
 using DB = Autodesk.Revit.DB;
 
 namespace Revit.Elements
@@ -10,27 +10,5 @@ namespace Revit.Elements
         internal DB.RevisionCloud InternalRevisionCloud { get; }
 
         public override DB.Element InternalElement => InternalRevisionCloud;
-    }
-}
-
-namespace Revit.Filter
-{
-    public partial class FilterRule
-    {
-        public enum RuleType
-        {
-            BeginsWith,
-            Contains,
-            EndsWith,
-            Equals,
-            Greater,
-            GreaterOrEqual,
-            Less,
-            LessOrEqual,
-            NotBeginsWith,
-            NotContains,
-            NotEndsWith,
-            NotEquals
-        }
     }
 }

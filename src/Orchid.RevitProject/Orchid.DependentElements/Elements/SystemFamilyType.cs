@@ -19,8 +19,8 @@ namespace Orchid.RevitProject.Elements
 
         internal static IReadOnlyList<Type> types = new List<Type>()
         {
-            typeof(WallType),
-            typeof(FloorType),
+            typeof(Autodesk.Revit.DB.WallType),
+            typeof(Autodesk.Revit.DB.FloorType),
             typeof(RoofType),
             typeof(CeilingType),
             typeof(StairsType),
@@ -31,7 +31,7 @@ namespace Orchid.RevitProject.Elements
         /// </summary>
         /// <param name="element"></param>
         /// <returns>Object</returns>
-        internal static object VerifyType(Element element)
+        internal static object VerifyType(Autodesk.Revit.DB.Element element)
         {
             Type castType = element.GetType();
             if (!types.Contains(castType)) throw new Exception(OrchidBase.InvalidType);
@@ -138,7 +138,7 @@ namespace Orchid.RevitProject.Elements
 
             foreach (var mat in material)
             {
-                var materialElement = mat.InternalElement as Material;
+                var materialElement = mat.InternalElement as Autodesk.Revit.DB.Material;
 
                 var thi = thickness[i0];
 
@@ -216,7 +216,7 @@ namespace Orchid.RevitProject.Elements
             var inA = compoundStructure.GetNumberOfShellLayers(ShellLayerType.Exterior);
             var inB = compoundStructure.GetNumberOfShellLayers(ShellLayerType.Interior);
 
-            foreach (var i in index)
+            foreach (var i in index.OrderByDescending(x => x))
             {
                 participation.RemoveAt(i);
                 compoundStructure.DeleteLayer(i);
@@ -307,7 +307,7 @@ namespace Orchid.RevitProject.Elements
 
             foreach (var mat in material)
             {
-                var materialElement = mat.InternalElement as Material;
+                var materialElement = mat.InternalElement as Autodesk.Revit.DB.Material;
 
                 compoundStructure.SetMaterialId(index[i], materialElement.Id);
                 i++;
