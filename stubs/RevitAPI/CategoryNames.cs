@@ -25,6 +25,7 @@ namespace Autodesk.Revit.DB
             [BuiltInCategory.OST_CableTray] = "Cable Trays",
             [BuiltInCategory.OST_Conduit] = "Conduits",
             [BuiltInCategory.OST_Rebar] = "Structural Rebar",
+            [BuiltInCategory.OST_CurtainWallPanels] = "Curtain Panels",
             [BuiltInCategory.OST_DuctSystem] = "Duct Systems",
             [BuiltInCategory.OST_DuctAccessory] = "Duct Accessories",
             [BuiltInCategory.OST_ElectricalCircuit] = "Electrical Circuits",

@@ -47,6 +47,7 @@ namespace Autodesk.Revit.DB
         OST_Rooms = -2000160,
         OST_Grids = -2000220,
         OST_Levels = -2000240,
+        OST_Dimensions = -2000260,
         OST_ImportObjectStyles = -2000947,
         OST_ElectricalEquipment = -2001040,
         OST_ElectricalFixtures = -2001060,
@@ -72,6 +73,9 @@ namespace Autodesk.Revit.DB
         OST_CableTray = -2008130,
         OST_Conduit = -2008132,
         OST_Rebar = -2009000,
+        OST_CurtainWallPanels = -2000170,
+        OST_Assemblies = -2000267,
+        OST_Materials = -2000700,
         OST_Views = -2000279,
         OST_Viewports = -2000510,
         OST_ScheduleGraphics = -2000570,
@@ -146,16 +150,14 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    public partial class Level : Element
+    public partial class Level : DatumPlane
     {
         /// <summary>Elevation in feet.</summary>
         public double Elevation { get; set; }
     }
 
-    public partial class Wall : Element
+    public partial class Wall : HostObject
     {
-        public ElementId LevelId { get; set; }
-
         /// <summary>Thickness in feet.</summary>
         public double Width { get; set; }
     }

@@ -87,7 +87,7 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    /// <summary>A numeric test: doubles within epsilon, integers and element ids exactly. Values are in internal units.</summary>
+    /// <summary>A numeric test: doubles within epsilon. Values are in internal units.</summary>
     public partial class FilterDoubleRule : FilterValueRule
     {
         internal FilterDoubleRule(ElementId parameterId, string evaluator, double ruleValue, double epsilon) : base(parameterId, evaluator)
@@ -117,15 +117,6 @@ namespace Autodesk.Revit.DB
         internal override bool Test(Parameter parameter) => Verdict(parameter.AsInteger().CompareTo((int)RuleValue));
     }
 
-    public partial class FilterElementIdRule : FilterValueRule
-    {
-        internal FilterElementIdRule(ElementId parameterId, string evaluator, ElementId ruleValue) : base(parameterId, evaluator) { RuleValue = ruleValue; }
-
-        internal override object RuleValue { get; }
-
-        internal override bool Test(Parameter parameter) => Verdict(parameter.AsElementId().Value.CompareTo(((ElementId)RuleValue).Value));
-    }
-
     /// <summary>The opposite of another rule (NotEquals, NotContains, ...).</summary>
     public partial class FilterInverseRule : FilterRule
     {
@@ -140,7 +131,7 @@ namespace Autodesk.Revit.DB
         public override string ToString() => "Not " + InnerRule;
     }
 
-    /// <summary>Makes rules: Create{Evaluator}Rule for strings (with case sensitivity), integers, doubles (with epsilon) and element ids.</summary>
+    /// <summary>Makes rules: Create{Evaluator}Rule for strings (with case sensitivity), integers and doubles (with epsilon).</summary>
     public static partial class ParameterFilterRuleFactory
     {
         private static T Made<T>(T rule, ElementId parameterId) where T : FilterRule
@@ -155,37 +146,29 @@ namespace Autodesk.Revit.DB
 
         private static FilterRule Rule(ElementId parameter, string evaluator, double value, double epsilon) => Made(new FilterDoubleRule(parameter, evaluator, value, epsilon), parameter);
 
-        private static FilterRule Rule(ElementId parameter, string evaluator, ElementId value) => Made(new FilterElementIdRule(parameter, evaluator, value), parameter);
-
         public static FilterRule CreateEqualsRule(ElementId parameter, string value, bool caseSensitive) => Rule(parameter, "Equals", value, caseSensitive);
         public static FilterRule CreateEqualsRule(ElementId parameter, int value) => Rule(parameter, "Equals", value);
         public static FilterRule CreateEqualsRule(ElementId parameter, double value, double epsilon) => Rule(parameter, "Equals", value, epsilon);
-        public static FilterRule CreateEqualsRule(ElementId parameter, ElementId value) => Rule(parameter, "Equals", value);
 
         public static FilterRule CreateNotEqualsRule(ElementId parameter, string value, bool caseSensitive) => new FilterInverseRule(CreateEqualsRule(parameter, value, caseSensitive));
         public static FilterRule CreateNotEqualsRule(ElementId parameter, int value) => new FilterInverseRule(CreateEqualsRule(parameter, value));
         public static FilterRule CreateNotEqualsRule(ElementId parameter, double value, double epsilon) => new FilterInverseRule(CreateEqualsRule(parameter, value, epsilon));
-        public static FilterRule CreateNotEqualsRule(ElementId parameter, ElementId value) => new FilterInverseRule(CreateEqualsRule(parameter, value));
 
         public static FilterRule CreateGreaterRule(ElementId parameter, string value, bool caseSensitive) => Rule(parameter, "Greater", value, caseSensitive);
         public static FilterRule CreateGreaterRule(ElementId parameter, int value) => Rule(parameter, "Greater", value);
         public static FilterRule CreateGreaterRule(ElementId parameter, double value, double epsilon) => Rule(parameter, "Greater", value, epsilon);
-        public static FilterRule CreateGreaterRule(ElementId parameter, ElementId value) => Rule(parameter, "Greater", value);
 
         public static FilterRule CreateGreaterOrEqualRule(ElementId parameter, string value, bool caseSensitive) => Rule(parameter, "GreaterOrEqual", value, caseSensitive);
         public static FilterRule CreateGreaterOrEqualRule(ElementId parameter, int value) => Rule(parameter, "GreaterOrEqual", value);
         public static FilterRule CreateGreaterOrEqualRule(ElementId parameter, double value, double epsilon) => Rule(parameter, "GreaterOrEqual", value, epsilon);
-        public static FilterRule CreateGreaterOrEqualRule(ElementId parameter, ElementId value) => Rule(parameter, "GreaterOrEqual", value);
 
         public static FilterRule CreateLessRule(ElementId parameter, string value, bool caseSensitive) => Rule(parameter, "Less", value, caseSensitive);
         public static FilterRule CreateLessRule(ElementId parameter, int value) => Rule(parameter, "Less", value);
         public static FilterRule CreateLessRule(ElementId parameter, double value, double epsilon) => Rule(parameter, "Less", value, epsilon);
-        public static FilterRule CreateLessRule(ElementId parameter, ElementId value) => Rule(parameter, "Less", value);
 
         public static FilterRule CreateLessOrEqualRule(ElementId parameter, string value, bool caseSensitive) => Rule(parameter, "LessOrEqual", value, caseSensitive);
         public static FilterRule CreateLessOrEqualRule(ElementId parameter, int value) => Rule(parameter, "LessOrEqual", value);
         public static FilterRule CreateLessOrEqualRule(ElementId parameter, double value, double epsilon) => Rule(parameter, "LessOrEqual", value, epsilon);
-        public static FilterRule CreateLessOrEqualRule(ElementId parameter, ElementId value) => Rule(parameter, "LessOrEqual", value);
 
         public static FilterRule CreateContainsRule(ElementId parameter, string value, bool caseSensitive) => Rule(parameter, "Contains", value, caseSensitive);
         public static FilterRule CreateNotContainsRule(ElementId parameter, string value, bool caseSensitive) => new FilterInverseRule(CreateContainsRule(parameter, value, caseSensitive));

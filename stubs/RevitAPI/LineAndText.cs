@@ -5,7 +5,7 @@ namespace Autodesk.Revit.DB
     {
     }
 
-    public partial class DimensionType : LineAndTextAttrSymbol
+    public partial class DimensionType
     {
     }
 

@@ -92,26 +92,9 @@ namespace Autodesk.Revit.DB
         ViewSet Views { get; set; }
     }
 
-    /// <summary>A saved set of views to print; the model file gives its views by id (ViewIds).</summary>
-    public partial class ViewSheetSet : Element, IViewSheetSet
+    /// <summary>A saved set of views to print (its views are given in Export.cs).</summary>
+    public partial class ViewSheetSet : IViewSheetSet
     {
-        public List<ElementId> ViewIds { get; set; } = new List<ElementId>();
-
-        public ViewSet Views
-        {
-            get
-            {
-                var set = new ViewSet();
-                foreach (var view in ViewIds.Select(x => Document?.GetElement(x)).OfType<View>()) set.Insert(view);
-                return set;
-            }
-        }
-
-        ViewSet IViewSheetSet.Views
-        {
-            get => Views;
-            set => ViewIds = value.OfType<View>().Select(x => x.Id).ToList();
-        }
     }
 
     /// <summary>The unsaved set of the print settings.</summary>

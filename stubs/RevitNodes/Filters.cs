@@ -1,24 +1,8 @@
-// Stand-in for RevitNodes' filter rules: the kinds of rule a Dynamo user names, and the rule shown as its test.
+// Stand-in for RevitNodes' filter rules and graphic overrides as a Watch shows them: a rule as its test, overrides by the values set.
 namespace Revit.Filter
 {
     public partial class FilterRule
     {
-        public enum RuleType
-        {
-            BeginsWith,
-            Contains,
-            EndsWith,
-            Equals,
-            Greater,
-            GreaterOrEqual,
-            Less,
-            LessOrEqual,
-            NotBeginsWith,
-            NotContains,
-            NotEndsWith,
-            NotEquals
-        }
-
         public override string ToString() => $"FilterRule({InternalFilterRule})";
     }
 }
