@@ -34,10 +34,24 @@ namespace Autodesk.Revit.DB
     {
         INVALID = -1,
         OST_Walls = -2000011,
+        OST_Doors = -2000023,
+        OST_Floors = -2000032,
         OST_Lines = -2000051,
+        OST_IOSModelGroups = -2000095,
+        OST_IOSDetailGroups = -2000096,
+        OST_GenericModel = -2000151,
+        OST_Rooms = -2000160,
         OST_Levels = -2000240,
+        OST_Dimensions = -2000260,
+        OST_DoorTags = -2000460,
+        OST_RoomTags = -2000480,
         OST_ImportObjectStyles = -2000947,
-        OST_LightingFixtures = -2001120
+        OST_LightingFixtures = -2001120,
+        OST_Areas = -2003200,
+        OST_AreaTags = -2003220,
+        OST_Mass = -2003400,
+        OST_MEPSpaces = -2003600,
+        OST_MEPSpaceTags = -2003602
     }
 
     public partial class Category
@@ -45,7 +59,7 @@ namespace Autodesk.Revit.DB
         public Category(BuiltInCategory builtInCategory)
         {
             Id = new ElementId((long)builtInCategory);
-            Name = builtInCategory.ToString().Substring("OST_".Length);
+            Name = GeometryNames.TryGetValue(builtInCategory, out var name) ? name : builtInCategory.ToString().Substring("OST_".Length);
         }
 
         public ElementId Id { get; }

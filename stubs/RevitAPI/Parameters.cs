@@ -18,7 +18,9 @@ namespace Autodesk.Revit.DB
         SPATIAL_ELEMENT_HAS_CALCULATION_POINT,
         VIEW_PHASE,
         VIEWPORT_SHEET_NUMBER,
-        DEFAULT_VIEW_TEMPLATE
+        DEFAULT_VIEW_TEMPLATE,
+        ROOM_LEVEL_ID,
+        LEADER_OFFSET_SHEET
     }
 
     public partial class Element

@@ -126,9 +126,11 @@ namespace Autodesk.Revit.DB
     {
         private readonly Curve curve;
 
+        /// <summary>The edge's curve carries the edge's reference, as a curve taken from an element's geometry does.</summary>
         internal Edge(Curve curve, Reference reference)
         {
             this.curve = curve;
+            curve.Reference = reference;
             Reference = reference;
         }
 
@@ -194,12 +196,14 @@ namespace Autodesk.Revit.DB
     public enum TessellatedShapeBuilderTarget
     {
         AnyGeometry = 0,
-        Solid = 1
+        Solid = 1,
+        Mesh = 2
     }
 
     public enum TessellatedShapeBuilderFallback
     {
-        Mesh = 0
+        Mesh = 0,
+        Abort = 1
     }
 
     /// <summary>Named by callers' using aliases; Dynamo's TransactionManager opens and closes the stand-in's transactions.</summary>

@@ -351,10 +351,10 @@ namespace Autodesk.Revit.DB
 
         public bool IsHidden(View view) => view.HiddenIds.Contains(Id);
 
-        /// <summary>The elements that refer to this one by id (a view's viewports, markers, dependent views, owned details), passing the filter if any.</summary>
+        /// <summary>The element itself and the elements that refer to it by id (a view's viewports, markers, dependent views, owned details; a group's members), passing the filter if any.</summary>
         public IList<ElementId> GetDependentElements(ElementFilter filter)
         {
-            var dependents = Document.Elements.Values.Where(x => x != this && (x.OwnerViewId == Id || x.PropertyIds().Contains(Id)));
+            var dependents = Document.Elements.Values.Where(x => x == this || x.OwnerViewId == Id || x.PropertyIds().Contains(Id));
             return dependents.Where(x => filter == null || filter.Passes(x)).Select(x => x.Id).ToList();
         }
 

@@ -132,7 +132,7 @@ namespace Revit.Elements
                 case DB.FillPatternElement x: return new FillPatternElement(x);
                 case DB.LinePatternElement x: return new LinePatternElement(x);
                 case DB.ParameterFilterElement x: return new Revit.Filter.ParameterFilterElement(x);
-                default: return new UnknownElement(element);
+                default: return WrapGeometryElement(element) ?? new UnknownElement(element);
             }
         }
     }

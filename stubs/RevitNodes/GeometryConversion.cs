@@ -58,17 +58,25 @@ namespace Revit.GeometryConversion
 
     public static partial class ProtoToRevitCurve
     {
+        /// <summary>A curve that came from Revit's geometry converts back with its Revit reference.</summary>
         public static DB.Curve ToRevitType(this Curve curve, bool performHostUnitConversion = true)
         {
-            return DB.Line.CreateBound(curve.StartPoint.ToXyz(performHostUnitConversion), curve.EndPoint.ToXyz(performHostUnitConversion));
+            var line = DB.Line.CreateBound(curve.StartPoint.ToXyz(performHostUnitConversion), curve.EndPoint.ToXyz(performHostUnitConversion));
+            line.Reference = curve.Tags.LookupTag(RevitToProtoCurve.ReferenceTag) as DB.Reference;
+            return line;
         }
     }
 
     public static partial class RevitToProtoCurve
     {
+        internal const string ReferenceTag = "RevitCurveReference";
+
+        /// <summary>The Dynamo curve is tagged with the Revit curve's reference, if it has one.</summary>
         public static Curve ToProtoType(this DB.Curve curve, bool performHostUnitConversion = true)
         {
-            return Line.ByStartPointEndPoint(curve.GetEndPoint(0).ToPoint(performHostUnitConversion), curve.GetEndPoint(1).ToPoint(performHostUnitConversion));
+            var line = Line.ByStartPointEndPoint(curve.GetEndPoint(0).ToPoint(performHostUnitConversion), curve.GetEndPoint(1).ToPoint(performHostUnitConversion));
+            if (curve.Reference != null) line.Tags.AddTag(ReferenceTag, curve.Reference);
+            return line;
         }
     }
 }

@@ -30,10 +30,13 @@ namespace Revit.GeometryConversion
 
     public static partial class RevitToProtoFace
     {
+        /// <summary>The surface is tagged with the face's reference, under the name DynamoRevit gives it.</summary>
         public static IEnumerable<Surface> ToProtoType(this DB.Face revitFace, bool performHostUnitConversion = true)
         {
             var scale = performHostUnitConversion ? GeometryPrimitiveConverter.HostToDynamo : 1;
-            return new[] { new Surface(revitFace.Vertices.Select(p => new[] { p.X * scale, p.Y * scale, p.Z * scale }).ToArray()) };
+            var surface = new Surface(revitFace.Vertices.Select(p => new[] { p.X * scale, p.Y * scale, p.Z * scale }).ToArray());
+            if (revitFace.Reference != null) surface.Tags.AddTag("RevitFaceReference", revitFace.Reference);
+            return new[] { surface };
         }
     }
 }

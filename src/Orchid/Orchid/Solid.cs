@@ -139,6 +139,10 @@ namespace Orchid.Geometry
 
                 for (int j = i + 1; j < solids.Count; j++)
                 {
+                    if (used.Contains(j))
+                    {
+                        continue;
+                    }
                     var b = solids[j];
                     if (a.DistanceTo(b) <= distance)
                     {

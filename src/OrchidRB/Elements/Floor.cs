@@ -18,14 +18,14 @@ public class Floor
   {
   }
 
-  internal static IList<CurveLoop> FreeBoundaryCurveLoop(SpatialElement spatialElement)
+  internal static IList<CurveLoop> FreeBoundaryCurveLoop(Autodesk.Revit.DB.SpatialElement spatialElement)
   {
     Document document = spatialElement.Document;
     SpatialElementBoundaryOptions options = new SpatialElementBoundaryOptions();
     options.StoreFreeBoundaryFaces = true;
     SpatialElementGeometryCalculator geometryCalculator = new SpatialElementGeometryCalculator(document, options);
     SpatialElementGeometryResults geometryResult = geometryCalculator.CalculateSpatialElementGeometry(spatialElement);
-    Solid endGeometry = geometryResult.GetGeometry();
+    Autodesk.Revit.DB.Solid endGeometry = geometryResult.GetGeometry();
     IEnumerable<IList<SpatialElementBoundarySubface>> boundaryFaceRequest = endGeometry.Faces.OfType<Face>().Select<Face, IList<SpatialElementBoundarySubface>>((Func<Face, IList<SpatialElementBoundarySubface>>) (x => geometryResult.GetBoundaryFaceInfo(x)));
     return boundaryFaceRequest.SelectMany<IList<SpatialElementBoundarySubface>, SpatialElementBoundarySubface>((Func<IList<SpatialElementBoundarySubface>, IEnumerable<SpatialElementBoundarySubface>>) (x => x.Where<SpatialElementBoundarySubface>((Func<SpatialElementBoundarySubface, bool>) (y => y.SubfaceType == SubfaceType.Top)))).Select<SpatialElementBoundarySubface, Face>((Func<SpatialElementBoundarySubface, Face>) (x => x.GetSpatialElementFace())).FirstOrDefault<Face>().GetEdgesAsCurveLoops();
   }
@@ -52,7 +52,7 @@ public class Floor
     Revit.Elements.FloorType floorType)
   {
     string name = $"{MethodBase.GetCurrentMethod()?.DeclaringType?.Name}.{MethodBase.GetCurrentMethod()?.Name}";
-    SpatialElement internalElement = (SpatialElement) spatialElement.InternalElement;
+    Autodesk.Revit.DB.SpatialElement internalElement = (Autodesk.Revit.DB.SpatialElement) spatialElement.InternalElement;
     Document document = internalElement.Document;
     ElementId levelId = internalElement.LevelId;
     IList<CurveLoop> loop = Floor.FreeBoundaryCurveLoop(internalElement);

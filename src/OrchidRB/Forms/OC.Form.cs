@@ -4,6 +4,7 @@ using System.Linq;
 using Autodesk.Revit.DB;
 
 using Dynamo.Graph.Nodes;
+using Autodesk.DesignScript.Runtime;
 
 using Transaction = Autodesk.Revit.DB.Transaction;
 using Document = Orchid.RevitProject.Common.Document;

@@ -9,7 +9,6 @@ using Transaction = Autodesk.Revit.DB.Transaction;
 using Autodesk.DesignScript.Runtime;
 
 using Orchid.Internals;
-using Orchid.Facades.Extensions;
 using Orchid.RevitProject.Common;
 using Revit.Elements;
 
@@ -37,7 +36,7 @@ namespace Orchid.Geometry
                 null, true);
 
             var face = mesh as Autodesk.Revit.DB.Face;
-            return new Orchid.RevitProject.Datums.Reference(pointer, face);
+            return new Orchid.RevitProject.Datums.Reference(pointer);
         }
 
 

@@ -8,7 +8,6 @@ using Dynamo.Graph.Nodes;
 using Revit.GeometryConversion;
 using Orchid.RevitProject.Common;
 using Orchid.RevitProject.Datums;
-using Orchid.RevitProject.Export;
 using Orchid.Internals;
 using static Orchid.Internals.Convert;
 using Element = Revit.Elements.Element;
@@ -48,7 +47,7 @@ public class Dimension
         }
         
         Services.TransactionDone();
-        return ToDynamoType(viz);
+        return Internals.Convert.ToDynamoType(viz);
     }
     
     [NodeCategory("Query")]

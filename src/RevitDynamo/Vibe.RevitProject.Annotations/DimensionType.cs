@@ -2,7 +2,6 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using Dynamo.Graph.Nodes;
 using Orchid.RevitProject.Common;
-using Orchid.RevitProject.Export;
 using Orchid.Internals;
 using static Orchid.Internals.Convert;
 using Element = Revit.Elements.Element;
@@ -19,7 +18,7 @@ public class DimensionType
         var document = Common.Document.InitProjectDocument();
         var collectorFilter = new ElementClassFilter(typeof(Autodesk.Revit.DB.DimensionType));
         var all = new FilteredElementCollector(document).WherePasses(collectorFilter).OfType<Autodesk.Revit.DB.DimensionType>()
-            .OrderBy(x => x.StyleType).Select(x => ToDynamoType(x));
+            .OrderBy(x => x.StyleType).Select(x => Internals.Convert.ToDynamoType(x));
         return condense ? all.SingleOrSeveral() : all.ToList();
     }
 

@@ -8,7 +8,6 @@ using RevitServices.Transactions;
 using RevitUnits = Autodesk.Revit.DB;
 using Autodesk.DesignScript.Runtime;
 using System.Reflection;
-using Orchid.Internals.Exceptions;
 using Orchid.Notifications;
 using Revit.Application;
 using Revit.Elements;

@@ -1,0 +1,241 @@
+// Stand-in for Revit's tags and dimensions: element tags, room, space and area tags, dimensions between references and their types, kept as plain elements of the view they are drawn in.
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Autodesk.Revit.DB
+{
+    public enum TagMode
+    {
+        TM_ADDBY_CATEGORY = 0,
+        TM_ADDBY_MULTICATEGORY = 1,
+        TM_ADDBY_MATERIAL = 2
+    }
+
+    public enum TagOrientation
+    {
+        Horizontal = 0,
+        Vertical = 1
+    }
+
+    public enum SpatialElementTagOrientation
+    {
+        Horizontal = 0,
+        Vertical = 1,
+        Model = 2
+    }
+
+    public partial class Reference
+    {
+        public Reference(Element element) : this(element.Id, ElementReferenceType.REFERENCE_TYPE_NONE) { }
+    }
+
+    /// <summary>A tag of one element in one view; its head is where it is placed.</summary>
+    public partial class IndependentTag : Element
+    {
+        public ElementId TaggedLocalElementId { get; set; } = ElementId.InvalidElementId;
+
+        public XYZ TagHeadPosition { get; set; }
+
+        public bool HasLeader { get; set; }
+
+        public TagOrientation TagOrientation { get; set; }
+
+        public Element GetTaggedLocalElement() => Document.GetElement(TaggedLocalElementId);
+
+        public static IndependentTag Create(Document document, ElementId ownerDBViewId, Reference referenceToTag, bool addLeader, TagMode tagMode, TagOrientation tagOrientation, XYZ pnt)
+        {
+            if (!(document.GetElement(ownerDBViewId) is View)) throw new Autodesk.Revit.Exceptions.ArgumentException("The id is not a view's.");
+            var tagged = document.GetElement(referenceToTag.ElementId) ?? throw new Autodesk.Revit.Exceptions.ArgumentException("The reference is not to an element of the document.");
+            var tag = new IndependentTag
+            {
+                Name = "Tag",
+                OwnerViewId = ownerDBViewId,
+                TaggedLocalElementId = tagged.Id,
+                HasLeader = addLeader,
+                TagOrientation = tagOrientation,
+                TagHeadPosition = pnt
+            };
+            document.Add(tag);
+            tag.SetParameter(nameof(BuiltInParameter.LEADER_OFFSET_SHEET), StorageType.Integer, addLeader ? 1 : 0);
+            return tag;
+        }
+    }
+
+    /// <summary>A room, space or area tag in a view, placed at a point of the plan.</summary>
+    public abstract partial class SpatialElementTag : Element
+    {
+        public XYZ TagHeadPosition { get; set; }
+
+        public bool HasLeader { get; set; }
+
+        public SpatialElementTagOrientation TagOrientation { get; set; }
+
+        public View View => Document.GetElement(OwnerViewId) as View;
+
+        internal ElementId TaggedId { get; set; }
+
+        internal void Place(Document document, ElementId viewId, ElementId tagged, UV point)
+        {
+            Name = GetType().Name;
+            OwnerViewId = viewId;
+            TaggedId = tagged;
+            TagHeadPosition = new XYZ(point.U, point.V, 0);
+            Location = new LocationPoint(TagHeadPosition);
+            document.Add(this);
+            SetParameter(nameof(BuiltInParameter.LEADER_OFFSET_SHEET), StorageType.Integer, 0);
+        }
+    }
+
+    public partial class AreaTagType : FamilySymbol
+    {
+    }
+
+    public partial class AreaTag : SpatialElementTag
+    {
+        public Area Area => Document.GetElement(TaggedId) as Area;
+
+        public AreaTagType AreaTagType
+        {
+            get => Document.GetElement(TypeId) as AreaTagType;
+            set => TypeId = value?.Id;
+        }
+    }
+
+    /// <summary>The id of an element of this document (or of a linked one).</summary>
+    public partial class LinkElementId
+    {
+        public LinkElementId(ElementId hostElementId) { HostElementId = hostElementId; }
+
+        public ElementId HostElementId { get; }
+    }
+
+    public enum DimensionStyleType
+    {
+        Linear = 0,
+        Angular = 1,
+        Radial = 2,
+        ArcLength = 3,
+        SpotElevation = 4,
+        SpotCoordinate = 5,
+        SpotSlope = 6,
+        Diameter = 7,
+        AlignmentStationLabel = 8,
+        LinearFixed = 9
+    }
+
+    public partial class LineAndTextAttrSymbol : ElementType
+    {
+    }
+
+    public partial class DimensionType : LineAndTextAttrSymbol
+    {
+        public DimensionStyleType StyleType { get; set; }
+    }
+
+    public partial class ReferenceArray : IEnumerable
+    {
+        private readonly List<Reference> references = new List<Reference>();
+
+        public int Size => references.Count;
+
+        public void Append(Reference reference) => references.Add(reference);
+
+        public IEnumerator GetEnumerator() => references.GetEnumerator();
+    }
+
+    /// <summary>A dimension in a view along a line, between two or more references.</summary>
+    public partial class Dimension : Element
+    {
+        public ReferenceArray References { get; internal set; } = new ReferenceArray();
+
+        public DimensionType DimensionType
+        {
+            get => Document.GetElement(TypeId) as DimensionType;
+            set => TypeId = value?.Id;
+        }
+
+        public Curve Curve { get; internal set; }
+    }
+}
+
+namespace Autodesk.Revit.DB.Architecture
+{
+    public partial class RoomTagType : FamilySymbol
+    {
+    }
+
+    public partial class RoomTag : SpatialElementTag
+    {
+        public Room Room => Document.GetElement(TaggedId) as Room;
+
+        public RoomTagType RoomTagType
+        {
+            get => Document.GetElement(TypeId) as RoomTagType;
+            set => TypeId = value?.Id;
+        }
+    }
+}
+
+namespace Autodesk.Revit.DB.Mechanical
+{
+    public partial class SpaceTagType : FamilySymbol
+    {
+    }
+
+    public partial class SpaceTag : SpatialElementTag
+    {
+        public Space Space => Document.GetElement(TaggedId) as Space;
+
+        public SpaceTagType SpaceTagType
+        {
+            get => Document.GetElement(TypeId) as SpaceTagType;
+            set => TypeId = value?.Id;
+        }
+    }
+}
+
+namespace Autodesk.Revit.Creation
+{
+    using Autodesk.Revit.DB;
+    using Autodesk.Revit.DB.Architecture;
+    using Autodesk.Revit.DB.Mechanical;
+
+    public partial class Document
+    {
+        public RoomTag NewRoomTag(LinkElementId roomId, UV point, ElementId viewId)
+        {
+            if (!(document.GetElement(roomId.HostElementId) is Room room)) throw new Autodesk.Revit.Exceptions.ArgumentException("The id is not a room's.");
+            var tag = new RoomTag { Category = new Category(BuiltInCategory.OST_RoomTags) };
+            tag.Place(document, viewId, room.Id, point);
+            return tag;
+        }
+
+        public SpaceTag NewSpaceTag(Space space, UV point, View view)
+        {
+            var tag = new SpaceTag { Category = new Category(BuiltInCategory.OST_MEPSpaceTags) };
+            tag.Place(document, view.Id, space.Id, point);
+            return tag;
+        }
+
+        public AreaTag NewAreaTag(ViewPlan areaViewPlan, Area area, UV point)
+        {
+            var tag = new AreaTag { Category = new Category(BuiltInCategory.OST_AreaTags) };
+            tag.Place(document, areaViewPlan.Id, area.Id, point);
+            return tag;
+        }
+
+        public Dimension NewDimension(View view, Line line, ReferenceArray references) => NewDimension(view, line, references, null);
+
+        /// <summary>A dimension of the given type (else the document's first linear dimension type) between two or more references.</summary>
+        public Dimension NewDimension(View view, Line line, ReferenceArray references, DimensionType dimensionType)
+        {
+            if (references == null || references.Size < 2) throw new Autodesk.Revit.Exceptions.ArgumentException("A dimension needs two references or more.");
+            if (references.Cast<Reference>().Any(x => document.GetElement(x.ElementId) == null)) throw new Autodesk.Revit.Exceptions.ArgumentException("A reference is not to an element of the document.");
+            var type = dimensionType ?? document.Elements.Values.OfType<DimensionType>().FirstOrDefault(x => x.StyleType == DimensionStyleType.Linear);
+            var dimension = new Dimension { Name = type?.Name ?? "Dimension", Category = new Category(BuiltInCategory.OST_Dimensions), OwnerViewId = view.Id, Curve = line, References = references, TypeId = type?.Id };
+            document.Add(dimension);
+            return dimension;
+        }
+    }
+}
