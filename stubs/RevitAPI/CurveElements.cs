@@ -133,25 +133,6 @@ namespace Autodesk.Revit.Creation
 
 namespace Autodesk.Revit.DB
 {
-    public partial class Category
-    {
-        /// <summary>The (English) names Revit gives the built-in categories of rooms, groups, forms and annotations whose name is not their enum name.</summary>
-        private static readonly System.Collections.Generic.Dictionary<BuiltInCategory, string> GeometryNames = new System.Collections.Generic.Dictionary<BuiltInCategory, string>
-        {
-            [BuiltInCategory.OST_IOSModelGroups] = "Model Groups",
-            [BuiltInCategory.OST_IOSDetailGroups] = "Detail Groups",
-            [BuiltInCategory.OST_GenericModel] = "Generic Models",
-            [BuiltInCategory.OST_MEPSpaces] = "Spaces",
-            [BuiltInCategory.OST_DoorTags] = "Door Tags",
-            [BuiltInCategory.OST_RoomTags] = "Room Tags",
-            [BuiltInCategory.OST_AreaTags] = "Area Tags",
-            [BuiltInCategory.OST_MEPSpaceTags] = "Space Tags"
-        };
-    }
-}
-
-namespace Autodesk.Revit.DB
-{
     /// <summary>A triangulated surface, kept as its polygon's vertices.</summary>
     public partial class Mesh : GeometryObject
     {
