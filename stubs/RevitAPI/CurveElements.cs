@@ -20,7 +20,7 @@ namespace Autodesk.Revit.DB
 
     public abstract partial class Curve
     {
-        /// <summary>The reference of a curve taken from an element's geometry (an edge's curve); none for a curve made freely.</summary>
+        /// <summary>The reference of a curve taken from an element (a curve element's geometry curve); none for a curve made freely.</summary>
         public Reference Reference { get; internal set; }
     }
 
@@ -28,7 +28,10 @@ namespace Autodesk.Revit.DB
     {
         public CurveElementType CurveElementType { get; set; }
 
-        public Curve GeometryCurve => (Location as LocationCurve)?.Curve;
+        /// <summary>The element's line, referenced as the element's linear reference.</summary>
+        public Curve GeometryCurve => (Location as LocationCurve)?.Curve is Line line
+            ? new Line(line.Start, line.End, line.IsBound) { Reference = new Reference(Id, ElementReferenceType.REFERENCE_TYPE_LINEAR) }
+            : (Location as LocationCurve)?.Curve;
 
         public SketchPlane SketchPlane { get; set; }
     }

@@ -126,11 +126,9 @@ namespace Autodesk.Revit.DB
     {
         private readonly Curve curve;
 
-        /// <summary>The edge's curve carries the edge's reference, as a curve taken from an element's geometry does.</summary>
         internal Edge(Curve curve, Reference reference)
         {
             this.curve = curve;
-            curve.Reference = reference;
             Reference = reference;
         }
 

@@ -58,12 +58,9 @@ namespace Revit.GeometryConversion
 
     public static partial class ProtoToRevitCurve
     {
-        /// <summary>A curve that came from Revit's geometry converts back with its Revit reference.</summary>
         public static DB.Curve ToRevitType(this Curve curve, bool performHostUnitConversion = true)
         {
-            var line = DB.Line.CreateBound(curve.StartPoint.ToXyz(performHostUnitConversion), curve.EndPoint.ToXyz(performHostUnitConversion));
-            line.Reference = curve.Tags.LookupTag(RevitToProtoCurve.ReferenceTag) as DB.Reference;
-            return line;
+            return DB.Line.CreateBound(curve.StartPoint.ToXyz(performHostUnitConversion), curve.EndPoint.ToXyz(performHostUnitConversion));
         }
     }
 
@@ -71,7 +68,7 @@ namespace Revit.GeometryConversion
     {
         internal const string ReferenceTag = "RevitCurveReference";
 
-        /// <summary>The Dynamo curve is tagged with the Revit curve's reference, if it has one.</summary>
+        /// <summary>The Dynamo curve is tagged with the Revit curve's reference, if it has one (a curve of an element's geometry).</summary>
         public static Curve ToProtoType(this DB.Curve curve, bool performHostUnitConversion = true)
         {
             var line = Line.ByStartPointEndPoint(curve.GetEndPoint(0).ToPoint(performHostUnitConversion), curve.GetEndPoint(1).ToPoint(performHostUnitConversion));

@@ -13,6 +13,9 @@ namespace Revit.Elements
         internal DB.CurveElement InternalCurveElement { get; set; }
 
         public override DB.Element InternalElement => InternalCurveElement;
+
+        /// <summary>The element's curve, tagged with its Revit reference.</summary>
+        public Autodesk.DesignScript.Geometry.Curve Curve => Revit.GeometryConversion.RevitToProtoCurve.ToProtoType(InternalCurveElement.GeometryCurve, true);
     }
 
     public partial class DetailCurve : CurveElement

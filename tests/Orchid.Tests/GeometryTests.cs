@@ -62,8 +62,7 @@ namespace Orchid.Tests
             var surfaces = faces.Select(OcFace.ToDynamoType).ToList();
             Assert.Equal(4, Orchid.Geometry.Surface.Vertical(surfaces).Count);
             Assert.Equal(DB.ElementReferenceType.REFERENCE_TYPE_SURFACE, Orchid.Geometry.Surface.Reference(surfaces[0]).WrappedType.ElementReferenceType);
-            var edge = ((List<DS.Curve>)OcFace.Curve(east[0])["d0"])[0];
-            Assert.Equal(DB.ElementReferenceType.REFERENCE_TYPE_LINEAR, Orchid.Geometry.Curve.Reference(edge).WrappedType.ElementReferenceType);
+            Assert.All((List<Orchid.RevitProject.Datums.Reference>)OcFace.Curve(east[0])["d1"], x => Assert.Equal(DB.ElementReferenceType.REFERENCE_TYPE_LINEAR, x.WrappedType.ElementReferenceType));
             Assert.True(Orchid.Geometry.Solid.DoesIntersect((DS.Solid)Form.Solid(massA, true), (DS.Solid)Form.Solid(ById(902), true)));
         }
 
@@ -107,6 +106,9 @@ namespace Orchid.Tests
             var element = (DB.ModelLine)model.InternalElement;
             Assert.Equal("Green", element.LineStyle.Name);
             Assert.Equal(2000 / 304.8, element.GeometryCurve.GetEndPoint(1).Y, 9);
+            // A curve taken from the element keeps its reference; one drawn in Dynamo has none.
+            Assert.Equal(element.Id, Orchid.Geometry.Curve.Reference(model.Curve).WrappedType.ElementId);
+            Assert.Null(Orchid.Geometry.Curve.Reference(line).WrappedType);
         }
 
         [Fact]

@@ -56,7 +56,6 @@ Watch(Orchid.Geometry.Surface.Vertical(surfaces).Count);
 Watch(Orchid.Geometry.Surface.Upward(surfaces).Count);
 Watch(Orchid.Geometry.Surface.AtDirection(surfaces, DS.Vector.ByCoordinates(0, -1, 0)).Count);
 Watch(Orchid.Geometry.Surface.Reference(surfaces[0]));
-Watch(Orchid.Geometry.Curve.Reference(((List<DS.Curve>)edges["d0"])[0]));
 var dsA = (DS.Solid)Form.Solid(massA, true);
 Watch(Orchid.Geometry.Solid.DoesIntersect(dsA, (DS.Solid)Form.Solid(massB, true)));
 Watch(Orchid.Geometry.Solid.Intersect(dsA, false));
@@ -86,6 +85,8 @@ var model = ModelCurve.ByCurve(DS.Line.ByStartPointEndPoint(P(0, 0, 3000), P(0, 
 Watch(model);
 ModelCurve.SetLineStyle(new List<RE.ModelCurve> { model }, blue);
 Watch(((Autodesk.Revit.DB.CurveElement)model.InternalElement).LineStyle.Name);
+Watch(Orchid.Geometry.Curve.Reference(model.Curve));
+Watch(Orchid.Geometry.Curve.Reference(line).WrappedType);
 
 // 5. Sketch planes
 Watch(SketchPlane.InDocument());

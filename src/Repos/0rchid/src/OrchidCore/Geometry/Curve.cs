@@ -20,7 +20,7 @@ namespace Orchid.Geometry
         {
             var revitCurve = Revit.GeometryConversion.ProtoToRevitCurve.ToRevitType(curve, true);
 
-            return new Reference(revitCurve.Reference);
+            return new Reference(curve.Tags.LookupTag("RevitCurveReference") as Autodesk.Revit.DB.Reference ?? revitCurve.Reference);
         }
         #endregion
     }
