@@ -316,7 +316,8 @@ namespace Autodesk.Revit.DB
     {
         public ElementId LevelId { get; set; }
 
-        public List<CurveLoop> Sketch { get; set; } = new List<CurveLoop>();
+        /// <summary>The loops the floor was made from.</summary>
+        internal List<CurveLoop> Sketch { get; set; } = new List<CurveLoop>();
 
         public static Floor Create(Document document, IList<CurveLoop> profile, ElementId floorTypeId, ElementId levelId)
         {
