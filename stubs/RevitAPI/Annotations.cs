@@ -73,13 +73,13 @@ namespace Autodesk.Revit.DB
 
         public View View => Document.GetElement(OwnerViewId) as View;
 
-        internal ElementId TaggedId { get; set; }
+        public ElementId TaggedLocalElementId { get; set; } = ElementId.InvalidElementId;
 
         internal void Place(Document document, ElementId viewId, ElementId tagged, UV point)
         {
             Name = GetType().Name;
             OwnerViewId = viewId;
-            TaggedId = tagged;
+            TaggedLocalElementId = tagged;
             TagHeadPosition = new XYZ(point.U, point.V, 0);
             Location = new LocationPoint(TagHeadPosition);
             document.Add(this);
@@ -93,7 +93,7 @@ namespace Autodesk.Revit.DB
 
     public partial class AreaTag : SpatialElementTag
     {
-        public Area Area => Document.GetElement(TaggedId) as Area;
+        public Area Area => Document.GetElement(TaggedLocalElementId) as Area;
 
         public AreaTagType AreaTagType
         {
@@ -141,21 +141,21 @@ namespace Autodesk.Revit.DB
 
         public void Append(Reference reference) => references.Add(reference);
 
+        public Reference get_Item(int index) => references[index];
+
         public IEnumerator GetEnumerator() => references.GetEnumerator();
     }
 
     /// <summary>A dimension in a view along a line, between two or more references.</summary>
     public partial class Dimension : Element
     {
-        public ReferenceArray References { get; internal set; } = new ReferenceArray();
+        public View View { get; set; }
 
-        public DimensionType DimensionType
-        {
-            get => Document.GetElement(TypeId) as DimensionType;
-            set => TypeId = value?.Id;
-        }
+        public Curve Curve { get; set; }
 
-        public Curve Curve { get; internal set; }
+        public ReferenceArray References { get; set; } = new ReferenceArray();
+
+        public DimensionType DimensionType { get; set; }
     }
 }
 
@@ -167,7 +167,7 @@ namespace Autodesk.Revit.DB.Architecture
 
     public partial class RoomTag : SpatialElementTag
     {
-        public Room Room => Document.GetElement(TaggedId) as Room;
+        public Room Room => Document.GetElement(TaggedLocalElementId) as Room;
 
         public RoomTagType RoomTagType
         {
@@ -185,7 +185,7 @@ namespace Autodesk.Revit.DB.Mechanical
 
     public partial class SpaceTag : SpatialElementTag
     {
-        public Space Space => Document.GetElement(TaggedId) as Space;
+        public Space Space => Document.GetElement(TaggedLocalElementId) as Space;
 
         public SpaceTagType SpaceTagType
         {
@@ -233,7 +233,7 @@ namespace Autodesk.Revit.Creation
             if (references == null || references.Size < 2) throw new Autodesk.Revit.Exceptions.ArgumentException("A dimension needs two references or more.");
             if (references.Cast<Reference>().Any(x => document.GetElement(x.ElementId) == null)) throw new Autodesk.Revit.Exceptions.ArgumentException("A reference is not to an element of the document.");
             var type = dimensionType ?? document.Elements.Values.OfType<DimensionType>().FirstOrDefault(x => x.StyleType == DimensionStyleType.Linear);
-            var dimension = new Dimension { Name = type?.Name ?? "Dimension", Category = new Category(BuiltInCategory.OST_Dimensions), OwnerViewId = view.Id, Curve = line, References = references, TypeId = type?.Id };
+            var dimension = new Dimension { Name = type?.Name ?? "Dimension", Category = new Category(BuiltInCategory.OST_Dimensions), OwnerViewId = view.Id, View = view, Curve = line, References = references, DimensionType = type, TypeId = type?.Id };
             document.Add(dimension);
             return dimension;
         }

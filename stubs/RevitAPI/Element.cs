@@ -152,8 +152,6 @@ namespace Autodesk.Revit.DB
 
     public partial class Wall : Element
     {
-        public ElementId LevelId { get; set; }
-
         /// <summary>Thickness in feet.</summary>
         public double Width { get; set; }
     }

@@ -72,8 +72,6 @@ namespace Autodesk.Revit.DB
 
         public Element Host { get; set; }
 
-        public ElementId LevelId { get; set; } = ElementId.InvalidElementId;
-
         public Element SuperComponent { get; set; }
 
         public StructuralType StructuralType { get; set; }

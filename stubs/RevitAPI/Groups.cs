@@ -1,4 +1,4 @@
-// Stand-in for Revit's groups: a group type, its placed groups, and the members a group holds (the elements whose GroupId is the group's).
+// Stand-in for Revit's groups: a group type, its placed groups, and the members a group holds (the elements whose GroupId is the group's); an element's level and group.
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -7,6 +7,9 @@ namespace Autodesk.Revit.DB
 {
     public partial class Element
     {
+        /// <summary>The level the element is on (a room's or space's level, a floor's).</summary>
+        public ElementId LevelId { get; set; } = ElementId.InvalidElementId;
+
         /// <summary>The group the element is a member of, if any.</summary>
         public ElementId GroupId { get; set; } = ElementId.InvalidElementId;
     }

@@ -50,9 +50,7 @@ namespace Autodesk.Revit.DB
 
         public string Number { get; set; }
 
-        public Level Level { get; set; }
-
-        public ElementId LevelId => Level?.Id ?? ElementId.InvalidElementId;
+        public Level Level => Document?.GetElement(LevelId) as Level;
 
         public Level UpperLimit { get; set; }
 
@@ -221,7 +219,7 @@ namespace Autodesk.Revit.DB
 
         /// <summary>A room of the level stands in the region.</summary>
         public bool IsRoomLocated => Level.Document.Elements.Values.OfType<Architecture.Room>()
-            .Any(x => x.Level == Level && x.Location is LocationPoint p && Holds(p.Point));
+            .Any(x => x.LevelId == Level.Id && x.Location is LocationPoint p && Holds(p.Point));
     }
 
     public partial class Document
@@ -311,11 +309,17 @@ namespace Autodesk.Revit.DB
     {
     }
 
-    /// <summary>A floor: its sketch (one or more loops of lines) on a level; its box is the sketch's, a type's thickness below the level (1 ft when unstated).</summary>
-    public partial class Floor : Element
+    public partial class HostObject : Element
     {
-        public ElementId LevelId { get; set; }
+    }
 
+    public partial class CeilingAndFloor : HostObject
+    {
+    }
+
+    /// <summary>A floor: its sketch (one or more loops of lines) on a level; its box is the sketch's, a type's thickness below the level (1 ft when unstated).</summary>
+    public partial class Floor : CeilingAndFloor
+    {
         /// <summary>The loops the floor was made from.</summary>
         internal List<CurveLoop> Sketch { get; set; } = new List<CurveLoop>();
 
@@ -405,7 +409,7 @@ namespace Autodesk.Revit.Creation
 
         private static void Place(SpatialElement element, Level level, BoundingBoxXYZ region, XYZ location)
         {
-            element.Level = level;
+            element.LevelId = level.Id;
             element.UpperLimit = level;
             element.Location = new LocationPoint(location);
             if (region != null)
