@@ -31,7 +31,14 @@ namespace Autodesk.Revit.DB
             [BuiltInCategory.OST_DoorTags] = "Door Tags",
             [BuiltInCategory.OST_RoomTags] = "Room Tags",
             [BuiltInCategory.OST_AreaTags] = "Area Tags",
-            [BuiltInCategory.OST_MEPSpaceTags] = "Space Tags"
+            [BuiltInCategory.OST_MEPSpaceTags] = "Space Tags",
+            [BuiltInCategory.OST_DuctSystem] = "Duct Systems",
+            [BuiltInCategory.OST_DuctAccessory] = "Duct Accessories",
+            [BuiltInCategory.OST_ElectricalCircuit] = "Electrical Circuits",
+            [BuiltInCategory.OST_PipingSystem] = "Piping Systems",
+            [BuiltInCategory.OST_PipeAccessory] = "Pipe Accessories",
+            [BuiltInCategory.OST_LightingDevices] = "Lighting Devices",
+            [BuiltInCategory.OST_DuctInsulations] = "Duct Insulations"
         };
     }
 }
