@@ -29,15 +29,6 @@ namespace Autodesk.Revit.DB
     {
     }
 
-    public abstract partial class Location
-    {
-        public bool Move(XYZ translation)
-        {
-            Map(p => p + translation);
-            return true;
-        }
-    }
-
     public partial class XYZ
     {
         public static XYZ operator *(XYZ a, double d) => a.Multiply(d);
