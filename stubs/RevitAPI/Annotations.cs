@@ -25,20 +25,9 @@ namespace Autodesk.Revit.DB
         Model = 2
     }
 
-    public partial class Reference
-    {
-        public Reference(Element element) : this(element.Id, ElementReferenceType.REFERENCE_TYPE_NONE) { }
-    }
-
     /// <summary>A tag of one element in one view; its head is where it is placed.</summary>
     public partial class IndependentTag : Element
     {
-        public ElementId TaggedLocalElementId { get; set; } = ElementId.InvalidElementId;
-
-        public XYZ TagHeadPosition { get; set; }
-
-        public bool HasLeader { get; set; }
-
         public TagOrientation TagOrientation { get; set; }
 
         public Element GetTaggedLocalElement() => Document.GetElement(TaggedLocalElementId);
@@ -65,15 +54,9 @@ namespace Autodesk.Revit.DB
     /// <summary>A room, space or area tag in a view, placed at a point of the plan.</summary>
     public abstract partial class SpatialElementTag : Element
     {
-        public XYZ TagHeadPosition { get; set; }
-
-        public bool HasLeader { get; set; }
-
         public SpatialElementTagOrientation TagOrientation { get; set; }
 
         public View View => Document.GetElement(OwnerViewId) as View;
-
-        public ElementId TaggedLocalElementId { get; set; } = ElementId.InvalidElementId;
 
         internal void Place(Document document, ElementId viewId, ElementId tagged, UV point)
         {

@@ -35,7 +35,11 @@ namespace Autodesk.Revit.DB
                 [BuiltInCategory.OST_Doors] = (CategoryType.Model, true, true, true),
                 [BuiltInCategory.OST_Windows] = (CategoryType.Model, true, true, true),
                 [BuiltInCategory.OST_Floors] = (CategoryType.Model, true, true, true),
-                [BuiltInCategory.OST_Roofs] = (CategoryType.Model, true, true, true)
+                [BuiltInCategory.OST_Roofs] = (CategoryType.Model, true, true, true),
+                [BuiltInCategory.OST_GenericModel] = (CategoryType.Model, true, true, true),
+                [BuiltInCategory.OST_CurtainWallPanels] = (CategoryType.Model, true, true, true),
+                [BuiltInCategory.OST_Assemblies] = (CategoryType.Model, true, false, false),
+                [BuiltInCategory.OST_Materials] = (CategoryType.Internal, true, false, false)
             };
 
         internal Category(ElementId id, string name, Category parent)

@@ -32,6 +32,7 @@ namespace Autodesk.Revit.DB
             [BuiltInCategory.OST_RoomTags] = "Room Tags",
             [BuiltInCategory.OST_AreaTags] = "Area Tags",
             [BuiltInCategory.OST_MEPSpaceTags] = "Space Tags",
+            [BuiltInCategory.OST_CurtainWallPanels] = "Curtain Panels",
             [BuiltInCategory.OST_DuctSystem] = "Duct Systems",
             [BuiltInCategory.OST_DuctAccessory] = "Duct Accessories",
             [BuiltInCategory.OST_ElectricalCircuit] = "Electrical Circuits",

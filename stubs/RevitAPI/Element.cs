@@ -81,7 +81,10 @@ namespace Autodesk.Revit.DB
         OST_DuctInsulations = -2008123,
         OST_CableTray = -2008130,
         OST_Conduit = -2008132,
-        OST_Rebar = -2009000
+        OST_Rebar = -2009000,
+        OST_CurtainWallPanels = -2000170,
+        OST_Assemblies = -2000267,
+        OST_Materials = -2000700
     }
 
     public partial class Category
@@ -157,7 +160,7 @@ namespace Autodesk.Revit.DB
         public double Elevation { get; set; }
     }
 
-    public partial class Wall : Element
+    public partial class Wall : HostObject
     {
         /// <summary>Thickness in feet.</summary>
         public double Width { get; set; }

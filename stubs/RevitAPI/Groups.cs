@@ -1,19 +1,10 @@
-// Stand-in for Revit's groups: a group type, its placed groups, and the members a group holds (the elements whose GroupId is the group's); an element's level and group.
+// Stand-in for Revit's groups: a group type, its placed groups, and the members a group holds (the elements whose GroupId is the group's).
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 
 namespace Autodesk.Revit.DB
 {
-    public partial class Element
-    {
-        /// <summary>The level the element is on (a room's or space's level, a floor's).</summary>
-        public ElementId LevelId { get; set; } = ElementId.InvalidElementId;
-
-        /// <summary>The group the element is a member of, if any.</summary>
-        public ElementId GroupId { get; set; } = ElementId.InvalidElementId;
-    }
-
     public partial class GroupType : ElementType
     {
         public GroupSet Groups => new GroupSet(Document.Elements.Values.OfType<Group>().Where(x => x.GroupType == this));

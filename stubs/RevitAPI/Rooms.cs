@@ -296,10 +296,6 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    public partial class FloorType : ElementType
-    {
-    }
-
     public partial class HostObject : Element
     {
     }

@@ -101,26 +101,3 @@ namespace Revit.GeometryConversion
         }
     }
 }
-
-namespace Revit.Filter
-{
-    public partial class FilterRule
-    {
-        /// <summary>The kinds of rule RevitNodes offers.</summary>
-        public enum RuleType
-        {
-            BeginsWith,
-            Contains,
-            EndsWith,
-            Equals,
-            Greater,
-            GreaterOrEqual,
-            Less,
-            LessOrEqual,
-            NotBeginsWith,
-            NotContains,
-            NotEndsWith,
-            NotEquals
-        }
-    }
-}
