@@ -1,4 +1,4 @@
-// Stand-in for Revit's tags and dimensions: element tags, room, space and area tags, dimensions between references and their types, kept as plain elements of the view they are drawn in.
+// Stand-in for Revit's tags and dimension styles: element tags, room, space and area tags, kept as plain elements of the view they are drawn in, and the style of a dimension type.
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -107,39 +107,11 @@ namespace Autodesk.Revit.DB
         LinearFixed = 9
     }
 
-    public partial class LineAndTextAttrSymbol : ElementType
-    {
-    }
-
-    public partial class DimensionType : LineAndTextAttrSymbol
+    public partial class DimensionType
     {
         public DimensionStyleType StyleType { get; set; }
     }
 
-    public partial class ReferenceArray : IEnumerable
-    {
-        private readonly List<Reference> references = new List<Reference>();
-
-        public int Size => references.Count;
-
-        public void Append(Reference reference) => references.Add(reference);
-
-        public Reference get_Item(int index) => references[index];
-
-        public IEnumerator GetEnumerator() => references.GetEnumerator();
-    }
-
-    /// <summary>A dimension in a view along a line, between two or more references.</summary>
-    public partial class Dimension : Element
-    {
-        public View View { get; set; }
-
-        public Curve Curve { get; set; }
-
-        public ReferenceArray References { get; set; } = new ReferenceArray();
-
-        public DimensionType DimensionType { get; set; }
-    }
 }
 
 namespace Autodesk.Revit.DB.Architecture
@@ -206,19 +178,6 @@ namespace Autodesk.Revit.Creation
             var tag = new AreaTag { Category = new Category(BuiltInCategory.OST_AreaTags) };
             tag.Place(document, areaViewPlan.Id, area.Id, point);
             return tag;
-        }
-
-        public Dimension NewDimension(View view, Line line, ReferenceArray references) => NewDimension(view, line, references, null);
-
-        /// <summary>A dimension of the given type (else the document's first linear dimension type) between two or more references.</summary>
-        public Dimension NewDimension(View view, Line line, ReferenceArray references, DimensionType dimensionType)
-        {
-            if (references == null || references.Size < 2) throw new Autodesk.Revit.Exceptions.ArgumentException("A dimension needs two references or more.");
-            if (references.Cast<Reference>().Any(x => document.GetElement(x.ElementId) == null)) throw new Autodesk.Revit.Exceptions.ArgumentException("A reference is not to an element of the document.");
-            var type = dimensionType ?? document.Elements.Values.OfType<DimensionType>().FirstOrDefault(x => x.StyleType == DimensionStyleType.Linear);
-            var dimension = new Dimension { Name = type?.Name ?? "Dimension", Category = new Category(BuiltInCategory.OST_Dimensions), OwnerViewId = view.Id, View = view, Curve = line, References = references, DimensionType = type, TypeId = type?.Id };
-            document.Add(dimension);
-            return dimension;
         }
     }
 }

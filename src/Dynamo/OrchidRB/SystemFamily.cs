@@ -9,7 +9,6 @@ using Dynamo.Graph.Nodes;
 using Revit.Elements;
 using Orchid.Notifications;
 using Orchid.RevitProject.Common;
-using Orchid.Properties;
 using static Orchid.Internals.Constants;
 using C = Orchid.Internals.Convert;
 using Orchid.Internals;
@@ -29,24 +28,24 @@ namespace Orchid.RevitProject.Elements
         };
 
         internal static void VerifyType(DB.Element t) {
-            if (!Types.Contains(t.GetType()))
+            if (!Types.Any(x => x.IsInstanceOfType(t)))
             {
                 throw new System.Exception(OrchidBase.InvalidType);
             }
         }
 
         [NodeCategory("Query")]
-        public static bool IsTypeOf(Element element)
+        public static bool IsTypeOf(Revit.Elements.Element element)
         {
             var document = Document.InitProjectDocument();
             var _element = element.InternalElement;            
-            if (Types.Contains(_element.GetType())) return true;
+            if (Types.Any(x => x.IsInstanceOfType(_element))) return true;
             return false;
         }
 
         [NodeCategory("Query")]
         [MultiReturn(new[] { "d0", "d1" })]
-        public static Dictionary<string, Object> Hosting(List<Element> element)
+        public static Dictionary<string, Object> Hosting(List<Revit.Elements.Element> element)
         {
             var document = Document.InitProjectDocument();
             var systemList = new List<Object>();
@@ -54,7 +53,7 @@ namespace Orchid.RevitProject.Elements
             foreach (var hosted in element)
             {
                 var _hosted = hosted.InternalElement;
-                if (Types.Contains(_hosted.GetType()))
+                if (Types.Any(x => x.IsInstanceOfType(_hosted)))
                 {
                     systemList.Add(hosted);
                 }
@@ -71,13 +70,13 @@ namespace Orchid.RevitProject.Elements
         }
 
         [NodeCategory("Query")]
-        public static IEnumerable Inserts(Element element)
+        public static IEnumerable Inserts(Revit.Elements.Element element)
         {
             var _element = element.InternalElement as DB.HostObject;
             return from DB.ElementId x in _element.FindInserts(true, false, true, true) select C.ToDynamoType(x);
         }
 
-        private static DB.Structure.AnalyticalModelSurface GetAnalyticalElement(Element element)
+        private static DB.Structure.AnalyticalModelSurface GetAnalyticalElement(Revit.Elements.Element element)
         {
             var _element = element.InternalElement;
             VerifyType(_element); var hostObject = _element as DB.HostObject;
@@ -85,12 +84,12 @@ namespace Orchid.RevitProject.Elements
         }
 
         [NodeCategory("Query")]
-        public static object GetAnalytical(Element element)
+        public static object GetAnalytical(Revit.Elements.Element element)
         {
             return C.ToDynamoType(GetAnalyticalElement(element).Id);
         }
             
-        public static object SetAreaLoad(Element element, Element areaLoadType, List<double> value, bool condense = true)
+        public static object SetAreaLoad(Revit.Elements.Element element, Revit.Elements.Element areaLoadType, List<double> value, bool condense = true)
         {
             var method = MethodBase.GetCurrentMethod().DeclaringType.Name + "." + MethodBase.GetCurrentMethod().Name;
             var document = Document.InitProjectDocument();
@@ -111,7 +110,7 @@ namespace Orchid.RevitProject.Elements
             return condense ? Services.SingleOrSeveral(converted) : converted;
         }
 
-        public static object SetAnalyticalLocation(List<Element> element, string location)
+        public static object SetAnalyticalLocation(List<Revit.Elements.Element> element, string location)
         {
             var method = MethodBase.GetCurrentMethod().DeclaringType.Name + "." + MethodBase.GetCurrentMethod().Name;
             var document = Document.InitProjectDocument();
@@ -120,8 +119,8 @@ namespace Orchid.RevitProject.Elements
             {
                 { "topofelement", DB.Structure.SurfaceElementProjectionZ.TopOrExterior },
                 { "bottomofelement", DB.Structure.SurfaceElementProjectionZ.BottomOrInterior },
-                { "interiorfaceofelement", DB.Structure.SurfaceElementProjectionZ.TopOrExterior },
-                { "exteriorfaceofelement", DB.Structure.SurfaceElementProjectionZ.BottomOrInterior },
+                { "interiorfaceofelement", DB.Structure.SurfaceElementProjectionZ.BottomOrInterior },
+                { "exteriorfaceofelement", DB.Structure.SurfaceElementProjectionZ.TopOrExterior },
                 { "centerofcore", DB.Structure.SurfaceElementProjectionZ.CenterOfCore },
                 { "centerofelement", DB.Structure.SurfaceElementProjectionZ.CenterOfElement },
             };

@@ -382,7 +382,7 @@ namespace Orchid.RevitFamily
                 });
 
                 // Collect Definitions
-                collection = parameterName.Select(x => definition[x]);
+                collection = parameterName.Select(x => definition[x]).Where(x => x != null);
             }
             else
             {
@@ -555,7 +555,7 @@ namespace Orchid.RevitFamily
             VerifyIsFamily(document);
 
             // Convert BIP Path into Full Path
-            file = Environment.ExpandEnvironmentVariables(file);
+            if (file != null) file = Environment.ExpandEnvironmentVariables(file);
 
             // Transaction
             Services.TransactionEnsure(document, transactionName);
