@@ -37,7 +37,9 @@ namespace Autodesk.Revit.DB
         WALL_BASE_CONSTRAINT,
         FAMILY_LEVEL_PARAM,
         LEVEL_PARAM,
-        SCHEDULE_SHEET_NUMBER
+        SCHEDULE_SHEET_NUMBER,
+        ROOM_LEVEL_ID,
+        LEADER_OFFSET_SHEET
     }
 
     public partial class Element

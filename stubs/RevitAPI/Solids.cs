@@ -194,12 +194,14 @@ namespace Autodesk.Revit.DB
     public enum TessellatedShapeBuilderTarget
     {
         AnyGeometry = 0,
-        Solid = 1
+        Solid = 1,
+        Mesh = 2
     }
 
     public enum TessellatedShapeBuilderFallback
     {
-        Mesh = 0
+        Mesh = 0,
+        Abort = 1
     }
 
     /// <summary>Named by callers' using aliases; Dynamo's TransactionManager opens and closes the stand-in's transactions.</summary>

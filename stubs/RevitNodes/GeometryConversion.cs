@@ -66,9 +66,14 @@ namespace Revit.GeometryConversion
 
     public static partial class RevitToProtoCurve
     {
+        internal const string ReferenceTag = "RevitCurveReference";
+
+        /// <summary>The Dynamo curve is tagged with the Revit curve's reference, if it has one (a curve of an element's geometry).</summary>
         public static Curve ToProtoType(this DB.Curve curve, bool performHostUnitConversion = true)
         {
-            return Line.ByStartPointEndPoint(curve.GetEndPoint(0).ToPoint(performHostUnitConversion), curve.GetEndPoint(1).ToPoint(performHostUnitConversion));
+            var line = Line.ByStartPointEndPoint(curve.GetEndPoint(0).ToPoint(performHostUnitConversion), curve.GetEndPoint(1).ToPoint(performHostUnitConversion));
+            if (curve.Reference != null) line.Tags.AddTag(ReferenceTag, curve.Reference);
+            return line;
         }
     }
 }
