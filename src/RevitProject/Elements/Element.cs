@@ -315,7 +315,7 @@ namespace Orchid.RevitProject.Elements
 
             if (!spatial)
             {
-                _elements = _elements.Where(x => x.GetType().BaseType != typeof(SpatialElement));
+                _elements = _elements.Where(x => x.GetType().BaseType != typeof(Autodesk.Revit.DB.SpatialElement));
             }
 
             var g = _elements.ElementGrouping();
