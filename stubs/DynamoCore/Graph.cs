@@ -9,8 +9,7 @@ namespace Dynamo.Graph.Nodes
     [AttributeUsage(AttributeTargets.Method | AttributeTargets.Property | AttributeTargets.Class)]
     public sealed class NodeCategoryAttribute : Attribute
     {
-        public NodeCategoryAttribute(string category) { ElementCategory = category; }
-        public string ElementCategory { get; }
+        public NodeCategoryAttribute(string category) { }
     }
 
     /// <summary>A node placed in a workspace.</summary>

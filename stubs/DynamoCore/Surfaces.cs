@@ -60,11 +60,7 @@ namespace Autodesk.DesignScript.Geometry
     /// <summary>Curves joined end to end, kept as the first start and the last end.</summary>
     public partial class PolyCurve : Curve
     {
-        protected PolyCurve(IList<Curve> curves) : base(curves.First().StartPoint, curves.Last().EndPoint) { Curves = curves.ToList(); }
-
-        internal List<Curve> Curves { get; }
-
-        public static PolyCurve ByJoinedCurves(IEnumerable<Curve> curves) => new PolyCurve(curves.ToList());
+        protected PolyCurve(IList<Curve> curves) : base(curves.First().StartPoint, curves.Last().EndPoint) { }
     }
 }
 

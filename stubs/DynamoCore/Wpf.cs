@@ -75,14 +75,6 @@ namespace Dynamo.Wpf.Extensions
     }
 }
 
-namespace Dynamo.Wpf
-{
-    /// <summary>Dynamo's view customizations for node types.</summary>
-    public interface INodeViewCustomization<T>
-    {
-    }
-}
-
 namespace Dynamo.UI.Controls
 {
     /// <summary>Dynamo's start page.</summary>
@@ -95,14 +87,6 @@ namespace Dynamo.Scheduler
 {
     /// <summary>Dynamo's task scheduler.</summary>
     public partial class DynamoScheduler
-    {
-    }
-}
-
-namespace Autodesk.DesignScript.Geometry
-{
-    /// <summary>Base of Dynamo's geometry.</summary>
-    public abstract partial class Geometry
     {
     }
 }

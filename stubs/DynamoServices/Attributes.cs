@@ -8,32 +8,28 @@ namespace Autodesk.DesignScript.Runtime
     [AttributeUsage(AttributeTargets.Parameter)]
     public sealed class DefaultArgumentAttribute : Attribute
     {
-        public DefaultArgumentAttribute(string argument) { Argument = argument; }
-        public string Argument { get; }
+        public DefaultArgumentAttribute(string argument) { }
     }
 
     /// <summary>The output ports of a node that returns a dictionary.</summary>
     [AttributeUsage(AttributeTargets.Method)]
     public sealed class MultiReturnAttribute : Attribute
     {
-        public MultiReturnAttribute(params string[] keys) { ReturnKeys = keys; }
-        public string[] ReturnKeys { get; }
+        public MultiReturnAttribute(params string[] keys) { }
     }
 
     /// <summary>Hides a type or member from Dynamo's library.</summary>
     [AttributeUsage(AttributeTargets.All)]
     public sealed class IsVisibleInDynamoLibraryAttribute : Attribute
     {
-        public IsVisibleInDynamoLibraryAttribute(bool visible) { Visible = visible; }
-        public bool Visible { get; }
+        public IsVisibleInDynamoLibraryAttribute(bool visible) { }
     }
 
     /// <summary>Marks a node that may run again on a timer.</summary>
     [AttributeUsage(AttributeTargets.Method)]
     public sealed class CanUpdatePeriodicallyAttribute : Attribute
     {
-        public CanUpdatePeriodicallyAttribute(bool canUpdatePeriodically) { CanUpdatePeriodically = canUpdatePeriodically; }
-        public bool CanUpdatePeriodically { get; }
+        public CanUpdatePeriodicallyAttribute(bool canUpdatePeriodically) { }
     }
 
     /// <summary>Lets Dynamo hand back a single item where the node returned a list of one.</summary>

@@ -98,8 +98,6 @@ namespace Autodesk.Revit.DB
 
         internal PhaseArray(IEnumerable<Phase> phases) { this.phases = phases.ToList(); }
 
-        public int Size => phases.Count;
-
         public IEnumerator GetEnumerator() => phases.GetEnumerator();
     }
 

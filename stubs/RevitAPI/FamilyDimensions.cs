@@ -12,8 +12,6 @@ namespace Autodesk.Revit.DB
 
         public void Append(Reference reference) => references.Add(reference);
 
-        public Reference get_Item(int index) => references[index];
-
         public IEnumerator GetEnumerator() => references.GetEnumerator();
     }
 
@@ -30,8 +28,6 @@ namespace Autodesk.Revit.DB
         public ReferenceArray References { get; set; } = new ReferenceArray();
 
         public DimensionType DimensionType { get; set; }
-
-        public int NumberOfSegments => References.Size > 2 ? References.Size - 1 : 0;
     }
 
     public partial class Document

@@ -19,8 +19,6 @@ namespace Autodesk.Revit.DB
 
         internal string Evaluator { get; }
 
-        public ElementId GetRuleParameter() => ParameterId;
-
         /// <summary>The element's parameter the rule tests: the project parameter of that id by name, else the built-in one.</summary>
         internal Parameter Find(Element element)
         {
@@ -123,8 +121,6 @@ namespace Autodesk.Revit.DB
         public FilterInverseRule(FilterRule innerRule) { InnerRule = innerRule; }
 
         public FilterRule InnerRule { get; }
-
-        public FilterRule GetInnerRule() => InnerRule;
 
         public override bool ElementPasses(Element element) => !InnerRule.ElementPasses(element);
 

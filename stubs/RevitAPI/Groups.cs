@@ -16,10 +16,6 @@ namespace Autodesk.Revit.DB
 
         internal GroupSet(IEnumerable<Group> groups) { this.groups = groups.ToList(); }
 
-        public int Size => groups.Count;
-
-        public bool IsEmpty => groups.Count == 0;
-
         public IEnumerator GetEnumerator() => groups.GetEnumerator();
     }
 

@@ -39,10 +39,6 @@ namespace Autodesk.Revit.DB
     {
     }
 
-    public partial class Fascia : HostedSweep
-    {
-    }
-
     public partial class Gutter : HostedSweep
     {
     }

@@ -5,10 +5,6 @@ namespace Autodesk.Revit.DB
     {
     }
 
-    public partial class DimensionType
-    {
-    }
-
     public partial class SpotDimensionType : DimensionType
     {
     }

@@ -69,10 +69,6 @@ namespace Autodesk.Revit.DB
 
         internal ElementSet(IEnumerable<Element> elements) { this.elements = elements.ToList(); }
 
-        public int Size => elements.Count;
-
-        public bool IsEmpty => elements.Count == 0;
-
         public bool Insert(Element element)
         {
             if (elements.Contains(element)) return false;
@@ -446,8 +442,6 @@ namespace Autodesk.Revit.DB.Electrical
         private readonly List<ElectricalSystem> systems;
 
         internal ElectricalSystemSet(IEnumerable<ElectricalSystem> systems) { this.systems = systems.ToList(); }
-
-        public int Size => systems.Count;
 
         public IEnumerator GetEnumerator() => systems.GetEnumerator();
     }

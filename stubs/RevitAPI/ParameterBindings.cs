@@ -101,18 +101,14 @@ namespace Autodesk.Revit.DB
     public partial class DefinitionBindingMapIterator
     {
         private readonly List<InternalDefinition> keys;
-        private readonly BindingMap map;
         private int index = -1;
 
         internal DefinitionBindingMapIterator(List<InternalDefinition> keys, BindingMap map)
         {
             this.keys = keys;
-            this.map = map;
         }
 
         public Definition Key => keys[index];
-
-        public object Current => map[keys[index]];
 
         public bool MoveNext() => ++index < keys.Count;
 

@@ -232,26 +232,6 @@ namespace Autodesk.Revit.DB
         public static StartingViewSettings GetStartingViewSettings(Document document) => document.Singleton<StartingViewSettings>();
     }
 
-    public partial class DWGExportOptions
-    {
-    }
-
-    public partial class DXFExportOptions
-    {
-    }
-
-    public partial class DGNExportOptions
-    {
-    }
-
-    public partial class DWFExportOptions
-    {
-    }
-
-    public partial class DWFXExportOptions
-    {
-    }
-
     /// <summary>A named DWG/DXF export setup kept in the document; the active one is the first.</summary>
     public partial class ExportDWGSettings : Element
     {

@@ -186,8 +186,6 @@ namespace Autodesk.Revit.DB
 
         internal PlanCircuitSet(IEnumerable<PlanCircuit> circuits) { this.circuits = circuits.ToList(); }
 
-        public int Size => circuits.Count;
-
         public IEnumerator GetEnumerator() => circuits.GetEnumerator();
     }
 
@@ -217,8 +215,6 @@ namespace Autodesk.Revit.DB
     {
         public PlanTopology get_PlanTopology(Level level, Phase phase) => new PlanTopology(level, phase);
 
-        public PlanTopology get_PlanTopology(Level level) => new PlanTopology(level, null);
-
         /// <summary>The stand-in's model is always up to date.</summary>
         public void Regenerate() { }
     }
@@ -228,12 +224,9 @@ namespace Autodesk.Revit.DB
     {
         private readonly Document document;
 
-        private readonly SpatialElementBoundaryOptions options;
-
         public SpatialElementGeometryCalculator(Document document, SpatialElementBoundaryOptions options)
         {
             this.document = document;
-            this.options = options;
         }
 
         public SpatialElementGeometryResults CalculateSpatialElementGeometry(SpatialElement spatialElement)
@@ -281,8 +274,6 @@ namespace Autodesk.Revit.DB
         public SubfaceType SubfaceType { get; }
 
         public Face GetSpatialElementFace() => face;
-
-        public Face GetSubface() => face;
     }
 
     public partial class Face

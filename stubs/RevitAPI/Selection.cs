@@ -14,6 +14,7 @@ namespace Autodesk.Revit.UI
         BrowserOrganization = 33904
     }
 
+    /// <summary>A Revit command that can be posted.</summary>
     public partial class RevitCommandId
     {
         private RevitCommandId(PostableCommand command) { Command = command; }

@@ -18,9 +18,4 @@ namespace Autodesk.Revit.UI
 
         public Document Document { get; }
     }
-
-    /// <summary>A Revit command that can be posted.</summary>
-    public partial class RevitCommandId
-    {
-    }
 }

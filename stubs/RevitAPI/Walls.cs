@@ -75,8 +75,6 @@ namespace Autodesk.Revit.DB
     {
         public static XYZ BasisX => new XYZ(1, 0, 0);
 
-        public static XYZ BasisY => new XYZ(0, 1, 0);
-
         public static XYZ BasisZ => new XYZ(0, 0, 1);
 
         public XYZ Negate() => new XYZ(-X, -Y, -Z);

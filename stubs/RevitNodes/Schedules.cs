@@ -23,11 +23,8 @@ namespace Revit.Schedules
     {
         internal SchedulableField(DB.SchedulableField field, DB.Document document)
         {
-            InternalSchedulableField = field;
             Name = field.GetName(document);
         }
-
-        internal DB.SchedulableField InternalSchedulableField { get; }
 
         public string Name { get; }
 
