@@ -12,16 +12,10 @@ namespace Orchid.Internals
         public int Compare(object x, object y)
         {
             if (x == null || y == null) return (x == null ? 0 : 1) - (y == null ? 0 : 1);
-            if (IsNumber(x) && IsNumber(y)) return System.Convert.ToDouble(x).CompareTo(System.Convert.ToDouble(y));
-            if (IsNumber(x) != IsNumber(y)) return IsNumber(x) ? -1 : 1;
+            if (x.IsNumber() && y.IsNumber()) return System.Convert.ToDouble(x).CompareTo(System.Convert.ToDouble(y));
+            if (x.IsNumber() != y.IsNumber()) return x.IsNumber() ? -1 : 1;
             if (x.GetType() == y.GetType() && x is IComparable comparable) return comparable.CompareTo(y);
             return string.CompareOrdinal(x.ToString(), y.ToString());
-        }
-
-        private static bool IsNumber(object value)
-        {
-            return value is sbyte || value is byte || value is short || value is ushort || value is int || value is uint
-                || value is long || value is ulong || value is float || value is double || value is decimal;
         }
     }
 
