@@ -709,7 +709,7 @@ namespace Orchid.RevitProject.Common
 
         #region CAD Methods
 
-        private static bool _File(DB.Document document, string file, out string fi, out string pa)
+        private static bool _File(DB.Document document, string file, string extension, out string fi, out string pa)
         {
             if (file != null)
                 file = Environment.ExpandEnvironmentVariables(file);
@@ -721,7 +721,7 @@ namespace Orchid.RevitProject.Common
             fi = System.IO.Path.GetFileNameWithoutExtension(file);
             pa = System.IO.Path.GetDirectoryName(file);
 
-            var ext = $"{file}.dwg";
+            var ext = $"{file}.{extension}";
 
             return File.Exists(ext);
         }
@@ -784,7 +784,7 @@ namespace Orchid.RevitProject.Common
 
             var settings = opt.GetDWGExportOptions();
 
-            var exist = _File(doc, file, out var fi, out var path);
+            var exist = _File(doc, file, "dwg", out var fi, out var path);
             var ids = _ViewId(doc, view);
 
             var ss = "DWG file was NOT exported!";
@@ -812,7 +812,7 @@ namespace Orchid.RevitProject.Common
 
             var settings = opt.GetDXFExportOptions();
 
-            var exist = _File(doc, file, out var fi, out var path);
+            var exist = _File(doc, file, "dxf", out var fi, out var path);
             var ids = _ViewId(doc, view);
 
             var ss = "DXF file was NOT exported!";
@@ -840,7 +840,7 @@ namespace Orchid.RevitProject.Common
 
             var settings = opt.GetDGNExportOptions();
 
-            var exist = _File(doc, file, out var fi, out var path);
+            var exist = _File(doc, file, "dgn", out var fi, out var path);
             var ids = _ViewId(doc, view);
 
             var ss = "DGN file was NOT exported!";
@@ -872,7 +872,7 @@ namespace Orchid.RevitProject.Common
             if (option.GetType() != typeof(DWFExportOptions) & option.GetType() != typeof(DWFXExportOptions))
                 throw new Exception("Option " + OrchidBase.InvalidType);
 
-            var exist = _File(doc, file, out var fi, out var path);
+            var exist = _File(doc, file, option is DWFXExportOptions ? "dwfx" : "dwf", out var fi, out var path);
             var set = _ViewSet(doc, view);
 
             var ss = "DWF file was NOT exported!";

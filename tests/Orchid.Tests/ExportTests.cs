@@ -41,6 +41,8 @@ namespace Orchid.Tests
             var dgn = ExportOption.CreateDGNOption(null, "Consultant DGN", true, "DGNVersion7");
             ModelDocument.ExportDGN(null, dgn, Plans, file);
             Assert.Contains("FileVersion=DGNVersion7", File.ReadAllText(file + ".dgn"));
+            ModelDocument.ExportDXF(null, null, Plans, Path.Combine(output, "dxf"));
+            Assert.Equal("DXF file was NOT exported!", ModelDocument.ExportDXF(null, null, Plans, Path.Combine(output, "dxf"), false));
             var error = Assert.Throws<Exception>(() => ModelDocument.ExportDWF(null, "DWF", Plans, file));
             Assert.Equal("Option The type is not valid.", error.Message);
         }
