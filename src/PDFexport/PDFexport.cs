@@ -116,10 +116,11 @@ namespace Orchid.Common
                         option.OriginOffsetY = margin[1];
                     }
                 }
-                if (zoomType is DB.ZoomType && (DB.ZoomType)zoomType == DB.ZoomType.Zoom)
+                if (zoomType is DB.ZoomType)
                 {
                     option.ZoomType = (DB.ZoomType)zoomType;
-                    option.ZoomPercentage = zoom;
+                    if ((DB.ZoomType)zoomType == DB.ZoomType.Zoom)
+                        option.ZoomPercentage = zoom;
                 }
             }
             return option;

@@ -62,6 +62,10 @@ namespace Orchid.Tests
             Assert.Contains("Level 1 [501], Level 2 [502]", text);
             Assert.Contains("PaperFormat=ISO_A1", text);
             Assert.Contains("ZoomPercentage=50", text);
+            PDFexport.ChangeSetting(setting, Enums.Revit("ExportPaperFormat.ISO_A1"), Enums.Revit("PageOrientationType.Landscape"),
+                Enums.Revit("PaperPlacementType.Margins"), Enums.Revit("MarginType.NoMargin"), new double[] { 0, 0 }, Enums.Revit("ZoomType.FitToPage"), 100);
+            PDFexport.ByView(Plans.Cast<DSElement>().ToList(), true, "fit", output, setting, Enums.Revit("PDFExportQualityType.DPI300"));
+            Assert.Contains("ZoomType=FitToPage", File.ReadAllText(Path.Combine(output, "fit.pdf")));
 
             PDFexport.ByViewSheetSet(Pick(604), false, null, output, PDFexport.ByName("A3 Sheets"), Enums.Revit("PDFExportQualityType.DPI600"));
             Assert.Contains("PaperFormat=ISO_A3", File.ReadAllText(Path.Combine(output, "A101 - Plans.pdf")));
