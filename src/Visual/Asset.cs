@@ -102,7 +102,7 @@ namespace Orchid.RevitMaterial.Visual
                 RevitAsset defaultAsset = assets
                     .Where(x => (x.FindByName(SchemaCommon.Category) as AssetPropertyString).Value.StartsWith(":Default"))
                     .FirstOrDefault();
-                result = new Asset(defaultAsset);
+                result = defaultAsset != null ? new Asset(defaultAsset) : null;
             }
             else
             {

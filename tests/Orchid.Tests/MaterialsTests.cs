@@ -61,6 +61,7 @@ namespace Orchid.Tests
         {
             Assert.Equal("Asset : Default Generic", Asset.ByCategory("Default Generic").ToString());
             Assert.Equal("The type was not found.", Assert.Throws<Exception>(() => Asset.ByCategory("Marble")).Message);
+            Assert.Equal("The type was not found.", Assert.Throws<Exception>(() => Asset.BySchema("GlazingSchema", true)).Message);
 
             Appearance.Create("Brick Appearance", "GenericSchema");
             Appearance.SetInformation("Brick Appearance", "common brick", "masonry");
