@@ -89,7 +89,7 @@ namespace Orchid.RevitFamily
             var cat = Internals.Convert.ToRevitType(category);
             if (cat == null)
             {
-                throw new Exception(string.Format("\"{0}\" {1}", group, OrchidBase.CategoryNotFound));
+                throw new Exception(string.Format("\"{0}\" {1}", category, OrchidBase.CategoryNotFound));
             }
             var paramGroup = Specimens.PGtoGroupType(group);
             var newParameter = FamilyServices.InternalParameter(doc, parameterName, cat, paramGroup, tooltip, instance, reporting, guid);
