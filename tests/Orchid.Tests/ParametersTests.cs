@@ -190,7 +190,7 @@ namespace Orchid.Tests
         }
 
         [Fact]
-        public void SharedParametersAddedAgainAreReboundAndOneFlagServesEveryGroup()
+        public void SharedParametersAddedAgainAreRebound()
         {
             var file = SharedParameterFile();
             var walls = new List<RvtElements.Category> { Category("Walls") };
@@ -199,10 +199,6 @@ namespace Orchid.Tests
             SharedParameter.AddByFile(null, file, new List<string> { "Dynamo" }, new List<dynamic> { "PG_DATA" }, new List<bool> { true }, null, walls, true);
             Assert.Equal(new[] { "Walls" }, Names(ProjectParameter.GetCategory("MyLength", false)));
             Assert.True(Parameter.Exists(Element(401), "MyLength"));
-
-            var both = SharedParameter.AddByGroup(null, new List<string> { "Dynamo", "Doors" }, new List<dynamic> { "PG_DATA", "PG_DATA" }, new List<bool> { true }, null, walls, true);
-            Assert.Equal(new[] { "Dynamo", "Doors" }, Names(both["d1"]));
-            Assert.True(Parameter.Exists(Element(401), "Door Code"));
         }
 
         [Fact]

@@ -85,13 +85,13 @@ namespace Orchid.RevitProject.Parameters
             string _query = $"{MethodBase.GetCurrentMethod().DeclaringType.Name}.{MethodBase.GetCurrentMethod().Name}";
 
             int l = groupName.Count;
-            if (instance == null || (instance.Count == 1))
+            if (instance == null || ((instance.Count == 1) && (!instance[0])))
             {
-                instance = Enumerable.Repeat(instance != null && instance[0], l).ToList();
+                instance = Enumerable.Repeat(false, l).ToList();
             }
-            if (vary == null || (vary.Count == 1))
+            if (vary == null || ((vary.Count == 1) && (!vary[0])))
             {
-                vary = Enumerable.Repeat(vary != null && vary[0], l).ToList();
+                vary = Enumerable.Repeat(false, l).ToList();
             }
 
             IList[] _listsToCompare = { groupName, group, instance, vary };
@@ -132,13 +132,13 @@ namespace Orchid.RevitProject.Parameters
             string _query = $"{MethodBase.GetCurrentMethod().DeclaringType.Name}.{MethodBase.GetCurrentMethod().Name}";
 
             int l = groupName.Count;
-            if (instance == null || (instance.Count == 1))
+            if (instance == null || ((instance.Count == 1) && (!instance[0])))
             {
-                instance = Enumerable.Repeat(instance != null && instance[0], l).ToList();
+                instance = Enumerable.Repeat(false, l).ToList();
             }
-            if (vary == null || (vary.Count == 1))
+            if (vary == null || ((vary.Count == 1) && (!vary[0])))
             {
-                vary = Enumerable.Repeat(vary != null && vary[0], l).ToList();
+                vary = Enumerable.Repeat(false, l).ToList();
             }
 
             IList[] _listsToCompare = { groupName, group, instance, vary };
