@@ -30,11 +30,18 @@ namespace Autodesk.Revit.DB
     public static partial class GroupTypeId
     {
         public static ForgeTypeId Constraints => new ForgeTypeId("autodesk.parameter.group:constraints-1.0.0");
+        public static ForgeTypeId Construction => new ForgeTypeId("autodesk.parameter.group:construction-1.0.0");
+        public static ForgeTypeId Electrical => new ForgeTypeId("autodesk.parameter.group:electrical-1.0.0");
         public static ForgeTypeId Geometry => new ForgeTypeId("autodesk.parameter.group:geometry-1.0.0");
         public static ForgeTypeId General => new ForgeTypeId("autodesk.parameter.group:general-1.0.0");
         public static ForgeTypeId Graphics => new ForgeTypeId("autodesk.parameter.group:graphics-1.0.0");
         public static ForgeTypeId Ifc => new ForgeTypeId("autodesk.parameter.group:ifc-1.0.0");
         public static ForgeTypeId Materials => new ForgeTypeId("autodesk.parameter.group:materials-1.0.0");
+        public static ForgeTypeId Mechanical => new ForgeTypeId("autodesk.parameter.group:mechanical-1.0.0");
+        public static ForgeTypeId Phasing => new ForgeTypeId("autodesk.parameter.group:phasing-1.0.0");
+        public static ForgeTypeId Plumbing => new ForgeTypeId("autodesk.parameter.group:plumbing-1.0.0");
+        public static ForgeTypeId Structural => new ForgeTypeId("autodesk.parameter.group:structural-1.0.0");
+        public static ForgeTypeId Visibility => new ForgeTypeId("autodesk.parameter.group:visibility-1.0.0");
     }
 
     public static partial class UnitTypeId
@@ -92,14 +99,21 @@ namespace Autodesk.Revit.DB
         private static readonly Dictionary<ForgeTypeId, string> GroupLabels = new Dictionary<ForgeTypeId, string>
         {
             [GroupTypeId.Constraints] = "Constraints",
+            [GroupTypeId.Construction] = "Construction",
             [GroupTypeId.Data] = "Data",
+            [GroupTypeId.Electrical] = "Electrical",
             [GroupTypeId.Geometry] = "Dimensions",
             [GroupTypeId.General] = "General",
             [GroupTypeId.Graphics] = "Graphics",
             [GroupTypeId.IdentityData] = "Identity Data",
             [GroupTypeId.Ifc] = "IFC Parameters",
             [GroupTypeId.Materials] = "Materials and Finishes",
-            [GroupTypeId.Text] = "Text"
+            [GroupTypeId.Mechanical] = "Mechanical",
+            [GroupTypeId.Phasing] = "Phasing",
+            [GroupTypeId.Plumbing] = "Plumbing",
+            [GroupTypeId.Structural] = "Structural",
+            [GroupTypeId.Text] = "Text",
+            [GroupTypeId.Visibility] = "Visibility"
         };
 
         public static string GetLabelForSpec(ForgeTypeId specTypeId) =>

@@ -100,6 +100,7 @@ namespace Orchid.Tests
         {
             Assert.Equal(new[] { "Depth", "Height" }, Items(FamilyParameter.Create(null, new List<string> { "Depth", "Height" }, "Length", "PG_GEOMETRY", "a tip")).Select(x => ((FamilyParameter)x).Name));
             Assert.Equal("Seat", ((FamilyParameter)FamilyParameter.Create(null, new List<string> { "Seat" }, Category.ByName("Furniture"), "PG_DATA", null, true)).Name);
+            Assert.Equal(Autodesk.Revit.DB.BuiltInParameterGroup.PG_CONSTRUCTION, ((FamilyParameter)FamilyParameter.Create(null, new List<string> { "Finish" }, "Text", "PG_CONSTRUCTION", null)).WrappedType.Definition.ParameterGroup);
             var area = (FamilyParameter)FamilyParameter.Create(null, new List<string> { "Area" }, "Area", "PG_GEOMETRY", null, false, true);
             Assert.True(FamilyParameter.IsReporting(null, "Area"));
             Assert.True(area.WrappedType.IsInstance);
