@@ -8,7 +8,14 @@ namespace Autodesk.Revit.DB
 {
     public partial class ElementType : Element
     {
-        public string FamilyName { get; set; }
+        private string familyName;
+
+        /// <summary>A family type's family name is its family's name.</summary>
+        public string FamilyName
+        {
+            get => (this as FamilySymbol)?.Family?.Name ?? familyName;
+            set => familyName = value;
+        }
 
         /// <summary>A copy of the type under a new name; the name must not be taken by a type of the same kind.</summary>
         public ElementType Duplicate(string name)

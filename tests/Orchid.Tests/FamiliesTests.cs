@@ -69,6 +69,7 @@ namespace Orchid.Tests
             Assert.True(File.Exists(folder + "\\Box.rfa"));
 
             Assert.Equal("Basic Wall", ElementType.FamilyName(Element(801)));
+            Assert.Equal("Door-A", ElementType.FamilyName(Type("Door-A 900")));
             Assert.Equal(801, ElementType.ByName(null, "Generic 200").Id);
             Assert.Equal("Generic 200 (1)", ((Revit.Elements.Element)ElementType.Duplicate(Element(801), "Generic 200")).Name);
             Assert.Equal("Generic 200 (2)", ((Revit.Elements.Element)ElementType.Duplicate(Element(801), "Generic 200")).Name);
