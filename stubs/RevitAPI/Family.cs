@@ -73,6 +73,13 @@ namespace Autodesk.Revit.DB
             set => TypeId = value?.Id;
         }
 
+        /// <summary>An instance's name is its type's name.</summary>
+        public override string Name
+        {
+            get => Symbol?.Name ?? base.Name;
+            set => base.Name = value;
+        }
+
         public Element Host { get; set; }
 
         public Element SuperComponent { get; set; }
@@ -424,7 +431,6 @@ namespace Autodesk.Revit.Creation
             if (!symbol.IsActive) throw new Autodesk.Revit.Exceptions.ArgumentException("The symbol is not active.");
             var instance = new FamilyInstance
             {
-                Name = symbol.Name,
                 Category = symbol.Category,
                 Location = location,
                 Host = host,

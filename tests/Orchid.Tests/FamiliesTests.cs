@@ -110,6 +110,7 @@ namespace Orchid.Tests
             Assert.Equal(401, ((Autodesk.Revit.DB.FamilyInstance)placed.InternalElement).Host.Id.IntegerValue);
             ProjectFamilyInstance.SetType(placed, Type("Door-A 900"));
             Assert.Equal("Door-A 900", ((Autodesk.Revit.DB.FamilyInstance)placed.InternalElement).Symbol.Name);
+            Assert.Equal("Door-A 900", placed.Name);
             Assert.Equal("Chair-A", ProjectFamilyInstance.ByLineReference(Type("Chair-A"), (Revit.Elements.Level)Element(311), Point.ByCoordinates(1000, 2000, 300), Vector.ByCoordinates(1, 0, 0)).Name);
             Assert.NotNull(ProjectFamilyInstance.ByHostFace(Type("Door-A 900"), Element(401), Point.ByCoordinates(1524, -200, 500), Vector.ByCoordinates(0, 1, 0)));
 
