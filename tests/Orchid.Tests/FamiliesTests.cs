@@ -69,6 +69,7 @@ namespace Orchid.Tests
             Assert.True(File.Exists(folder + "\\Box.rfa"));
 
             Assert.Equal("Basic Wall", ElementType.FamilyName(Element(801)));
+            Assert.Equal("Door-A", ElementType.FamilyName(Type("Door-A 900")));
             Assert.Equal(801, ElementType.ByName(null, "Generic 200").Id);
             Assert.Equal("Generic 200 (1)", ((Revit.Elements.Element)ElementType.Duplicate(Element(801), "Generic 200")).Name);
             Assert.Equal("Generic 200 (2)", ((Revit.Elements.Element)ElementType.Duplicate(Element(801), "Generic 200")).Name);
@@ -109,6 +110,7 @@ namespace Orchid.Tests
             Assert.Equal(401, ((Autodesk.Revit.DB.FamilyInstance)placed.InternalElement).Host.Id.IntegerValue);
             ProjectFamilyInstance.SetType(placed, Type("Door-A 900"));
             Assert.Equal("Door-A 900", ((Autodesk.Revit.DB.FamilyInstance)placed.InternalElement).Symbol.Name);
+            Assert.Equal("Door-A 900", placed.Name);
             Assert.Equal("Chair-A", ProjectFamilyInstance.ByLineReference(Type("Chair-A"), (Revit.Elements.Level)Element(311), Point.ByCoordinates(1000, 2000, 300), Vector.ByCoordinates(1, 0, 0)).Name);
             Assert.NotNull(ProjectFamilyInstance.ByHostFace(Type("Door-A 900"), Element(401), Point.ByCoordinates(1524, -200, 500), Vector.ByCoordinates(0, 1, 0)));
 
