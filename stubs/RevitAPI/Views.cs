@@ -96,7 +96,18 @@ namespace Autodesk.Revit.DB
 
         public bool CropBoxVisible { get; set; }
 
-        public BoundingBoxXYZ CropBox { get; set; }
+        private BoundingBoxXYZ cropBox;
+
+        /// <summary>The crop region's box; setting it resets the crop shape to the box.</summary>
+        public BoundingBoxXYZ CropBox
+        {
+            get => cropBox;
+            set
+            {
+                cropBox = value;
+                cropShape = null;
+            }
+        }
 
         /// <summary>The parameters (built-in parameter ids) a template controls, and those it leaves to the view.</summary>
         public List<ElementId> TemplateParameterIds { get; set; } = new List<ElementId>();
@@ -249,8 +260,19 @@ namespace Autodesk.Revit.DB
             }
         }
 
-        /// <summary>Sets the crop shape (a method, not a setter, so that copies of the view do not take the shape derived from this view's box).</summary>
-        internal void SetCropShapeLoop(CurveLoop loop) => cropShape = loop;
+        /// <summary>
+        /// Sets the crop shape (a method, not a setter, so that copies of the view do not take the shape derived from this view's box),
+        /// and the crop box to the shape's extent in the box's coordinates, its depth kept.
+        /// </summary>
+        internal void SetCropShapeLoop(CurveLoop loop)
+        {
+            var transform = CropBox?.Transform ?? Transform.Identity;
+            var extent = Outline.Around(loop.Select(x => x.GetEndPoint(0) - transform.Origin)
+                .Select(d => new XYZ(d.DotProduct(transform.BasisX), d.DotProduct(transform.BasisY), d.DotProduct(transform.BasisZ))));
+            var (min, max) = (extent.MinimumPoint, extent.MaximumPoint);
+            cropBox = new BoundingBoxXYZ { Min = new XYZ(min.X, min.Y, CropBox?.Min.Z ?? min.Z), Max = new XYZ(max.X, max.Y, CropBox?.Max.Z ?? max.Z), Transform = transform };
+            cropShape = loop;
+        }
     }
 
     public partial class ViewCropRegionShapeManager

@@ -70,10 +70,13 @@ namespace Orchid.Tests
             OView.MoveCropBox(copy, DSPoint.ByCoordinates(1000, 0, 0));
             var moved = (List<Autodesk.DesignScript.Geometry.Curve>)OView.GetCropBox(copy)["d1"];
             Assert.Equal(1000, moved[0].StartPoint.X, 6);
+            Assert.Equal(1000, ((Autodesk.DesignScript.Geometry.BoundingBox)OView.GetCropBox(copy)["d0"]).MinPoint.X, 6);
             OView.RotateCropBox(copy, DSPoint.ByCoordinates(0, 0, 0), 90);
             var turned = (List<Autodesk.DesignScript.Geometry.Curve>)OView.GetCropBox(copy)["d1"];
             Assert.Equal(0, turned[0].StartPoint.X, 6);
             Assert.Equal(1000, turned[0].StartPoint.Y, 6);
+            OView.SetCropBox(copy, box);
+            Assert.Equal(0, ((List<Autodesk.DesignScript.Geometry.Curve>)OView.GetCropBox(copy)["d1"])[0].StartPoint.Y, 6);
 
             var threeD = (RevitView)OView.ThreeD();
             OView.MoveSectionBox(threeD, DSPoint.ByCoordinates(0, 0, 3048));
