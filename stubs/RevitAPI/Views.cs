@@ -407,14 +407,14 @@ namespace Autodesk.Revit.DB
     {
         /// <summary>
         /// The elements the view shows: not types, views or styles, with a category, owned by no view (unless the view is of a kind
-        /// that shows no model, such as a drafting view) or by this one, and not hidden in it.
+        /// that shows no model, such as a drafting view) or by this one, not a datum the view's kind does not show, and not hidden in it.
         /// </summary>
         public FilteredElementCollector(Document document, ElementId viewId) : this(document)
         {
             var view = document.GetElement(viewId) as View ?? throw new Autodesk.Revit.Exceptions.ArgumentException("The id is not a view's.");
             var showsModel = !new[] { ViewType.DraftingView, ViewType.Legend, ViewType.DrawingSheet, ViewType.Schedule, ViewType.Report }.Contains(view.ViewType);
             filters.Add(new Test(x => !(x is ElementType) && !(x is View) && !(x is GraphicsStyle) && x.Category != null
-                && ((showsModel && (x.OwnerViewId == null || x.OwnerViewId == ElementId.InvalidElementId)) || x.OwnerViewId == viewId) && !x.IsHidden(view)));
+                && ((showsModel && (x.OwnerViewId == null || x.OwnerViewId == ElementId.InvalidElementId)) || x.OwnerViewId == viewId) && !(x is DatumPlane datum && !datum.CanBeVisibleInView(view)) && !x.IsHidden(view)));
         }
 
         public FilteredElementCollector(Document document, ICollection<ElementId> elementIds) : this(document)

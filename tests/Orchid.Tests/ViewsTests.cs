@@ -95,8 +95,8 @@ namespace Orchid.Tests
             var walls = new List<Revit.Elements.Element> { Element(401), Element(402) };
             OView.HideElement(plan1, walls);
             Assert.Equal(2, OView.HiddenElement(plan1).Count);
-            Assert.Equal(3, Orchid.RevitProject.Elements.Element.ByView(plan1).Count);
-            Assert.Equal(5, Orchid.RevitProject.Elements.Element.ByView(plan1, true).Count);
+            Assert.Equal(new[] { "Basic Wall" }, Names(Orchid.RevitProject.Elements.Element.ByView(plan1)));
+            Assert.Equal(3, Orchid.RevitProject.Elements.Element.ByView(plan1, true).Count);
             Assert.False(Orchid.RevitProject.Elements.Element.IsVisibleInView(walls[0], plan1));
             Assert.True(Orchid.RevitProject.Elements.Element.IsVisibleInView(walls[0], View("Level 2")));
             OView.UnhideElement(plan1, new List<Revit.Elements.Element> { walls[0] });
