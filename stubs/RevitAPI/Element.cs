@@ -147,7 +147,7 @@ namespace Autodesk.Revit.DB
 
         public virtual string Name { get; set; }
 
-        public Category Category { get; set; }
+        public virtual Category Category { get; set; }
 
         public Document Document { get; internal set; }
 

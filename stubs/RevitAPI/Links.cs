@@ -223,6 +223,9 @@ namespace Autodesk.Revit.DB
 
         ExternalResourceType ILinkedFile.ResourceType => ExternalResourceTypes.BuiltInExternalResourceTypes.CADLink;
 
+        /// <summary>The category of its drawing: the subcategory of Imports in Families named after the file, when the document has one.</summary>
+        public override Category Category { get => Links.FileCategory(Document, Path) ?? base.Category; set => base.Category = value; }
+
         internal string FullPath => Links.FullPath(Document, Path);
 
         public LinkLoadResult Reload()
@@ -246,6 +249,9 @@ namespace Autodesk.Revit.DB
     public partial class ImportInstance : Element
     {
         public bool IsLinked { get; set; }
+
+        /// <summary>Its link type's category, else the subcategory of Imports in Families named after its drawing, when the document has one.</summary>
+        public override Category Category { get => (Document?.GetElement(TypeId) as CADLinkType)?.Category ?? Links.FileCategory(Document, Name) ?? base.Category; set => base.Category = value; }
     }
 
     public partial class DWGImportOptions
@@ -299,6 +305,10 @@ namespace Autodesk.Revit.DB
 
     internal static class Links
     {
+        /// <summary>The subcategory of Imports in Families named after a drawing file (Document.Link makes one, a model file states its graphics style).</summary>
+        internal static Category FileCategory(Document document, string path) => string.IsNullOrEmpty(path) ? null
+            : document?.Settings.Categories.get_Item(BuiltInCategory.OST_ImportObjectStyles)?.SubCategories.FirstOrDefault(x => x.Name == System.IO.Path.GetFileName(path));
+
         /// <summary>A link's file: relative paths are found from the host model's folder.</summary>
         internal static string FullPath(Document host, string path)
         {
