@@ -152,7 +152,7 @@ namespace Autodesk.Revit.DB
             return Reload();
         }
 
-        public LinkedFileStatus GetLinkedFileStatus() => !Loaded ? LinkedFileStatus.Unloaded : File.Exists(FullPath) ? LinkedFileStatus.Loaded : LinkedFileStatus.NotFound;
+        public LinkedFileStatus GetLinkedFileStatus() => !File.Exists(FullPath) ? LinkedFileStatus.NotFound : Loaded ? LinkedFileStatus.Loaded : LinkedFileStatus.Unloaded;
 
         public ExternalResourceReference GetExternalResourceReference(ExternalResourceType type) => new ExternalResourceReference(type, FullPath, PathType);
     }

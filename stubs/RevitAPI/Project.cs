@@ -187,8 +187,10 @@ namespace Autodesk.Revit.DB
 
     public partial class RevitLinkType : Element
     {
-        /// <summary>Whether the linked model is loaded.</summary>
-        public bool Loaded { get; set; } = true;
+        private bool? loaded;
+
+        /// <summary>Whether the linked model is loaded: until it is loaded or unloaded, whether its file is there.</summary>
+        public bool Loaded { get => loaded ?? File.Exists(FullPath); set => loaded = value; }
 
         public void Unload(ISaveSharedCoordinatesCallback callback) => Loaded = false;
     }

@@ -89,6 +89,7 @@ namespace Orchid.Tests
             Assert.Equal("Unloaded", Link.Info(link)["d1"]);
             Link.Reload(null, link, "Relative");
             Assert.True(Link.IsLoaded(link));
+            Assert.False(Link.IsLoaded(Pick(703)));
             Assert.Equal("Link error: LinkNotFound", Link.Reload(null, Pick(703), "Relative"));
 
             var cad = Pick(801);
