@@ -96,7 +96,18 @@ namespace Autodesk.Revit.DB
 
         public bool CropBoxVisible { get; set; }
 
-        public BoundingBoxXYZ CropBox { get; set; }
+        private BoundingBoxXYZ cropBox;
+
+        /// <summary>The crop region's box; setting it resets the crop shape to the box.</summary>
+        public BoundingBoxXYZ CropBox
+        {
+            get => cropBox;
+            set
+            {
+                cropBox = value;
+                cropShape = null;
+            }
+        }
 
         /// <summary>The parameters (built-in parameter ids) a template controls, and those it leaves to the view.</summary>
         public List<ElementId> TemplateParameterIds { get; set; } = new List<ElementId>();
@@ -249,8 +260,19 @@ namespace Autodesk.Revit.DB
             }
         }
 
-        /// <summary>Sets the crop shape (a method, not a setter, so that copies of the view do not take the shape derived from this view's box).</summary>
-        internal void SetCropShapeLoop(CurveLoop loop) => cropShape = loop;
+        /// <summary>
+        /// Sets the crop shape (a method, not a setter, so that copies of the view do not take the shape derived from this view's box),
+        /// and the crop box to the shape's extent in the box's coordinates, its depth kept.
+        /// </summary>
+        internal void SetCropShapeLoop(CurveLoop loop)
+        {
+            var transform = CropBox?.Transform ?? Transform.Identity;
+            var extent = Outline.Around(loop.Select(x => x.GetEndPoint(0) - transform.Origin)
+                .Select(d => new XYZ(d.DotProduct(transform.BasisX), d.DotProduct(transform.BasisY), d.DotProduct(transform.BasisZ))));
+            var (min, max) = (extent.MinimumPoint, extent.MaximumPoint);
+            cropBox = new BoundingBoxXYZ { Min = new XYZ(min.X, min.Y, CropBox?.Min.Z ?? min.Z), Max = new XYZ(max.X, max.Y, CropBox?.Max.Z ?? max.Z), Transform = transform };
+            cropShape = loop;
+        }
     }
 
     public partial class ViewCropRegionShapeManager
@@ -385,14 +407,14 @@ namespace Autodesk.Revit.DB
     {
         /// <summary>
         /// The elements the view shows: not types, views or styles, with a category, owned by no view (unless the view is of a kind
-        /// that shows no model, such as a drafting view) or by this one, and not hidden in it.
+        /// that shows no model, such as a drafting view) or by this one, not a datum the view's kind does not show, and not hidden in it.
         /// </summary>
         public FilteredElementCollector(Document document, ElementId viewId) : this(document)
         {
             var view = document.GetElement(viewId) as View ?? throw new Autodesk.Revit.Exceptions.ArgumentException("The id is not a view's.");
             var showsModel = !new[] { ViewType.DraftingView, ViewType.Legend, ViewType.DrawingSheet, ViewType.Schedule, ViewType.Report }.Contains(view.ViewType);
             filters.Add(new Test(x => !(x is ElementType) && !(x is View) && !(x is GraphicsStyle) && x.Category != null
-                && ((showsModel && (x.OwnerViewId == null || x.OwnerViewId == ElementId.InvalidElementId)) || x.OwnerViewId == viewId) && !x.IsHidden(view)));
+                && ((showsModel && (x.OwnerViewId == null || x.OwnerViewId == ElementId.InvalidElementId)) || x.OwnerViewId == viewId) && !(x is DatumPlane datum && !datum.CanBeVisibleInView(view)) && !x.IsHidden(view)));
         }
 
         public FilteredElementCollector(Document document, ICollection<ElementId> elementIds) : this(document)

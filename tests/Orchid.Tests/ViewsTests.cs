@@ -70,10 +70,13 @@ namespace Orchid.Tests
             OView.MoveCropBox(copy, DSPoint.ByCoordinates(1000, 0, 0));
             var moved = (List<Autodesk.DesignScript.Geometry.Curve>)OView.GetCropBox(copy)["d1"];
             Assert.Equal(1000, moved[0].StartPoint.X, 6);
+            Assert.Equal(1000, ((Autodesk.DesignScript.Geometry.BoundingBox)OView.GetCropBox(copy)["d0"]).MinPoint.X, 6);
             OView.RotateCropBox(copy, DSPoint.ByCoordinates(0, 0, 0), 90);
             var turned = (List<Autodesk.DesignScript.Geometry.Curve>)OView.GetCropBox(copy)["d1"];
             Assert.Equal(0, turned[0].StartPoint.X, 6);
             Assert.Equal(1000, turned[0].StartPoint.Y, 6);
+            OView.SetCropBox(copy, box);
+            Assert.Equal(0, ((List<Autodesk.DesignScript.Geometry.Curve>)OView.GetCropBox(copy)["d1"])[0].StartPoint.Y, 6);
 
             var threeD = (RevitView)OView.ThreeD();
             OView.MoveSectionBox(threeD, DSPoint.ByCoordinates(0, 0, 3048));
@@ -92,8 +95,8 @@ namespace Orchid.Tests
             var walls = new List<Revit.Elements.Element> { Element(401), Element(402) };
             OView.HideElement(plan1, walls);
             Assert.Equal(2, OView.HiddenElement(plan1).Count);
-            Assert.Equal(3, Orchid.RevitProject.Elements.Element.ByView(plan1).Count);
-            Assert.Equal(5, Orchid.RevitProject.Elements.Element.ByView(plan1, true).Count);
+            Assert.Equal(new[] { "Basic Wall" }, Names(Orchid.RevitProject.Elements.Element.ByView(plan1)));
+            Assert.Equal(3, Orchid.RevitProject.Elements.Element.ByView(plan1, true).Count);
             Assert.False(Orchid.RevitProject.Elements.Element.IsVisibleInView(walls[0], plan1));
             Assert.True(Orchid.RevitProject.Elements.Element.IsVisibleInView(walls[0], View("Level 2")));
             OView.UnhideElement(plan1, new List<Revit.Elements.Element> { walls[0] });
