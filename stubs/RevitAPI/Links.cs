@@ -224,7 +224,7 @@ namespace Autodesk.Revit.DB
         ExternalResourceType ILinkedFile.ResourceType => ExternalResourceTypes.BuiltInExternalResourceTypes.CADLink;
 
         /// <summary>The category of its drawing: the subcategory of Imports in Families named after the file, when the document has one.</summary>
-        public override Category Category { get => Links.FileCategory(Document, Path) ?? base.Category; set => base.Category = value; }
+        public override Category Category { get => Links.FileCategory(Document, Path, Id) ?? base.Category; set => base.Category = value; }
 
         internal string FullPath => Links.FullPath(Document, Path);
 
@@ -251,7 +251,7 @@ namespace Autodesk.Revit.DB
         public bool IsLinked { get; set; }
 
         /// <summary>Its link type's category, else the subcategory of Imports in Families named after its drawing, when the document has one.</summary>
-        public override Category Category { get => (Document?.GetElement(TypeId) as CADLinkType)?.Category ?? Links.FileCategory(Document, Name) ?? base.Category; set => base.Category = value; }
+        public override Category Category { get => (Document?.GetElement(TypeId) as CADLinkType)?.Category ?? Links.FileCategory(Document, Name, Id) ?? base.Category; set => base.Category = value; }
     }
 
     public partial class DWGImportOptions
@@ -305,9 +305,19 @@ namespace Autodesk.Revit.DB
 
     internal static class Links
     {
-        /// <summary>The subcategory of Imports in Families named after a drawing file (Document.Link makes one, a model file states its graphics style).</summary>
-        internal static Category FileCategory(Document document, string path) => string.IsNullOrEmpty(path) ? null
-            : document?.Settings.Categories.get_Item(BuiltInCategory.OST_ImportObjectStyles)?.SubCategories.FirstOrDefault(x => x.Name == System.IO.Path.GetFileName(path));
+        /// <summary>
+        /// The subcategory of Imports in Families named after a drawing file: the one Document.Link made or a graphics style of the
+        /// model file stands for, else one made for the drawing under the id of the element read with it.
+        /// </summary>
+        internal static Category FileCategory(Document document, string path, ElementId id)
+        {
+            var imports = string.IsNullOrEmpty(path) ? null : document?.Settings.Categories.get_Item(BuiltInCategory.OST_ImportObjectStyles);
+            if (imports == null) return null;
+            var name = System.IO.Path.GetFileName(path);
+            var category = imports.SubCategories.FirstOrDefault(x => x.Name == name);
+            if (category == null) imports.SubCategories.Categories.Add(category = new Category(id, name, imports));
+            return category;
+        }
 
         /// <summary>A link's file: relative paths are found from the host model's folder.</summary>
         internal static string FullPath(Document host, string path)
