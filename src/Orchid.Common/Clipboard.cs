@@ -195,7 +195,7 @@ namespace Orchid.Common
             {
                 Type orchidType = GetOrchidType(type);
                 System.Reflection.ConstructorInfo constructorInfo = orchidType.GetConstructors(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).FirstOrDefault();
-                return constructorInfo.Invoke(new object[] { converted });
+                return constructorInfo.Invoke(new object[] { converted }.Concat(constructorInfo.GetParameters().Skip(1).Select(x => x.DefaultValue)).ToArray());
             }
             catch (Exception)
             {

@@ -247,6 +247,7 @@ namespace Orchid.Tests
             var orchid = Orchid.Common.Object.ToOrchidType(facade);
             Assert.IsType<Workset>(orchid);
             Assert.Same(facade, Orchid.Common.Object.ToRevitType(orchid));
+            Assert.Equal("Reference : REFERENCE_TYPE_SURFACE", Orchid.Common.Object.ToOrchidType(Orchid.Common.Object.ToRevitType(ReferencePlane.Reference(ReferencePlane.ByName("Centre"))["d0"])).ToString());
             Assert.Equal("Level 2", ((Element)Orchid.Common.Object.ToDynamoType(Orchid.Common.Object.ToRevitType(Level.ByName("Level 2")))).Name);
             Assert.Same(document, Orchid.Common.Object.ToRevitType(Orchid.Common.Object.ToDynamoType(document)));
             Assert.Equal("The type is not supported.", Assert.Throws<Exception>(() => Orchid.Common.Object.ToOrchidType(42)).Message);
