@@ -20,14 +20,14 @@ namespace Orchid.RevitProject
     internal static Dictionary<ElementId, ElementId> SeparateElements(Document source, ICollection<ElementId> sourceIds
       , Document target, ICollection<ElementId> targetIds)
     {
-      var sourceMatrix = new Dictionary<string, ElementId>();
+      var sourceMatrix = new Dictionary<ElementId, string>();
       foreach (var i in sourceIds)
       {
         var ele = source.GetElement(i);
         var name = ele.Name;
         if (!string.IsNullOrEmpty(name))
         {
-          sourceMatrix.Add(name, i);
+          sourceMatrix.Add(i, name);
         }
       }
 
@@ -38,14 +38,14 @@ namespace Orchid.RevitProject
         var name = ele.Name;
         if (!string.IsNullOrEmpty(name))
         {
-          targetMatrix.Add(name, i);
+          targetMatrix[name] = i;
         }
       }
 
       var elements = new Dictionary<ElementId, ElementId>();
       foreach (var n in sourceMatrix.Keys)
       {
-        if (!targetMatrix.TryGetValue(n, out var f)) { elements.Add(sourceMatrix[n], f); }
+        if (!targetMatrix.TryGetValue(sourceMatrix[n], out var f)) { elements.Add(n, f); }
       }
 
       return elements;
@@ -61,14 +61,14 @@ namespace Orchid.RevitProject
     internal static Dictionary<ElementId, ElementId> MatchElements(Document source, ICollection<ElementId> sourceIds
       , Document target, ICollection<ElementId> targetIds)
     {
-      var sourceMatrix = new Dictionary<string, ElementId>();
+      var sourceMatrix = new Dictionary<ElementId, string>();
       foreach (var i in sourceIds)
       {
         var ele = source.GetElement(i);
         var name = ele.Name;
         if (!string.IsNullOrEmpty(name))
         {
-          sourceMatrix.Add(name, i);
+          sourceMatrix.Add(i, name);
         }
       }
 
@@ -79,14 +79,14 @@ namespace Orchid.RevitProject
         var name = ele.Name;
         if (!string.IsNullOrEmpty(name))
         {
-          targetMatrix.Add(name, i);
+          targetMatrix[name] = i;
         }
       }
 
       var elements = new Dictionary<ElementId, ElementId>();
       foreach (var n in sourceMatrix.Keys)
       {
-        if (targetMatrix.TryGetValue(n, out var f)) { elements.Add(sourceMatrix[n], f); }
+        if (targetMatrix.TryGetValue(sourceMatrix[n], out var f)) { elements.Add(n, f); }
       }
       return elements;
     }

@@ -118,6 +118,7 @@ namespace Orchid.Tests
         {
             var target = Document.BackgroundOpen(Sample("CoreOther.json"));
             var targetDocument = Document.ToRevitType(target);
+            Assert.Equal(2, Document.TransferByCategory(null, target, new List<Revit.Elements.Category> { Revit.Elements.Category.ByName("OST_LightingFixtures") }).Count);
 
             var view = Document.CopyDraftingView(null, target, new List<Element> { ById(631) }).Single();
             Assert.Same(targetDocument, view.InternalElement.Document);
