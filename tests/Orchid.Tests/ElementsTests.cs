@@ -163,6 +163,8 @@ namespace Orchid.Tests
             SystemFamilyType.SetCompoundLayerVariable(type, new List<bool> { true }, new List<int> { 2 });
             var structure = ((DB.WallType)type.InternalElement).GetCompoundStructure();
             Assert.Equal((2, 2, 2, true), (structure.VariableLayerIndex, structure.GetFirstCoreLayerIndex(), structure.GetLastCoreLayerIndex(), structure.ParticipatesInWrapping(1)));
+            SystemFamilyType.SetCompoundLayerStructural(ById(211), new List<bool> { true }, new List<int> { 0 });
+            Assert.Equal(0, ((DB.FloorType)ById(211).InternalElement).GetCompoundStructure().StructuralMaterialIndex);
             // The indices name the layers as they are before any is deleted.
             SystemFamilyType.DeleteCompoundLayer(type, new List<int> { 0, 1 });
             Assert.Equal(new[] { "Concrete", "Plaster" }, SystemFamilyType.GetCompoundLayerMaterial(type).Select(x => x.Name));

@@ -436,8 +436,8 @@ namespace Orchid.RevitProject.Elements
             CompoundStructure compoundStructure = ((dynamic)VerifyType(element)).GetCompoundStructure();
 
             for (var i = 0; i < index.Count; i++)
-                if (structural[i] && (i > compoundStructure.GetFirstCoreLayerIndex() ||
-                                      i < compoundStructure.GetLastCoreLayerIndex()))
+                if (structural[i] && (index[i] >= compoundStructure.GetFirstCoreLayerIndex() &&
+                                      index[i] <= compoundStructure.GetLastCoreLayerIndex()))
                     compoundStructure.StructuralMaterialIndex = index[i];
                 else
                     compoundStructure.StructuralMaterialIndex = -1;
