@@ -130,7 +130,8 @@ namespace Orchid.Tests
         [Fact]
         public void WallsAndWallTypes()
         {
-            Assert.Equal(405, ((RN.Element)Wall.StackedWalls(true)).Id);
+            // A panel wall's owner is its curtain wall, so StackedWalls lists that too.
+            Assert.Equal(new[] { 405, 404 }, Ids(Wall.StackedWalls(true)));
             var flipped = Wall.Flipped(new List<RN.Wall> { (RN.Wall)ById(401), (RN.Wall)ById(402) });
             Assert.Equal(new[] { 402 }, Ids(flipped["d0"]));
             Assert.Equal(new[] { 401 }, Ids(flipped["d1"]));

@@ -108,7 +108,7 @@ namespace Orchid.RevitProject.Elements
             var curtainIds = walls.Where(x => x.WallType.Kind == WallKind.Curtain).Select(x => x.Id).ToList();
 
             var values = walls.Where(x => x.WallType.Kind == WallKind.Basic)
-                .Where(x => GetPanels.OfType<Autodesk.Revit.DB.Wall>().Contains(x))
+                .Where(x => curtainIds.Contains(x.StackedWallOwnerId))
                 .Select(x => x.ToDynamoType());
 
             return condense ? values.SingleOrSeveral() : values.ToList();
