@@ -74,10 +74,19 @@ namespace Orchid.Tests
             var turned = (List<Autodesk.DesignScript.Geometry.Curve>)OView.GetCropBox(copy)["d1"];
             Assert.Equal(0, turned[0].StartPoint.X, 6);
             Assert.Equal(1000, turned[0].StartPoint.Y, 6);
+            OView.RotateCropBox(copy, DSPoint.ByCoordinates(3048, 0, 0), 90);
+            var about = ((List<Autodesk.DesignScript.Geometry.Curve>)OView.GetCropBox(copy)["d1"])[0].StartPoint;
+            Assert.Equal((2048.0, -3048.0, 0.0), (Math.Round(about.X, 6), Math.Round(about.Y, 6), Math.Round(about.Z, 6)));
 
             var threeD = (RevitView)OView.ThreeD();
             OView.MoveSectionBox(threeD, DSPoint.ByCoordinates(0, 0, 3048));
             Assert.Equal(10, ((DB.View3D)threeD.InternalElement).GetSectionBox().Min.Z, 6);
+            OView.RotateSectionBox(threeD, DSPoint.ByCoordinates(3048, 0, 0), 90);
+            var sectionBox = ((DB.View3D)threeD.InternalElement).GetSectionBox().Transform;
+            Assert.Equal((0.0, 1.0, 0.0, 10.0, -10.0), (Math.Round(sectionBox.BasisX.X, 6), Math.Round(sectionBox.BasisX.Y, 6), Math.Round(sectionBox.BasisX.Z, 6), Math.Round(sectionBox.Origin.X, 6), Math.Round(sectionBox.Origin.Y, 6)));
+            OView.RotateCropBox(threeD, DSPoint.ByCoordinates(3048, 0, 0), 90);
+            var cropBox = ((DB.View3D)threeD.InternalElement).CropBox.Transform;
+            Assert.Equal((1.0, -10.0), (Math.Round(cropBox.BasisX.Y, 6), Math.Round(cropBox.Origin.Y, 6)));
 
             OView.Move(View("North"), DSPoint.ByCoordinates(3048, 0, 0));
             var marker = threeD.InternalElement.Document.GetElement(new DB.ElementId(1502));

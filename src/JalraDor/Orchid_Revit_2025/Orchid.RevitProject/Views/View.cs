@@ -948,12 +948,12 @@ namespace Orchid.RevitProject.Views
         internal static void RotateViewCropBox(Autodesk.Revit.DB.View view, XYZ translation, double angle)
         {
             var _angle = angle.ToRadians();
-            var _matchTheZAxis = new XYZ(translation.X, translation.Y, (translation.Z + 10));
+            var _matchTheZAxis = XYZ.BasisZ;
 
             var _manager = view.GetCropRegionShapeManager();
             var _curve = _manager.GetCropShape().FirstOrDefault();
 
-            _curve.Transform(Transform.CreateRotation(_matchTheZAxis, _angle));
+            _curve.Transform(Transform.CreateRotationAtPoint(_matchTheZAxis, _angle, translation));
 
             try
             {
@@ -968,7 +968,7 @@ namespace Orchid.RevitProject.Views
         internal static void Rotate3DViewCropBox(Autodesk.Revit.DB.View view, XYZ translation, double angle)
         {
             var _angle = angle.ToRadians();
-            var _matchTheZAxis = new XYZ(translation.X, translation.Y, (translation.Z + 10));
+            var _matchTheZAxis = XYZ.BasisZ;
 
             var _boundingbox = view.CropBox;
             var _transform = Transform.CreateRotationAtPoint(_matchTheZAxis, _angle, translation);
@@ -1226,7 +1226,7 @@ namespace Orchid.RevitProject.Views
 
             var _point = point.ToXyz(true);
             var _angle = angle.ToRadians();
-            var _matchTheZAxis = new XYZ(_point.X, _point.Y, (_point.Z + 10));
+            var _matchTheZAxis = XYZ.BasisZ;
 
             var initSectionBoxState = _view3D.IsSectionBoxActive;
 
