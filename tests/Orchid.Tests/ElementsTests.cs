@@ -130,7 +130,8 @@ namespace Orchid.Tests
         [Fact]
         public void WallsAndWallTypes()
         {
-            Assert.Equal(405, ((RN.Element)Wall.StackedWalls(true)).Id);
+            // A panel wall's owner is its curtain wall, so StackedWalls lists that too.
+            Assert.Equal(new[] { 405, 404 }, Ids(Wall.StackedWalls(true)));
             var flipped = Wall.Flipped(new List<RN.Wall> { (RN.Wall)ById(401), (RN.Wall)ById(402) });
             Assert.Equal(new[] { 402 }, Ids(flipped["d0"]));
             Assert.Equal(new[] { 401 }, Ids(flipped["d1"]));
@@ -163,6 +164,8 @@ namespace Orchid.Tests
             SystemFamilyType.SetCompoundLayerVariable(type, new List<bool> { true }, new List<int> { 2 });
             var structure = ((DB.WallType)type.InternalElement).GetCompoundStructure();
             Assert.Equal((2, 2, 2, true), (structure.VariableLayerIndex, structure.GetFirstCoreLayerIndex(), structure.GetLastCoreLayerIndex(), structure.ParticipatesInWrapping(1)));
+            SystemFamilyType.SetCompoundLayerStructural(ById(211), new List<bool> { true }, new List<int> { 0 });
+            Assert.Equal(0, ((DB.FloorType)ById(211).InternalElement).GetCompoundStructure().StructuralMaterialIndex);
             // The indices name the layers as they are before any is deleted.
             SystemFamilyType.DeleteCompoundLayer(type, new List<int> { 0, 1 });
             Assert.Equal(new[] { "Concrete", "Plaster" }, SystemFamilyType.GetCompoundLayerMaterial(type).Select(x => x.Name));
