@@ -16,6 +16,10 @@ namespace Revit.Elements
         public Parameter[] Parameters => InternalElement.Parameters.OfType<DB.Parameter>().Select(x => new Parameter(x)).ToArray();
 
         public override string ToString() => $"{GetType().Name}(Name = {Name})";
+
+        public override bool Equals(object obj) => obj is Element other && other.InternalElement?.UniqueId == InternalElement?.UniqueId;
+
+        public override int GetHashCode() => InternalElement?.UniqueId.GetHashCode() ?? 0;
     }
 
     /// <summary>An element of a class that has no wrapper of its own.</summary>
@@ -103,6 +107,10 @@ namespace Revit.Elements
         }
 
         public override string ToString() => Name;
+
+        public override bool Equals(object obj) => obj is Category other && other.Id == Id;
+
+        public override int GetHashCode() => Id;
     }
 
     public partial class Parameter

@@ -14,7 +14,7 @@ namespace Orchid.Tests
 {
     /// <summary>
     /// Element nodes on Sample/Elements.json: walls 401 (level 1), 402 (level 2, flipped), 403 (crossing 401, in a group,
-    /// a design option, monitoring 401), curtain wall 404 (panels 601, door 602, wall 603), stacked wall 405 (members
+    /// a design option, monitoring 401), curtain wall 404 (panels 601, doors 602 and 604, wall 603), stacked wall 405 (members
     /// 406, 407), door 411 in wall 401 (tagged in plan 351), layered wall type 201, floor types 211 and 212, assembly 901.
     /// </summary>
     public class ElementsTests
@@ -120,7 +120,7 @@ namespace Orchid.Tests
         public void SelectionAndClassLookup()
         {
             var doors = Selection.ElementByCategory(null, new List<RN.Category> { RN.Category.ByName("Doors") }, true);
-            Assert.Equal(new[] { 411, 602 }, Ids(doors["d0"]).OrderBy(x => x));
+            Assert.Equal(new[] { 411, 602, 604 }, Ids(doors["d0"]).OrderBy(x => x));
             Assert.Equal("Doors", doors["d1"].ToString());
             Assert.Equal(typeof(DB.WallType), Class.ByName("WallType"));
             Assert.Equal("AssemblyInstance", Types.Name(Types.ByName("AssemblyInstance")));
@@ -144,8 +144,9 @@ namespace Orchid.Tests
         [Fact]
         public void CurtainPanels()
         {
-            Assert.Equal(new[] { 601, 602, 603 }, Ids(CurtainPanel.InDocument(false)));
-            Assert.Equal(602, ((RN.Element)CurtainPanel.Doors(true)).Id);
+            Assert.Equal(new[] { 601, 602, 603, 604 }, Ids(CurtainPanel.InDocument(false)));
+            Assert.Equal(new[] { 602, 604 }, Ids(CurtainPanel.Doors(true)));
+            Assert.Equal(new[] { 602, 604 }, Ids(((IEnumerable)CurtainPanel.FamilyInstances(false)["d0"]).Cast<IEnumerable>().Single()));
             Assert.Empty((IEnumerable)CurtainPanel.Windows(false));
             Assert.Equal(new[] { 603 }, Ids(CurtainPanel.Walls(false)));
         }

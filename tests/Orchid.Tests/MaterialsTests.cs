@@ -49,6 +49,7 @@ namespace Orchid.Tests
             var quantity = ElementMaterial.Quantity(walls);
             Assert.Equal(new[] { "Paint - White", "Concrete" }, ((List<object>)((List<object>)quantity["d0"])[0]).Cast<DSElement>().Select(x => x.Name));
             Assert.Equal(new[] { 10.0, 20.0 }, ((List<double>)((List<object>)quantity["d1"])[0]).Select(x => Math.Round(x, 6)));
+            Assert.Equal(new[] { 10.0, 30.0 }, ((IEnumerable<double>)ElementMaterial.SumByElement(walls)["d1"]).Select(x => Math.Round(x, 6)));
 
             var sum = ElementMaterial.Sum(new List<DSElement> { Pick(901) });
             Assert.Equal(2, ((List<object>)((List<object>)sum["d0"])[0]).Count);
