@@ -151,7 +151,7 @@ namespace Autodesk.Revit.DB
 
         public Document Document { get; internal set; }
 
-        public Parameter LookupParameter(string name) => ParameterTable.TryGetValue(name, out var p) ? p : null;
+        public Parameter LookupParameter(string name) => ParameterTable.TryGetValue(name, out var p) ? p : GetParameters(name) is { Count: > 0 } found ? found[0] : null;
 
         internal void SetParameter(string name, StorageType storageType, object value)
         {

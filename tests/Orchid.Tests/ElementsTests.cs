@@ -59,6 +59,7 @@ namespace Orchid.Tests
             Assert.Equal((3.0, false), (tag.TagHeadPosition.X, tag.HasLeader));
             Element.SetPhase(new List<RN.Element> { ById(411) }, Element.PhaseByName("Existing"), null);
             Assert.Equal(501, ((RN.Element)Element.GetPhase(ById(411))["d0"]).Id);
+            Assert.Equal(new[] { 401 }, Ids(Filter.ByParameter(new List<RN.Element> { ById(401), ById(411) }, "Equals", "Phase Created", Element.PhaseByName("New Construction"))));
             var application = ById(401).InternalElement.Document.Application;
             var user = application.Username;
             application.Username = "anna";
