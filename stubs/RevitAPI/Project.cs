@@ -37,7 +37,15 @@ namespace Autodesk.Revit.DB
         {
             if (elementIds.Select(GetElement).OfType<RevisionCloud>().Any(x => (GetElement(x.RevisionId) as Revision)?.Issued == true))
                 throw new Autodesk.Revit.Exceptions.ArgumentException("A revision cloud of an issued revision cannot be deleted.");
-            var deleted = elementIds.Where(id => Elements.Remove(id.Value)).ToList();
+            var removed = elementIds.Select(GetElement).Where(x => x != null && Elements.Remove(x.Id.Value)).ToList();
+            // What depends on them goes too: a stacked wall's members, a type's instances, a group's members, a parameter's values.
+            for (var i = 0; i < removed.Count; i++)
+            {
+                var id = removed[i].Id;
+                removed.AddRange(Elements.Values.Where(x => x.GetTypeId() == id || x.GroupId == id || (x as Wall)?.StackedWallOwnerId == id).ToList().Where(x => Elements.Remove(x.Id.Value)));
+                if (removed[i] is ParameterElement parameter && !(parameter is GlobalParameter)) foreach (var element in Elements.Values) element.ParameterTable.Remove(parameter.Name);
+            }
+            var deleted = removed.Select(x => x.Id).ToList();
             foreach (var category in Settings.Categories) category.SubCategories.Categories.RemoveAll(x => deleted.Contains(x.Id));
             return deleted;
         }

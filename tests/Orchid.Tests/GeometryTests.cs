@@ -230,6 +230,7 @@ namespace Orchid.Tests
             GroupType.Delete("D1");
             GroupType.Delete(g2);
             Assert.Equal(1601, ((RE.Element)GroupType.InDocument(true)).Id);
+            Assert.Equal(2, ((List<RE.Element>)GroupType.GetElement(g1, false)).Count);
         }
     }
 }

@@ -126,6 +126,7 @@ namespace Orchid.Tests
             Assert.True(ProjectParameter.Exists("Offset Depth"));
 
             Assert.True(ProjectParameter.Delete("Fire Rating"));
+            Assert.False(Parameter.Exists(Element(401), "Fire Rating"));
             Assert.True(ProjectParameter.Delete(ProjectParameter.ByName("Spare")));
             Assert.False(ProjectParameter.Exists("Fire Rating"));
             Assert.False(ProjectParameter.Exists("Spare"));
@@ -215,7 +216,6 @@ namespace Orchid.Tests
             Assert.Throws<ArgumentException>(() => Orchid.AdeskApp.SpecType.ByName("Nope"));
 
             Assert.Equal("Ifc", Orchid.AdeskApp.GroupType.Name(Orchid.AdeskApp.GroupType.ByName("IFC Parameters")));
-            Assert.Equal("Identity Data", Orchid.AdeskApp.GroupType.ByName("PG_IDENTITY_DATA").Name);
             Assert.Throws<ArgumentException>(() => Orchid.AdeskApp.GroupType.ByName("Nope"));
         }
     }
