@@ -39,7 +39,12 @@ namespace Autodesk.Revit.DB
                 [BuiltInCategory.OST_GenericModel] = (CategoryType.Model, true, true, true),
                 [BuiltInCategory.OST_CurtainWallPanels] = (CategoryType.Model, true, true, true),
                 [BuiltInCategory.OST_Assemblies] = (CategoryType.Model, true, false, false),
-                [BuiltInCategory.OST_Materials] = (CategoryType.Internal, true, false, false)
+                [BuiltInCategory.OST_Materials] = (CategoryType.Internal, true, false, false),
+                [BuiltInCategory.OST_Dimensions] = (CategoryType.Annotation, true, true, false),
+                [BuiltInCategory.OST_DoorTags] = (CategoryType.Annotation, true, true, false),
+                [BuiltInCategory.OST_RoomTags] = (CategoryType.Annotation, true, true, false),
+                [BuiltInCategory.OST_AreaTags] = (CategoryType.Annotation, true, true, false),
+                [BuiltInCategory.OST_MEPSpaceTags] = (CategoryType.Annotation, true, true, false)
             };
 
         internal Category(ElementId id, string name, Category parent)

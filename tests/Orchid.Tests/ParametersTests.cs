@@ -44,7 +44,7 @@ namespace Orchid.Tests
             var all = Names(Orchid.RevitProject.Categories.Category.InDocument(null, false)).ToList();
             Assert.Contains("Walls", all);
             Assert.Equal(all.OrderBy(x => x), all);
-            Assert.Equal(new[] { "Grids", "Levels" }, Names(Orchid.RevitProject.Categories.Category.ByCategoryType("Annotation", false)));
+            Assert.Equal(new[] { "Area Tags", "Dimensions", "Door Tags", "Grids", "Levels", "Room Tags", "Space Tags" }, Names(Orchid.RevitProject.Categories.Category.ByCategoryType("Annotation", false)));
             Assert.Equal("Model", Orchid.RevitProject.Categories.Category.CategoryType("Walls"));
             Assert.Throws<ArgumentException>(() => Orchid.RevitProject.Categories.Category.CategoryType("Nope"));
             Assert.Equal(-2000011, Orchid.RevitProject.Categories.Category.ToDynamoType(Orchid.RevitProject.Categories.Category.ToRevitType(Category("Walls"))).Id);
