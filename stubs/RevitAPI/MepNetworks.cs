@@ -55,7 +55,7 @@ namespace Autodesk.Revit.DB
             nameof(BuiltInParameter.RBS_CABLETRAY_HEIGHT_PARAM), nameof(BuiltInParameter.RBS_CABLETRAY_WIDTH_PARAM),
             nameof(BuiltInParameter.RBS_CONDUIT_DIAMETER_PARAM), nameof(BuiltInParameter.RBS_CURVE_DIAMETER_PARAM),
             nameof(BuiltInParameter.RBS_CURVE_HEIGHT_PARAM), nameof(BuiltInParameter.RBS_CURVE_WIDTH_PARAM),
-            nameof(BuiltInParameter.RBS_PIPE_DIAMETER_PARAM)
+            nameof(BuiltInParameter.RBS_PIPE_DIAMETER_PARAM), nameof(BuiltInParameter.LEVEL_ROOM_COMPUTATION_HEIGHT)
         };
 
         internal static ForgeTypeId Of(string name) => Lengths.Contains(name) ? SpecTypeId.Length : new ForgeTypeId(string.Empty);

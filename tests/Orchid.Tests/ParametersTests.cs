@@ -72,6 +72,7 @@ namespace Orchid.Tests
             Assert.Equal("Comments", Parameter.ByName(wall, "Comments").Name);
             Assert.Equal("north", Parameter.GetValue(wall, "Comments"));
             Assert.Equal(152.4, (double)Parameter.GetValue(wall, "Offset Depth"), 6);
+            Assert.Equal(1219.2, (double)Parameter.GetValue(Element(311), "LEVEL_ROOM_COMPUTATION_HEIGHT"), 6);
 
             Parameter.SetValue(wall, "Offset Depth", 300);
             Assert.Equal(300, (double)Parameter.GetValue(wall, "Offset Depth"), 6);
