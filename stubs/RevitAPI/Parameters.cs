@@ -11,7 +11,7 @@ namespace Autodesk.Revit.DB
     public enum BuiltInParameter
     {
         INVALID = -1,
-        LEVEL_IS_BUILDING_STORY,
+        LEVEL_IS_BUILDING_STORY = -1000000,
         LEVEL_IS_STRUCTURAL,
         LEVEL_ROOM_COMPUTATION_HEIGHT,
         FAMILY_CONTENT_PART_TYPE,

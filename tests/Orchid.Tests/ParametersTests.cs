@@ -95,6 +95,7 @@ namespace Orchid.Tests
             var phase = BuiltInParameter.ByName("VIEW_PHASE");
             Assert.Equal("VIEW_PHASE", BuiltInParameter.Name(phase));
             Assert.Equal("Phase", BuiltInParameter.Label(phase));
+            Assert.Equal("0", BuiltInParameter.Name(BuiltInParameter.ByName("x")));
         }
 
         [Fact]
