@@ -86,7 +86,8 @@ namespace Autodesk.Revit.DB
             [SpecTypeId.String.Text] = "Text",
             [SpecTypeId.String.Url] = "URL",
             [SpecTypeId.Int.Integer] = "Integer",
-            [SpecTypeId.Boolean.YesNo] = "Yes/No"
+            [SpecTypeId.Boolean.YesNo] = "Yes/No",
+            [SpecTypeId.MassDensity] = "Mass Density"
         };
 
         private static readonly Dictionary<ForgeTypeId, string> GroupLabels = new Dictionary<ForgeTypeId, string>

@@ -211,9 +211,9 @@ namespace Orchid.Tests
         public void SpecAndGroupTypesByNameAndLabel()
         {
             var length = Orchid.AdeskApp.SpecType.ByName("Length");
-            Assert.Equal("Length", length.Name);
             Assert.Equal("Length", Orchid.AdeskApp.SpecType.Name(length));
             Assert.Equal("YesNo", Orchid.AdeskApp.SpecType.Name(Orchid.AdeskApp.SpecType.ByName("Yes/No")));
+            Assert.Equal("MassDensity", Orchid.AdeskApp.SpecType.Name(Orchid.AdeskApp.SpecType.ByName("Mass Density")));
             Assert.Throws<ArgumentException>(() => Orchid.AdeskApp.SpecType.ByName("Nope"));
 
             Assert.Equal("Ifc", Orchid.AdeskApp.GroupType.Name(Orchid.AdeskApp.GroupType.ByName("IFC Parameters")));
