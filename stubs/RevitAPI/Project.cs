@@ -165,7 +165,7 @@ namespace Autodesk.Revit.DB
         private BasicFileInfo(Document document, string file)
         {
             Format = document.Format;
-            CentralPath = document.IsWorkshared ? document.CentralPath ?? string.Empty : string.Empty;
+            CentralPath = document.IsWorkshared ? document.CentralPath ?? file : string.Empty;
             IsCentral = CentralPath.Length > 0 && Path.GetFullPath(CentralPath) == Path.GetFullPath(file);
             IsLocal = CentralPath.Length > 0 && !IsCentral;
         }

@@ -45,7 +45,7 @@ namespace Orchid.Tests
             Assert.Equal("Core.json", Document.Name(current, true));
             Assert.Equal(Path.GetDirectoryName(Sample("Core.json")), Document.Directory());
             Assert.Equal("METRIC", Document.Unit(null));
-            Assert.Equal("2024 file (not workshared).", Document.Info(null));
+            Assert.Equal("2024 CENTRAL file.", Document.Info(null));
             Assert.Same(document, Document.ToRevitType(Document.ToDynamoType(document)));
         }
 
