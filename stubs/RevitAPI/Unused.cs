@@ -13,14 +13,14 @@ namespace Autodesk.Revit.DB
     public partial class Document
     {
         /// <summary>
-        /// The element types, materials and appearance assets that no other element refers to (by an id or element
-        /// property, a list of ids, or an id parameter), of the categories given (of all when none are given).
+        /// The element types, materials, appearance assets and families (but a family document's own) that no other element
+        /// refers to (by an id or element property, a list of ids, or an id parameter), of the categories given (of all when none are given).
         /// </summary>
         public ISet<ElementId> GetUnusedElements(ISet<ElementId> categories)
         {
             var used = Elements.Values.SelectMany(x => x.ReferencedIds().Where(id => id != x.Id)).ToHashSet();
             return Elements.Values
-                .Where(x => x is ElementType || x is Material || x is AppearanceAssetElement)
+                .Where(x => x is ElementType || x is Material || x is AppearanceAssetElement || x is Family && x != OwnerFamily)
                 .Where(x => categories == null || categories.Count == 0 || categories.Contains(x.Category?.Id ?? ElementId.InvalidElementId))
                 .Where(x => !used.Contains(x.Id))
                 .Select(x => x.Id).ToHashSet();

@@ -106,6 +106,7 @@ namespace Orchid.Tests
             Assert.DoesNotContain("1600 x 800", left);
             Assert.Contains("Generic - 200mm", left);
             Assert.Contains("Unused Dash", left);
+            Assert.Null(document.GetElement(new DB.ElementId(525)));
 
             Document.Purge(null, true);
             Assert.DoesNotContain("Unused Dash", TypeNames(document));
