@@ -109,7 +109,7 @@ namespace Orchid.Tests
         {
             var template = (RevitView)ViewTemplate.ByName("Architectural Plan");
             Assert.Null(ViewTemplate.ByName("No Such Template"));
-            Assert.Equal("Phase", ViewTemplate.GetParameterNames(template));
+            Assert.Equal(new[] { "Phase", "Thickness" }, ((IEnumerable)ViewTemplate.GetParameterNames(template)).Cast<string>());
             var copy = (RevitView)ViewTemplate.Duplicate(template, "Architectural Plan");
             Assert.Equal("Architectural Plan (1)", copy.Name);
             Assert.Equal("Architectural Plan (1) is deleted", ViewTemplate.Delete(copy));

@@ -213,7 +213,7 @@ namespace Orchid.RevitProject.Views
         {
             var _viewTemplate = (viewTemplate.InternalElement as DB.View);
             var document = _viewTemplate.Document;
-            var result = _viewTemplate.GetTemplateParameterIds().Select(x => DB.LabelUtils.GetLabelFor((DB.BuiltInParameter)x.IntegerValue));
+            var result = _viewTemplate.GetTemplateParameterIds().Select(x => document.GetElement(x)?.Name ?? DB.LabelUtils.GetLabelFor((DB.BuiltInParameter)x.IntegerValue));
             return condense ? Internals.Services.SingleOrSeveral(result) : result.ToList();
         }
 
