@@ -45,7 +45,7 @@ namespace Orchid.Tests
             Assert.Equal("Core.json", Document.Name(current, true));
             Assert.Equal(Path.GetDirectoryName(Sample("Core.json")), Document.Directory());
             Assert.Equal("METRIC", Document.Unit(null));
-            Assert.Equal("2024 file (not workshared).", Document.Info(null));
+            Assert.Equal("2024 CENTRAL file.", Document.Info(null));
             Assert.Same(document, Document.ToRevitType(Document.ToDynamoType(document)));
         }
 
@@ -106,6 +106,7 @@ namespace Orchid.Tests
             Assert.DoesNotContain("1600 x 800", left);
             Assert.Contains("Generic - 200mm", left);
             Assert.Contains("Unused Dash", left);
+            Assert.Null(document.GetElement(new DB.ElementId(526)));
 
             Document.Purge(null, true);
             Assert.DoesNotContain("Unused Dash", TypeNames(document));

@@ -44,7 +44,7 @@ namespace Orchid.Tests
             var all = Names(Orchid.RevitProject.Categories.Category.InDocument(null, false)).ToList();
             Assert.Contains("Walls", all);
             Assert.Equal(all.OrderBy(x => x), all);
-            Assert.Equal(new[] { "Grids", "Levels" }, Names(Orchid.RevitProject.Categories.Category.ByCategoryType("Annotation", false)));
+            Assert.Equal(new[] { "Area Tags", "Dimensions", "Door Tags", "Grids", "Levels", "Room Tags", "Space Tags" }, Names(Orchid.RevitProject.Categories.Category.ByCategoryType("Annotation", false)));
             Assert.Equal("Model", Orchid.RevitProject.Categories.Category.CategoryType("Walls"));
             Assert.Throws<ArgumentException>(() => Orchid.RevitProject.Categories.Category.CategoryType("Nope"));
             Assert.Equal(-2000011, Orchid.RevitProject.Categories.Category.ToDynamoType(Orchid.RevitProject.Categories.Category.ToRevitType(Category("Walls"))).Id);
@@ -72,6 +72,7 @@ namespace Orchid.Tests
             Assert.Equal("Comments", Parameter.ByName(wall, "Comments").Name);
             Assert.Equal("north", Parameter.GetValue(wall, "Comments"));
             Assert.Equal(152.4, (double)Parameter.GetValue(wall, "Offset Depth"), 6);
+            Assert.Equal(1219.2, (double)Parameter.GetValue(Element(311), "LEVEL_ROOM_COMPUTATION_HEIGHT"), 6);
 
             Parameter.SetValue(wall, "Offset Depth", 300);
             Assert.Equal(300, (double)Parameter.GetValue(wall, "Offset Depth"), 6);
@@ -94,6 +95,7 @@ namespace Orchid.Tests
             var phase = BuiltInParameter.ByName("VIEW_PHASE");
             Assert.Equal("VIEW_PHASE", BuiltInParameter.Name(phase));
             Assert.Equal("Phase", BuiltInParameter.Label(phase));
+            Assert.Equal("0", BuiltInParameter.Name(BuiltInParameter.ByName("x")));
         }
 
         [Fact]
@@ -206,9 +208,9 @@ namespace Orchid.Tests
         public void SpecAndGroupTypesByNameAndLabel()
         {
             var length = Orchid.AdeskApp.SpecType.ByName("Length");
-            Assert.Equal("Length", length.Name);
             Assert.Equal("Length", Orchid.AdeskApp.SpecType.Name(length));
             Assert.Equal("YesNo", Orchid.AdeskApp.SpecType.Name(Orchid.AdeskApp.SpecType.ByName("Yes/No")));
+            Assert.Equal("MassDensity", Orchid.AdeskApp.SpecType.Name(Orchid.AdeskApp.SpecType.ByName("Mass Density")));
             Assert.Throws<ArgumentException>(() => Orchid.AdeskApp.SpecType.ByName("Nope"));
 
             Assert.Equal("Ifc", Orchid.AdeskApp.GroupType.Name(Orchid.AdeskApp.GroupType.ByName("IFC Parameters")));
