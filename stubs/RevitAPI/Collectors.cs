@@ -8,6 +8,8 @@ namespace Autodesk.Revit.DB
     {
         public FilteredElementCollector WhereElementIsElementType() => WherePasses(new Test(x => x is ElementType));
 
+        public FilteredElementCollector OfClass(System.Type type) => WherePasses(new ElementClassFilter(type));
+
         public ICollection<ElementId> ToElementIds() => this.Select(x => x.Id).ToList();
     }
 

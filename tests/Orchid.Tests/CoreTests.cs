@@ -195,6 +195,7 @@ namespace Orchid.Tests
             Assert.Equal(new[] { "Entry", "Roof Shape" }, Names(DesignOptionSet.InDocument()));
             Assert.Equal("Roof Shape", DesignOptionSet.Get(DesignOption.ByName("Flat")).Name);
             Assert.Equal(new long[] { 403 }, ((IEnumerable<Element>)DesignOptionSet.AcceptPrimary(DesignOption.ByName("Door"))).Select(x => x.InternalElement.Id.Value));
+            Assert.Equal(new long[] { 403 }, ((IEnumerable<Element>)DesignOptionSet.AcceptPrimary(DesignOptionSet.ByName("Entry"))).Select(x => x.InternalElement.Id.Value));
             Assert.Null(DesignOptionSet.ByName("Dome"));
             Assert.Equal("New Construction", Phase.ByName("New Construction").Name);
         }

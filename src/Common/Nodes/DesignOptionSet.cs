@@ -130,7 +130,11 @@ namespace Orchid.RevitProject.Common
             var document = Document.InitProjectDocument();
             var element = designOptionSet.InternalElement;
             var designOption = element.DesignOption;
-            var id = designOptionSet.InternalElement.Id;
+            var id = element is Autodesk.Revit.DB.DesignOption ? element.Id : new FilteredElementCollector(document)
+                .OfClass(typeof(Autodesk.Revit.DB.DesignOption))
+                .Cast<Autodesk.Revit.DB.DesignOption>()
+                .First(x => x.IsPrimary && x.get_Parameter(BuiltInParameter.OPTION_SET_ID).AsElementId() == designOptionSet.InternalElement.Id)
+                .Id;
 
             //Collector for any element with this design option ID
             var collector = new ElementDesignOptionFilter(id);
