@@ -125,7 +125,7 @@ namespace Orchid.RevitFamily
             DB.FamilyParameter familyParameter = null;
             try
             {
-                familyParameter = doc.FamilyManager.Parameters.OfType<DB.FamilyParameter>().Where(x => x.Id.IntegerValue == id).FirstOrDefault();
+                familyParameter = doc.FamilyManager.Parameters.OfType<DB.FamilyParameter>().Where(x => x.Id.IntegerValue == id).FirstOrDefault() ?? throw new Exception(DynamoBase.ParameterNotFound);
             }
             catch (NullReferenceException _)
             {
@@ -152,7 +152,7 @@ namespace Orchid.RevitFamily
             DB.FamilyParameter familyParameter = null;
             try
             {
-                familyParameter = doc.FamilyManager.Parameters.OfType<DB.FamilyParameter>().Where(x => x.Definition.Name == name).FirstOrDefault();
+                familyParameter = doc.FamilyManager.Parameters.OfType<DB.FamilyParameter>().Where(x => x.Definition.Name == name).FirstOrDefault() ?? throw new Exception(DynamoBase.ParameterNotFound);
             }
             catch (NullReferenceException _)
             {
