@@ -100,6 +100,9 @@ namespace Orchid.RevitProject.Views
                 }
                 catch (Exception)
                 {
+                    if (!new DB.FilteredElementCollector(document)
+                        .OfClass(typeof(DB.View))
+                        .Any(x => x.Name == name && x.Id != newViewTemplate.Id)) throw;
                     itr++;
                     continue;
                 }
