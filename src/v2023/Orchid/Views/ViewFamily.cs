@@ -30,7 +30,7 @@ namespace Orchid.RevitProject.Views
             DB.ViewFamily _value;
             try
             {
-                _value = InDocument().Where(x => x.ToString() == name).FirstOrDefault();
+                _value = InDocument().Where(x => x.ToString() == name).First();
             }
             catch (Exception)
             {

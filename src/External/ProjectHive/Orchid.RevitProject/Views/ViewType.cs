@@ -26,7 +26,7 @@ namespace Orchid.RevitProject.Views
 			
 			try
 			{
-				result = InDocument().Where(x => x.ToString() == name).FirstOrDefault();
+				result = InDocument().Where(x => x.ToString() == name).First();
 			}
 			catch (Exception)
 			{
