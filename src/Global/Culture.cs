@@ -81,7 +81,7 @@ namespace Orchid.Common.Global
       }
       else
       {
-        cultureInfo = culture.WrappedType;
+        cultureInfo = (CultureInfo)culture.WrappedType.Clone();
 
       }
       return cultureInfo;

@@ -19,7 +19,10 @@ namespace Orchid.Tests
         {
             var culture = Culture.SetNumber(Culture.Edit(Culture.ByName("de-DE")), 3, ".", ",");
             Assert.Equal(1234.5, Orchid.Common.String.ToNumber("1,234.5", culture));
-            Assert.Throws<InvalidOperationException>(() => Culture.SetNumber(Culture.ByName("de-DE"), 3, null, null));
+            // A culture is copied, not changed: a read-only one too.
+            Assert.Equal(1234.5, Orchid.Common.String.ToNumber("1,234.5", Culture.SetNumber(Culture.ByName("de-DE"), 3, ".", ",")));
+            Culture.SetNumber(culture, 3, ",", ".");
+            Assert.Equal(1234.5, Orchid.Common.String.ToNumber("1,234.5", culture));
             Assert.Equal("The type is not valid.", Assert.Throws<Exception>(() => Culture.ByName("not a culture!")).Message);
             Assert.Equal("de-DE", Language.Culture("german").Name);
             Assert.Equal("de-DE", Language.Culture(LanguageType.German).Name);
