@@ -403,6 +403,12 @@ namespace Autodesk.Revit.DB
         public ICollection<ElementId> Delete(ElementId elementId) => Delete(new List<ElementId> { elementId });
     }
 
+    public static class NamingUtils
+    {
+        /// <summary>A name may be given to an element when it is not empty and holds none of \ : { } [ ] | ; &lt; &gt; ? ` ~.</summary>
+        public static bool IsValidName(string name) => !string.IsNullOrEmpty(name) && name.IndexOfAny(@"\:{}[]|;<>?`~".ToCharArray()) < 0;
+    }
+
     public partial class FilteredElementCollector
     {
         /// <summary>

@@ -95,6 +95,7 @@ namespace Orchid.RevitProject.Views
                 }
                 catch (Exception)
                 {
+                    if (string.IsNullOrEmpty(baseName) || !NamingUtils.IsValidName(baseName)) throw;
                     count++;
                     continue;
                 }
@@ -341,9 +342,7 @@ namespace Orchid.RevitProject.Views
 
             var result = Collector(document)
                          .Where(x => !x.IsTemplate)
-                         .Where(x => _viewFamilyType.ViewFamily.ToString().Contains(x.ViewType.ToString())
-                                  || x.ViewType.ToString().Contains(_viewFamilyType.ViewFamily.ToString())
-                         )
+                         .Where(x => x.GetTypeId() == _viewFamilyType.Id)
                          .OrderBy(x => x.Name)
                          .Select(x => Internals.Convert.ToDynamoType(x));
 
