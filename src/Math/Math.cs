@@ -12,6 +12,8 @@ namespace Orchid.Common
 
     #endregion
 
+    private static readonly System.Random SharedRandom = new System.Random();
+
     /// <summary>
     /// Generate a random number between 0 to a range.
     /// </summary>
@@ -19,8 +21,10 @@ namespace Orchid.Common
     /// <returns name="Number">Random generated number as <see cref="double" />.</returns>
     public static double Random(int range = 1)
     {
-      var random = new System.Random();
-      return random.NextDouble() * range;
+      lock (SharedRandom)
+      {
+        return SharedRandom.NextDouble() * range;
+      }
     }
     /// <summary>
     /// Generate a list of random numbers between 0 to a range.
@@ -30,11 +34,13 @@ namespace Orchid.Common
     /// <returns name="Numbers">List of random generated numbers as <see cref="System.Collections.Generic.List{double}" />.</returns>
     public static System.Collections.Generic.List<double> RandomList(int amount, int range = 1)
     {
-      var random = new System.Random();
       var result = new System.Collections.Generic.List<double>();
-      for (var i = 0; i < amount; ++i)
+      lock (SharedRandom)
       {
-        result.Add(random.NextDouble() * range);
+        for (var i = 0; i < amount; ++i)
+        {
+          result.Add(SharedRandom.NextDouble() * range);
+        }
       }
       return result;
     }
