@@ -67,6 +67,9 @@ namespace Orchid.Tests
             var rows = Data.ImportCSV(table, ",", null).Cast<object[]>().ToList();
             Assert.Equal(new object[] { "a", 1.5 }, rows[0]);
             Assert.Equal(new object[] { "b", null }, rows[1]);
+            // A cell holding the delimiter, a quote or a line break is quoted, and read back whole.
+            Data.ExportCSV(table, ",", null, new[] { new object[] { "north, east", "say \"hi\"\nbye" } });
+            Assert.Equal(new object[] { "north, east", "say \"hi\"\nbye" }, Data.ImportCSV(table, ",", null).Cast<object[]>().Single());
             Assert.Throws<FileNotFoundException>(() => Data.ImportCSV(Path.Combine(Start.AppData, "none"), ",", null));
         }
 

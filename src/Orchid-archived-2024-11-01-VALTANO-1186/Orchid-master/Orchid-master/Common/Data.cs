@@ -48,6 +48,11 @@ namespace Orchid.Common
                     foreach (var col in row)
                     {
                         if (double.TryParse(col?.ToString(), NumberStyles.Any, cult, out number)) { value = number; } else { value = col; }
+                        string text = value?.ToString();
+                        if (text != null && (text.Contains(delimiter) || text.IndexOfAny(new[] { '"', '\r', '\n' }) >= 0))
+                        {
+                            value = "\"" + text.Replace("\"", "\"\"") + "\"";
+                        }
 
                         sw.Write(value);
 
@@ -85,7 +90,7 @@ namespace Orchid.Common
                 using (StreamReader stream = new StreamReader(fs))
                     while (!stream.EndOfStream)
                     {
-                        var line = stream.ReadLine().Split(delimiter[0]);
+                        var line = ReadCsvRow(stream, delimiter[0]);
 
                         int index = 0;
                         object[] row = new object[line.Length];
@@ -148,6 +153,39 @@ namespace Orchid.Common
 
             return data;
 
+        }
+
+        private static string[] ReadCsvRow(StreamReader stream, char delimiter)
+        {
+            List<string> fields = new List<string>();
+            System.Text.StringBuilder field = new System.Text.StringBuilder();
+            string line = stream.ReadLine();
+            bool quoted = false;
+            int i = 0;
+            while (true)
+            {
+                if (i >= line.Length)
+                {
+                    if (quoted && !stream.EndOfStream) { field.Append('\n'); line = stream.ReadLine(); i = 0; continue; }
+                    break;
+                }
+                char c = line[i];
+                if (quoted)
+                {
+                    if (c == '"')
+                    {
+                        if (i + 1 < line.Length && line[i + 1] == '"') { field.Append('"'); i++; }
+                        else { quoted = false; }
+                    }
+                    else { field.Append(c); }
+                }
+                else if (c == '"' && field.Length == 0) { quoted = true; }
+                else if (c == delimiter) { fields.Add(field.ToString()); field.Clear(); }
+                else { field.Append(c); }
+                i++;
+            }
+            fields.Add(field.ToString());
+            return fields.ToArray();
         }
     }
 }
