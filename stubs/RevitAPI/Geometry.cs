@@ -46,6 +46,9 @@ namespace Autodesk.Revit.DB
     {
         /// <summary>0: the start, 1: the end.</summary>
         public abstract XYZ GetEndPoint(int index);
+
+        /// <summary>The point at a parameter: normalized, 0 is the start and 1 the end; raw, the length from the start.</summary>
+        public abstract XYZ Evaluate(double parameter, bool normalized);
     }
 
     /// <summary>A straight line through two points; unbound lines keep their origin and direction.</summary>
@@ -69,6 +72,9 @@ namespace Autodesk.Revit.DB
         public static Line CreateUnbound(XYZ origin, XYZ direction) => new Line(origin, origin + direction.Normalize(), false);
 
         public Line CreateReversed() => IsBound ? new Line(End, Start) : new Line(Start, Start - (End - Start), false);
+
+        public override XYZ Evaluate(double parameter, bool normalized) =>
+            Start + (End - Start).Multiply(normalized ? parameter : parameter / Math.Sqrt((End - Start).DotProduct(End - Start)));
 
         public override XYZ GetEndPoint(int index) => index switch
         {

@@ -192,6 +192,10 @@ namespace Orchid.Tests
             var spaceTag = Tag.BySpatialElementAndLocation(Plan, ById(702), ById(805), P(600, 600, 0));
             Tag.MoveToHostLocation(spaceTag, Plan, false);
             Assert.Equal(5, ((DB.SpatialElementTag)spaceTag.InternalElement).TagHeadPosition.X);
+            // A wall's tag goes to the middle of the wall.
+            var wallTag = Tag.ByElementAndLocation(Plan, ById(401), ById(803), P(1000, 2000, 0), true, false, true);
+            Tag.MoveToHostLocation(wallTag, false);
+            Assert.Equal(10, ((DB.IndependentTag)wallTag.InternalElement).TagHeadPosition.X, 6);
         }
 
         [Fact]

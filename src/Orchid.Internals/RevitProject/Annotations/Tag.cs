@@ -129,14 +129,14 @@ namespace Orchid.RevitProject.Annotations
 
             dynamic tg = tag.InternalElement;
             Autodesk.Revit.DB.Element host = ElementByType(tg);
-            var hostPoint = host.Location as Autodesk.Revit.DB.LocationPoint;
+            var hostPoint = HostLocationPoint(host);
 
             Services.TransactionEnsure(doc, method);
             if (tg.HasLeader && !leader)
             {
                 tg.get_Parameter(BuiltInParameter.LEADER_OFFSET_SHEET).Set(0);
             }
-            tg.TagHeadPosition = hostPoint.Point;
+            tg.TagHeadPosition = hostPoint;
             Services.TransactionClose();
 
             return tag;
@@ -163,20 +163,29 @@ namespace Orchid.RevitProject.Annotations
             }
             Autodesk.Revit.DB.Element host = ElementByType(tg);
 
-            var hostPoint = host.Location as Autodesk.Revit.DB.LocationPoint;
+            var hostPoint = HostLocationPoint(host);
 
             Services.TransactionEnsure(doc, method);
             if (tg.HasLeader && !leader)
             {
                 tg.get_Parameter(BuiltInParameter.LEADER_OFFSET_SHEET).Set(0);
             }
-            tg.TagHeadPosition = hostPoint.Point;
+            tg.TagHeadPosition = hostPoint;
             Services.TransactionClose();
 
             return tag;
 
         }
 
+
+        private static XYZ HostLocationPoint(Autodesk.Revit.DB.Element host)
+        {
+            if (host.Location is Autodesk.Revit.DB.LocationCurve hostCurve)
+            {
+                return hostCurve.Curve.Evaluate(0.5, true);
+            }
+            return (host.Location as Autodesk.Revit.DB.LocationPoint).Point;
+        }
 
         internal static bool IsAnnotationView(Autodesk.Revit.DB.View view)
         {
@@ -256,7 +265,7 @@ namespace Orchid.RevitProject.Annotations
                     {
                         exists = tagged.OfType<Autodesk.Revit.DB.Architecture.RoomTag>()
                             .Where(x => x.View.Id == _view.Id)
-                            .Any(x => x.Room.Id == spatial.Id);
+                            .Any(x => x.Room != null && x.Room.Id == spatial.Id);
                         if (!exists || allowMultiple)
                         {
                             var newTag = doc.Create.NewRoomTag(new LinkElementId(spatial.Id), placement, _view.Id);
