@@ -268,6 +268,13 @@ namespace Orchid.RevitProject.Elements
                     count += 1;
                     //Checking if there is already a ElementType with the name since the exception thrown in Duplicate
                     //isn't informative enough of the cause to filter out with logic
+                    if (!new FilteredElementCollector(doc)
+                        .WherePasses(new ElementClassFilter(typeof(Autodesk.Revit.DB.ElementType)))
+                        .Any(x => x.Name == name))
+                    {
+                        Services.TransactionClose();
+                        throw;
+                    }
                     continue;
                 }
             }
