@@ -57,10 +57,10 @@ namespace Orchid.Tests
 
             Assert.Equal("Shelf", ProjectFamily.Load(Orchid.RevitProject.Common.Document.BackgroundOpen(Sample("Shelf.json"))).Name);
             Assert.Contains("Shelf 2100", Names(ProjectFamilyType.ByCategory("Furniture")));
-            // Load(Family) loads the document the family belongs to: a family document's own family.
+            // Load(Family) loads a family document's own family, or the family document of a family loaded in a project.
             var lampDocument = Orchid.RevitProject.Common.Document.BackgroundOpen(Sample("Lamp.json"));
             Assert.Equal("Lamp", ProjectFamily.Load((Revit.Elements.Family)Orchid.RevitFamily.Family.GetNestedByName(lampDocument, "Lamp")).Name);
-            Assert.ThrowsAny<Exception>(() => ProjectFamily.Load((Revit.Elements.Family)Element(10)));
+            Assert.Equal("Door-A", ProjectFamily.Load((Revit.Elements.Family)Element(10)).Name);
 
             var folder = Directory.CreateTempSubdirectory("orchid-families").FullName;
             // The in-place sink is not saved, nor counted.

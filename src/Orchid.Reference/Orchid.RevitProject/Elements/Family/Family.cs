@@ -157,7 +157,7 @@ namespace Orchid.RevitProject.Elements
             var elements = new FilteredElementCollector(doc)
                 .WherePasses(filter)
                 .OfType<Autodesk.Revit.DB.Family>()
-                .Where(x => x.FamilyCategory.Name == categoryValue)
+                .Where(x => x.FamilyCategory != null && x.FamilyCategory.Name == categoryValue)
                 .Select(x => x.ToDynamoType());
 
             return condense ? Services.SingleOrSeveral(elements) : elements.ToList();
@@ -194,7 +194,9 @@ namespace Orchid.RevitProject.Elements
             var elem = family.InternalElement as Autodesk.Revit.DB.Family;
 
             Services.KillTransactionManager();
-            elem.Document.LoadFamily(doc, new FamilyOption());
+            var famDoc = elem.Document.IsFamilyDocument && elem.Document.OwnerFamily.Id == elem.Id ? elem.Document : elem.Document.EditFamily(elem);
+            famDoc.LoadFamily(doc, new FamilyOption());
+            if (famDoc != elem.Document) famDoc.Close(false);
 
             return family;
         }
