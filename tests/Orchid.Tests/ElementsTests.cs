@@ -166,6 +166,9 @@ namespace Orchid.Tests
             SystemFamilyType.SetCompoundLayerVariable(type, new List<bool> { true }, new List<int> { 2 });
             var structure = ((DB.WallType)type.InternalElement).GetCompoundStructure();
             Assert.Equal((2, 2, 2, true), (structure.VariableLayerIndex, structure.GetFirstCoreLayerIndex(), structure.GetLastCoreLayerIndex(), structure.ParticipatesInWrapping(1)));
+            // A false entry for another layer leaves the variable layer as it is.
+            SystemFamilyType.SetCompoundLayerVariable(type, new List<bool> { true, false }, new List<int> { 2, 3 });
+            Assert.Equal(2, ((DB.WallType)type.InternalElement).GetCompoundStructure().VariableLayerIndex);
             SystemFamilyType.SetCompoundLayerStructural(ById(211), new List<bool> { true }, new List<int> { 0 });
             Assert.Equal(0, ((DB.FloorType)ById(211).InternalElement).GetCompoundStructure().StructuralMaterialIndex);
             // The indices name the layers as they are before any is deleted.

@@ -413,7 +413,7 @@ namespace Orchid.RevitProject.Elements
             for (var i = 0; i < index.Count; i++)
                 if (variable[i])
                     compoundStructure.VariableLayerIndex = index[i];
-                else
+                else if (compoundStructure.VariableLayerIndex == index[i])
                     compoundStructure.VariableLayerIndex = -1;
 
             Services.TransactionEnsure(document, methodName);
@@ -439,7 +439,7 @@ namespace Orchid.RevitProject.Elements
                 if (structural[i] && (index[i] >= compoundStructure.GetFirstCoreLayerIndex() &&
                                       index[i] <= compoundStructure.GetLastCoreLayerIndex()))
                     compoundStructure.StructuralMaterialIndex = index[i];
-                else
+                else if (compoundStructure.StructuralMaterialIndex == index[i])
                     compoundStructure.StructuralMaterialIndex = -1;
 
             Services.TransactionEnsure(document, methodName);
