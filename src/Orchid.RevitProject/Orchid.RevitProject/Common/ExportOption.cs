@@ -424,7 +424,7 @@ namespace Orchid.RevitProject.Common
                 .OfType<ExportDWGSettings>()
                 .Where(x => x.Name == name)
                 .FirstOrDefault();
-            return Convert.ToDynamoType(collector.Id);
+            return collector == null ? null : Convert.ToDynamoType(collector.Id);
         }
 
         #endregion
