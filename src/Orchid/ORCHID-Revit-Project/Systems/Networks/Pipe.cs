@@ -121,16 +121,16 @@ namespace Orchid.RevitProject.Systems.Networks
             // Height
             Parameter _heightParameter = _pipe.get_Parameter(BuiltInParameter.RBS_CURVE_HEIGHT_PARAM);
 
-            height *= _heightParameter.Definition.ToInternalUnits();
+            height *= _heightParameter?.Definition.ToInternalUnits() ?? 1;
 
-            _heightParameter.Set(height);
+            _heightParameter?.Set(height);
 
             //Width
             Parameter _widthParameter = _pipe.get_Parameter(BuiltInParameter.RBS_CURVE_WIDTH_PARAM);
 
-            width *= _widthParameter.Definition.ToInternalUnits();
+            width *= _widthParameter?.Definition.ToInternalUnits() ?? 1;
 
-            _widthParameter.Set(width);
+            _widthParameter?.Set(width);
 
             TransactionClose();
 
