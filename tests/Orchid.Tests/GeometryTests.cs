@@ -69,12 +69,12 @@ namespace Orchid.Tests
         [Fact]
         public void ByCoherencyPutsEachSolidInOneGroup()
         {
-            // C touches D and D touches E; in the order C, E, D, D joins C's group and is not taken again for E.
+            // C touches D and D touches E: in the order C, E, D, all three form one group.
             var row = new[] { 903, 905, 904 }.Select(x => (DS.Solid)Form.Solid(ById(x), true)).ToList();
             var result = Orchid.Geometry.Solid.ByCoherency(row, 0);
             var volumes = ((List<DS.Solid>)result["Solids"]).Select(x => OcSolid.Volumne(Orchid.Geometry.Solid.ToOrchidType(x)));
-            Assert.Equal(new[] { 2000.0, 1000.0 }, volumes.Select(x => System.Math.Round(x / 0.028316846592, 6)));
-            Assert.Equal(new[] { true, false }, (List<bool>)result["Populated"]);
+            Assert.Equal(new[] { 3000.0 }, volumes.Select(x => System.Math.Round(x / 0.028316846592, 6)));
+            Assert.Equal(new[] { true }, (List<bool>)result["Populated"]);
         }
 
         [Fact]

@@ -149,6 +149,7 @@ namespace Orchid.Geometry
                         a = a.Union(b);
                         used.Add(j);
                         pop = true;
+                        j = i;
                     }
                 }
                 unions.Add(a);
