@@ -116,9 +116,12 @@ namespace Orchid.RevitProject.Common
 
       _link.LoadFrom(extRef, null);
 
-      Internals.Services.TransactionEnsure(_document, V);
-      _link.PathType = type2;
-      Internals.Services.TransactionEnd(document);
+      if (type == typeof(RevitLinkType))
+      {
+        Internals.Services.TransactionEnsure(_document, V);
+        _link.PathType = type2;
+        Internals.Services.TransactionEnd(document);
+      }
 
       return link;
     }
