@@ -40,6 +40,8 @@ namespace Orchid.Tests
 
             Assert.Equal(2, ((IEnumerable)Orchid.RevitProject.Systems.Element.Connector(Select(811))).Cast<Connector>().Count());
             Assert.IsType<Connector>(Orchid.RevitProject.Systems.Element.Connector(Select(841)));
+            // A pipe on no system has none.
+            Assert.Null(Orchid.RevitProject.Systems.Element.MEPSystem(Select(873))["d0"]);
             var duct = Orchid.RevitProject.Systems.Element.MEPSystem(Select(811));
             Assert.Equal(501, Id(duct["d0"]));
             Assert.Equal("SupplyAir", duct["d1"]);

@@ -31,6 +31,9 @@ namespace Orchid.RevitProject.Systems
         {
             dynamic system = element.MEPSystem;
 
+            if (system == null)
+                return new Dictionary<string, object> { { "d0", null }, { "d1", null } };
+
             var t = Convert.ToDynamoType(system.Id);
             var t1 = system.SystemType.ToString();
 
@@ -43,6 +46,9 @@ namespace Orchid.RevitProject.Systems
 
         internal static DynamoElement GetSystemType(MEPCurve element)
         {
+            if (element.MEPSystem == null)
+                return null;
+
             var type = element.MEPSystem.GetTypeId();
 
             return Convert.ToDynamoType(type);
