@@ -109,6 +109,11 @@ namespace Autodesk.Revit.DB
             }
         }
 
+        /// <summary>The view's origin and the direction towards the viewer: its crop box's origin and z axis (a plan looks down).</summary>
+        public XYZ Origin => CropBox?.Transform.Origin ?? new XYZ(0, 0, 0);
+
+        public XYZ ViewDirection => CropBox?.Transform.BasisZ ?? new XYZ(0, 0, 1);
+
         /// <summary>The parameters (built-in parameter ids) a template controls, and those it leaves to the view.</summary>
         public List<ElementId> TemplateParameterIds { get; set; } = new List<ElementId>();
 

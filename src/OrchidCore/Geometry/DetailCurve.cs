@@ -86,7 +86,7 @@ namespace Orchid.Geometry
 
             ExtractLegalRevitCurve(curve);
 
-            var plane = Autodesk.DesignScript.Geometry.Plane.XY();
+            var plane = Autodesk.DesignScript.Geometry.Plane.ByOriginNormal(_view.Origin.ToPoint(), _view.ViewDirection.ToVector());
 
             var protoCurve = curve.PullOntoPlane(plane)
                 .ToRevitType();
