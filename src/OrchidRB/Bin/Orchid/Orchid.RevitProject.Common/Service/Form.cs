@@ -52,7 +52,7 @@ public class Form
 
         return
             geometry
-                .Cast<Autodesk.Revit.DB.Solid>()
+                .OfType<Autodesk.Revit.DB.Solid>()
                 .Select(x => x.ToProtoType(true))
                 .SingleOrSeveral();
     }
@@ -64,7 +64,7 @@ public class Form
 
         return
             geometry
-                .Cast<Autodesk.Revit.DB.Solid>()
+                .OfType<Autodesk.Revit.DB.Solid>()
                 .Select(x => new OcSolid(x))
                 .SingleOrSeveral();
     }
