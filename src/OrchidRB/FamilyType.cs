@@ -201,6 +201,8 @@ namespace Orchid.RevitFamily
             try
             {
                 parameter = document.FamilyManager.Types.OfType<Autodesk.Revit.DB.FamilyType>().Where(x => x.Name == name).FirstOrDefault();
+                if (parameter == null)
+                    throw new Exception(DynamoBase.TypeNotFound);
             }
             catch (NullReferenceException)
             {
@@ -277,6 +279,8 @@ namespace Orchid.RevitFamily
             try
             {
                 _familyType = _document.FamilyManager.Types.OfType<Autodesk.Revit.DB.FamilyType>().Where(x => x.Name == familyType.Name).FirstOrDefault();
+                if (_familyType == null)
+                    throw new Exception(DynamoBase.TypeNotFound);
             }
             catch (NullReferenceException)
             {

@@ -74,6 +74,7 @@ namespace Orchid.Tests
             Assert.Equal(true, FamilyType.Delete(null, FamilyType.ByName("Medium")));
             Assert.Equal(new[] { "L", "S" }, FamilyType.InDocument().Select(x => x.Name));
             Assert.Equal("S", FamilyType.ToRevitType(FamilyType.ByName("S")).Name);
+            Assert.Equal("The type was not found.", Assert.Throws<Exception>(() => FamilyType.ByName("Nope")).Message);
         }
 
         [Fact]
