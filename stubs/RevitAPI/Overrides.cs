@@ -7,6 +7,15 @@ namespace Autodesk.Revit.DB
     /// <summary>How a view draws a category or element; each setter records its value and returns the settings.</summary>
     public partial class OverrideGraphicSettings
     {
+        public OverrideGraphicSettings() { }
+
+        /// <summary>A copy of the given settings.</summary>
+        public OverrideGraphicSettings(OverrideGraphicSettings other)
+        {
+            foreach (var property in GetType().GetProperties(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
+                property.SetValue(this, property.GetValue(other));
+        }
+
         public ElementId ProjectionLinePatternId { get; private set; } = ElementId.InvalidElementId;
 
         internal Color ProjectionLineColor { get; private set; }

@@ -228,6 +228,10 @@ namespace Orchid.Tests
                 + "SurfaceForegroundColor = 255, 0, 0, Transparency = 50, CutLineWeight = 3, CutForegroundVisible = False, CutBackgroundPattern = 552, "
                 + "CutBackgroundColor = 255, 0, 0, DetailLevel = Fine, Halftone = True)", settings.ToString());
             Assert.Throws<ArgumentException>(() => Orchid.RevitProject.Filters.OverrideGraphicSettings.Detail(null, true, Orchid.Internals.Enums.Revit("ViewType.FloorPlan")));
+            // The settings given are copied, not changed.
+            var plain = Orchid.RevitProject.Filters.OverrideGraphicSettings.Projection(null, null, null, 5, true, null, null, true, null, null, -1);
+            Orchid.RevitProject.Filters.OverrideGraphicSettings.Detail(plain, true, Orchid.Internals.Enums.Revit("ViewDetailLevel.Fine"));
+            Assert.Equal("OverrideGraphicSettings(ProjectionLineWeight = 5)", plain.ToString());
         }
 
         [Fact]

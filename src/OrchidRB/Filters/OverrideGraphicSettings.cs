@@ -28,7 +28,7 @@ public class OverrideGraphicSettings
     [DefaultArgument("null")] Color colorPatternBackground,
     int transparency = -1)
   {
-    Autodesk.Revit.DB.OverrideGraphicSettings item = setting?.ToRevitType() ?? new Autodesk.Revit.DB.OverrideGraphicSettings();
+    Autodesk.Revit.DB.OverrideGraphicSettings item = setting != null ? new Autodesk.Revit.DB.OverrideGraphicSettings(setting.ToRevitType()) : new Autodesk.Revit.DB.OverrideGraphicSettings();
     if (linePattern != null)
       item.SetProjectionLinePatternId(linePattern.InternalElement.Id);
     if (lineColor != null)
@@ -64,7 +64,7 @@ public class OverrideGraphicSettings
     [DefaultArgument("null")] Revit.Elements.FillPatternElement patternBackground,
     [DefaultArgument("null")] Color colorPatternBackground)
   {
-    Autodesk.Revit.DB.OverrideGraphicSettings item = setting?.ToRevitType() ?? new Autodesk.Revit.DB.OverrideGraphicSettings();
+    Autodesk.Revit.DB.OverrideGraphicSettings item = setting != null ? new Autodesk.Revit.DB.OverrideGraphicSettings(setting.ToRevitType()) : new Autodesk.Revit.DB.OverrideGraphicSettings();
     if (linePattern != null)
       item.SetCutLinePatternId(linePattern.InternalElement.Id);
     if (lineColor != null)
@@ -92,7 +92,7 @@ public class OverrideGraphicSettings
     [DefaultArgumentAttribute("Enums.Revit(\"ViewDetailLevel.Undefined\")")] Enum detailLevel)
   {
     Enums.Verify((Enum) detailLevel, typeof (ViewDetailLevel));
-    Autodesk.Revit.DB.OverrideGraphicSettings item = setting?.ToRevitType() ?? new Autodesk.Revit.DB.OverrideGraphicSettings();
+    Autodesk.Revit.DB.OverrideGraphicSettings item = setting != null ? new Autodesk.Revit.DB.OverrideGraphicSettings(setting.ToRevitType()) : new Autodesk.Revit.DB.OverrideGraphicSettings();
     if ((ViewDetailLevel) detailLevel != ViewDetailLevel.Undefined)
       item.SetDetailLevel((ViewDetailLevel) detailLevel);
     if (halftone)
