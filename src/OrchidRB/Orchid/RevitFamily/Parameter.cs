@@ -145,8 +145,9 @@ namespace Orchid.RevitFamily
         {
             var selectedTypes = 
                 from famName in famNames
-                join typ in types.Cast<Autodesk.Revit.DB.FamilyType>() on famName equals typ.Name
-                select typ;
+                join typ in types.Cast<Autodesk.Revit.DB.FamilyType>() on famName equals typ.Name into guard
+                from tt in guard.DefaultIfEmpty()
+                select tt;
             if(selectedTypes.Any(x => x == null)) { throw new Exception(DynamoBase.TypeNotFound); }
             return selectedTypes;
         }
@@ -194,6 +195,7 @@ namespace Orchid.RevitFamily
             {
                 throw new Exception(DynamoBase.ParameterNotFound);
             }
+            if(param == null) { throw new Exception(DynamoBase.ParameterNotFound); }
             var toOrchidParameter = new Parameter(_document, param);
             return toOrchidParameter;
         }
@@ -230,6 +232,7 @@ namespace Orchid.RevitFamily
             {
                 throw new Exception(DynamoBase.ParameterNotFound);
             }
+            if(param == null) { throw new Exception(DynamoBase.ParameterNotFound); }
             var toOrchidParameter = new Parameter(_document, param);
             return toOrchidParameter;
         }
