@@ -50,11 +50,12 @@ namespace Orchid.RevitProject.Filters
 
         internal static IEnumerable<ElementFilter_InternalType> Collector(Autodesk.Revit.DB.Document document)
         {
-            var elementFilterClass = new ElementClassFilter(typeof(ElementFilter_InternalType));
+            var elementFilterClass = new ElementClassFilter(typeof(ParameterFilterElement));
 
             return new FilteredElementCollector(document)
                 .WherePasses(elementFilterClass)
-                .OfType<ElementFilter_InternalType>();
+                .OfType<ParameterFilterElement>()
+                .Select(x => x.GetElementFilter());
         }
 
         internal static System.Collections.IList TreeWrapper(ElementFilter_InternalType elementFilter)
