@@ -138,7 +138,7 @@ namespace Orchid.RevitProject.Schedules
                     {
                         value = int.Parse(sectionData.GetCellText(i, j));
                     }
-                    catch (FormatException)
+                    catch (Exception e) when (e is FormatException || e is OverflowException)
                     {
                         try
                         {
@@ -207,7 +207,7 @@ namespace Orchid.RevitProject.Schedules
                     {
                         value = int.Parse(sectionData.GetCellText(i, j));
                     }
-                    catch (FormatException)
+                    catch (Exception e) when (e is FormatException || e is OverflowException)
                     {
                         try
                         {
@@ -333,6 +333,10 @@ namespace Orchid.RevitProject.Schedules
 
             var internalSchedule = scheduleView.InternalElement as ViewSchedule;
             var definition = internalSchedule.Definition;
+            var transactionName =
+                $"{MethodBase.GetCurrentMethod().DeclaringType.Name}.{MethodBase.GetCurrentMethod().Name}";
+
+            Services.TransactionEnsure(internalSchedule.Document, transactionName);
 
             if (definition.GetSortGroupFieldCount() != 0)
             {
@@ -390,6 +394,8 @@ namespace Orchid.RevitProject.Schedules
                 throw new ArgumentException(OrchidBase.InvalidKeysLenghtErrorMessage);
             }
 
+            Services.TransactionClose();
+
             return scheduleView;
         }
 
@@ -412,6 +418,10 @@ namespace Orchid.RevitProject.Schedules
             var scheduleField = definition.GetFieldOrder()
                 .Where(x => definition.GetField(x).GetName() == name)
                 .Select(x => definition.GetField(x)).FirstOrDefault();
+            var transactionName =
+                $"{MethodBase.GetCurrentMethod().DeclaringType.Name}.{MethodBase.GetCurrentMethod().Name}";
+
+            Services.TransactionEnsure(internalSchedule.Document, transactionName);
 
             scheduleField.HeadingOrientation =
                 (ScheduleHeadingOrientation)Services.ParseToEnum(typeof(ScheduleHeadingOrientation), headingOrientation);
@@ -433,6 +443,8 @@ namespace Orchid.RevitProject.Schedules
                 scheduleField.SheetColumnWidth = columnWidth *
                                                  Specimens.ToInternalUnits("Length", ConvertBy.SpecType);
             }
+
+            Services.TransactionClose();
 
             return scheduleView;
         }
