@@ -130,6 +130,14 @@ namespace Orchid.RevitProject.Systems
                 }
                 catch (Exception)
                 {
+                    bool nameTaken = new FilteredElementCollector(document)
+                        .OfClass(typeof(Autodesk.Revit.DB.MEPSystem))
+                        .Any(x => x.Name == systemName);
+                    if (!nameTaken)
+                    {
+                        Services.TransactionClose();
+                        throw;
+                    }
                     numOfCopies++;
                     continue;
                 }
