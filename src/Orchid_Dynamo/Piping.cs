@@ -101,7 +101,7 @@ namespace Orchid.RevitProject.Systems
                 {
                     _system = PipingSystem.Create(doc, _sys.GetTypeId(), systemName);
                 }
-                catch (Exception )
+                catch (Exception ) when (new FilteredElementCollector(doc).OfClass(typeof(Autodesk.Revit.DB.MEPSystem)).Any(x => x.Name == systemName))
                 {
                     i++;
                     continue;
