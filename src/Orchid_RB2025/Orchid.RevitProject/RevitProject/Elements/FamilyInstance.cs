@@ -118,7 +118,7 @@ namespace Orchid.RevitProject.Elements
             Face _Face = null;
             foreach (Face _Face2 in _Host1.Faces)
             {   
-                if (_Face2.Intersect(_Line) == SetComparisonResult.RightEmpty)
+                if (_Face2.Intersect(_Line) == SetComparisonResult.Disjoint)
                 {                    
                    continue;
                 }
