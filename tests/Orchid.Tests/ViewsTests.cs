@@ -206,6 +206,7 @@ namespace Orchid.Tests
             Assert.Equal("AND Filter", tree[0].ToString());
             ParameterFilter.AddRule(filter, tree, null, new[] { FilterRule.Create("Comments", "EndsWith", "th") }, false);
             Assert.Equal("OR Filter", ((IList)((IList)ParameterFilter.RuleTree(filter))[3])[0].ToString());
+            Assert.Equal(3, ParameterFilter.GetRule(filter).Count);
 
             var plan2 = View("Level 2");
             Assert.Same(plan2, OView.AddFilter(plan2, filter, false));

@@ -51,6 +51,15 @@ namespace Orchid.RevitProject.Filters
 
 			return parameterFilterId.OfType<Autodesk.Revit.DB.ParameterFilterElement>();
 		}
+
+		private static IEnumerable<ElementParameterFilter> ParameterFilters(Autodesk.Revit.DB.ElementFilter filter)
+		{
+			var parameterFilter = filter as ElementParameterFilter;
+			if (parameterFilter != null) { return new[] { parameterFilter }; }
+			var logicalFilter = filter as ElementLogicalFilter;
+			if (logicalFilter != null) { return logicalFilter.GetFilters().SelectMany(x => ParameterFilters(x)); }
+			return Enumerable.Empty<ElementParameterFilter>();
+		}
 		#endregion
 
 		#region CREATE NODES
@@ -372,6 +381,7 @@ namespace Orchid.RevitProject.Filters
             //get from dynamo type
             var parameterFilterElement = parameterFilter.InternalElement as ParameterFilterElement;
 
+			if (parameterFilterElement.GetElementFilter() == null) return new List<object>();
 			return ElementFilter.TreeWrapper(parameterFilterElement.GetElementFilter());
         }
 
@@ -462,10 +472,10 @@ namespace Orchid.RevitProject.Filters
         {
             //get from dynamo type
             var parameterFilterElement = parameterFilter.InternalElement as ParameterFilterElement;
-            var rule = parameterFilterElement.GetElementFilter() as ElementLogicalFilter; //need to cast
+            var rule = parameterFilterElement.GetElementFilter(); //may be null, a parameter filter or a logical filter
 
             //get the rule as a list
-            return rule.GetFilters().OfType<ElementParameterFilter>().
+            return ParameterFilters(rule).
                 Select(x => x.GetRules()). //gets IList<FilterRule>
                 SelectMany(x => x.Select(y => y.ToDynamoType())).ToList();
         }
