@@ -146,9 +146,9 @@ namespace Orchid.Tests
             Assert.Equal("Chair-A", ((Revit.Elements.Element)FamilyParameter.GetAssociated(null, "Width")["d0"]).Name);
             Assert.Throws<Exception>(() => FamilyParameter.Associate(null, "Width", chair, "Nope"));
 
-            // Toggles go through the shared parameter file, which must be set.
+            // A parameter that is not shared is toggled through a file of its own, with or without the user's file.
             document.Application.SharedParametersFilename = null;
-            Assert.Throws<Exception>(() => FamilyParameter.ToggleInstanceType(null, FamilyParameter.ByName("Width"), true));
+            Assert.True(FamilyParameter.ToggleInstanceType(null, FamilyParameter.ByName("Width"), true).WrappedType.IsInstance);
             SetSharedParameterFile();
             var width = FamilyParameter.ToggleInstanceType(null, FamilyParameter.ByName("Width"), true);
             Assert.True(width.WrappedType.IsInstance);

@@ -246,7 +246,7 @@ namespace Orchid.RevitFamily
             var presetFile = document.Application.SharedParametersFilename;
 
             // Validate the file
-            if (!embedded || file == null)
+            if (!embedded && file == null)
                 if (presetFile == null || !File.Exists(presetFile))
                     throw new Exception(DynamoBase.NoSharedParameterFileFound);
 
@@ -289,7 +289,7 @@ namespace Orchid.RevitFamily
         private static void ResetParameterFile(Document document, string presetFile = null)
         {
             // Verify the previous file
-            if (presetFile != null)
+            if (!string.IsNullOrEmpty(presetFile))
             {
                 // Validate the file
                 if (!File.Exists(presetFile))
@@ -586,8 +586,7 @@ namespace Orchid.RevitFamily
                 List<string> missingDefinition = definitionProperties.Last() as List<string>;
 
                 // If the definition is missing, communicate a problem 
-                if (missingDefinition.Count > 0)
-                    missingParameters.Add(string.Join(", ", missingDefinition));
+                missingParameters.Add(missingDefinition);
 
                 // Generates the definitions
                 var definitionDesired = new List<object>();
@@ -649,6 +648,9 @@ namespace Orchid.RevitFamily
 
             // End Revit Transaction
             Services.TransactionClose();
+
+            // Keep only the names missing from every group
+            missingParameters = missingParameters.Count == 0 ? missingParameters : missingParameters.Cast<List<string>>().Aggregate((a, b) => a.Intersect(b).ToList()).Cast<object>().ToList();
 
             if (missingParameters.Count > 0)
             {
