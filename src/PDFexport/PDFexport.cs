@@ -103,6 +103,7 @@ namespace Orchid.Common
                 option.PaperOrientation = (DB.PageOrientationType)pageOrientation;
                 option.PaperPlacement = (DB.PaperPlacementType)paperPlacement;
 
+                option.MarginType = (DB.MarginType)marginType;
                 if ((DB.MarginType)marginType != 0)
                 {
                     if (unitSystem == "METRIC")

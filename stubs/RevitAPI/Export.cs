@@ -198,6 +198,8 @@ namespace Autodesk.Revit.DB
 
         public PaperPlacementType PaperPlacement { get; set; }
 
+        public MarginType MarginType { get; set; }
+
         public double OriginOffsetX { get; set; }
 
         public double OriginOffsetY { get; set; }
