@@ -183,7 +183,7 @@ namespace Orchid.RevitProject.Parameters
         /// <param name="presetFile">File</param>
         private static void ResetParameterFile(Document document, string presetFile = null)
         {
-            if (presetFile != null)
+            if (!string.IsNullOrEmpty(presetFile))
             {
                 if (!System.IO.File.Exists(presetFile))
                 {
