@@ -78,7 +78,7 @@ namespace Orchid.RevitFamily
             var doc = FamilyDocument.InitFamilyDocument(familyDocument);
             var classFilter = new ElementClassFilter(typeof(Autodesk.Revit.DB.Family));
             var fi = from Autodesk.Revit.DB.Family x in new FilteredElementCollector(doc).WherePasses(classFilter)
-                     where x.FamilyCategory.Name == category.Name
+                     where x.FamilyCategory != null && x.FamilyCategory.Name == category.Name
                      select Convert.ToDynamoType(x);
             return condense ? SingleOrSeveral(fi) : fi.ToList();
         }
@@ -88,8 +88,9 @@ namespace Orchid.RevitFamily
             var doc = FamilyDocument.InitFamilyDocument();
             var _family = family.InternalElement as Autodesk.Revit.DB.Family;
             Services.KillTransactionManager();
-            _family.Document.LoadFamily(doc, new Internals.FamilyOption());
-            return family;
+            var _familyDoc = _family.Document.IsFamilyDocument && _family.Document.OwnerFamily.Id == _family.Id ? _family.Document : _family.Document.EditFamily(_family);
+            var _loaded = _familyDoc.LoadFamily(doc, new Internals.FamilyOption());
+            return Convert.ToDynamoType(_loaded) as Revit.Elements.Family;
         }
 
         public static Revit.Elements.Family Load(Revit.Application.Document familyDocument)

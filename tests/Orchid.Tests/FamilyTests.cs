@@ -88,9 +88,9 @@ namespace Orchid.Tests
             Assert.Equal("Shelf", Orchid.RevitFamily.Family.Load(shelf).Name);
             Assert.Equal(new[] { "Chair-A", "Shelf 1800", "Shelf 2100" },
                 Items(FamilyType.GetNestedByCategory(null, Category.ByName("Furniture"))).Select(x => ((Revit.Elements.Element)x).Name));
-            // Load(Family) loads the family's own document: the shelf's family, by the family element it holds.
+            // Load(Family) loads the family's own document: the shelf's family, by the family element it holds; it gives the loaded family.
             var shelfFamily = (Revit.Elements.Family)Orchid.RevitFamily.Family.GetNestedByName(shelf, "Shelf");
-            Assert.Same(shelfFamily, Orchid.RevitFamily.Family.Load(shelfFamily));
+            Assert.Same(document, Orchid.RevitFamily.Family.Load(shelfFamily).InternalElement.Document);
 
             var project = Orchid.RevitProject.Common.Document.BackgroundOpen(Sample("Model.json"));
             Assert.Equal("The document is not a Revit family document.", Assert.Throws<Exception>(() => Orchid.RevitFamily.Family.Load(project)).Message);
