@@ -81,9 +81,10 @@ namespace Orchid.RevitFamily
             var familyId = doc.OwnerFamily.Id;
             FamilySizeTableManager.CreateFamilySizeTableManager(doc, familyId);
             var manager = FamilySizeTableManager.GetFamilySizeTableManager(doc, familyId);
-            manager.ImportSizeTable(doc, file, new FamilySizeTableErrorInfo());
+            var errorInfo = new FamilySizeTableErrorInfo();
+            var imported = manager.ImportSizeTable(doc, file, errorInfo);
             TransactionEnd(familyDocument);
-            return "LookupTable added";
+            return imported ? "LookupTable added" : $"LookupTable not added: {errorInfo.FamilySizeTableErrorType}";
         }
 
         [NodeCategory("Query")]

@@ -100,7 +100,10 @@ namespace Autodesk.Revit.DB
 
     public partial class FamilySizeTableErrorInfo
     {
+        public FamilySizeTableErrorType FamilySizeTableErrorType { get; internal set; } = FamilySizeTableErrorType.Undefined;
     }
+
+    public enum FamilySizeTableErrorType { Undefined, FileNotFound }
 
     /// <summary>A family's lookup tables, kept on the family element.</summary>
     public partial class FamilySizeTableManager
@@ -123,7 +126,11 @@ namespace Autodesk.Revit.DB
         /// <summary>Adds or replaces the table named after the CSV file; false when there is no such file.</summary>
         public bool ImportSizeTable(Document document, string filePath, FamilySizeTableErrorInfo errorInfo)
         {
-            if (!File.Exists(filePath)) return false;
+            if (!File.Exists(filePath))
+            {
+                errorInfo.FamilySizeTableErrorType = FamilySizeTableErrorType.FileNotFound;
+                return false;
+            }
             family.SizeTables[Path.GetFileNameWithoutExtension(filePath)] = File.ReadAllText(filePath);
             return true;
         }

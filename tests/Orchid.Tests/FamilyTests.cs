@@ -52,6 +52,7 @@ namespace Orchid.Tests
             var folder = TempFolder();
             File.WriteAllText(Path.Combine(folder, "Sizes.csv"), "Size,Width##length##millimeters\nS,300\n");
             FamilyDocument.AddLookupTable(null, Path.Combine(folder, "Sizes.csv"));
+            Assert.StartsWith("LookupTable not added", FamilyDocument.AddLookupTable(null, Path.Combine(folder, "Missing.csv")));
             Assert.StartsWith("Size,", document.OwnerFamily.SizeTables["Sizes"]);
 
             var files = new List<string> { Path.Combine(folder, "A.json"), Path.Combine(folder, "B.json") };
