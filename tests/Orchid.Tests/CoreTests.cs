@@ -163,7 +163,7 @@ namespace Orchid.Tests
             Assert.Equal(new[] { "A", "B" }, Names(grids));
             var extents = Grid.GetVerticalExtents(Grid.SetVerticalExtents(grids[0], 12000, 500));
             Assert.Equal(12000, (double)extents["d1"], 6);
-            Assert.Equal(-500, (double)extents["d2"], 6);
+            Assert.Equal(500, (double)extents["d2"], 6);
             Assert.Equal(11000, (double)Grid.GetVerticalExtents(Grid.MoveVerticalExtents(grids[1], 1000))["d1"], 3);
             Assert.ThrowsAny<Exception>(() => Grid.SetVerticalExtents(grids[1], -200, 100));
 

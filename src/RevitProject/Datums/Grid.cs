@@ -61,8 +61,6 @@ namespace Orchid.RevitProject.Datums
                 bottomExtent = bottomExtent * Specimens.ToInternalUnits("Length", ConvertBy.SpecType);
             }
 
-            if (bottomExtent > 0) { bottomExtent = -bottomExtent; }
-
             Services.TransactionEnsure(_document, _invokedMethodName);
             _grid.SetVerticalExtents(bottomExtent, topExtent);
             Services.TransactionClose();
