@@ -1241,7 +1241,7 @@ namespace Orchid.RevitProject.Common
 
                 DB.Element normalized = null;
 
-                if (names is not null || names.Count > 0)
+                if (names is not null && names.Count > 0)
                 {
                     normalized = _target.GetElement(targetIds.FirstOrDefault());
                     normalized.Name = altName;
@@ -1251,7 +1251,7 @@ namespace Orchid.RevitProject.Common
                 element = ids.Select(x => _target.GetElement(x)).Where(x => x.GetType() == typeof(Family))
                     .FirstOrDefault();
 
-                if (names is not null || names.Count > 0)
+                if (names is not null && names.Count > 0)
                 {
                     element.Name = ChangingDuplicateNames(_target, name, altName);
                     normalized.Name = name;
