@@ -1149,6 +1149,9 @@ namespace Orchid.RevitProject.Elements
             var _tags = GetTags(_element, view);
 
             var _location = _element.Location as LocationPoint;
+            XYZ _point = _location != null ? _location.Point
+                : (_element.Location as LocationCurve)?.Curve.Evaluate(0.5, true);
+            if (_point == null) { return element; }
 
             Internals.Services.TransactionEnsure(_document, _name);
             foreach (dynamic i in _tags)
@@ -1157,7 +1160,7 @@ namespace Orchid.RevitProject.Elements
                 {
                     i.get_Parameter(BuiltInParameter.LEADER_LINE).Set(0);
                 }
-                i.TagHeadPosition = _location.Point;
+                i.TagHeadPosition = _point;
             }
             Internals.Services.TransactionClose();
 
