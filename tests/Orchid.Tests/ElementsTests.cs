@@ -60,6 +60,9 @@ namespace Orchid.Tests
             Element.SetPhase(new List<RN.Element> { ById(411) }, Element.PhaseByName("Existing"), null);
             Assert.Equal(501, ((RN.Element)Element.GetPhase(ById(411))["d0"]).Id);
             Assert.Equal(new[] { 401 }, Ids(Filter.ByParameter(new List<RN.Element> { ById(401), ById(411) }, "Equals", "Phase Created", Element.PhaseByName("New Construction"))));
+            // An element whose parameter is empty stays in step with the others.
+            Element.SetPhase(new List<RN.Element> { ById(403) }, Element.PhaseByName("Existing"), Element.PhaseByName("New Construction"));
+            Assert.Equal(new[] { 403 }, Ids(Filter.ByParameter(new List<RN.Element> { ById(411), ById(403) }, "Equals", "Phase Demolished", Element.PhaseByName("New Construction"))));
             var application = ById(401).InternalElement.Document.Application;
             var user = application.Username;
             application.Username = "anna";

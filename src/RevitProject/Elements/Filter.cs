@@ -28,7 +28,7 @@ namespace Orchid.RevitProject.Elements
           return strings.Select(x => x.StartsWith(value, culture));
 
         case "Contains":
-          return strings.Select(x => x.Contains(value));
+          return strings.Select(x => x.IndexOf(value, culture) >= 0);
 
         case "EndsWith":
           return strings.Select(x => x.EndsWith(value, culture));
@@ -40,7 +40,7 @@ namespace Orchid.RevitProject.Elements
           return strings.Select(x => !x.StartsWith(value, culture));
 
         case "NotContains":
-          return strings.Select(x => !x.Contains(value));
+          return strings.Select(x => x.IndexOf(value, culture) < 0);
 
         case "NotEndsWith":
           return strings.Select(x => !x.EndsWith(value, culture));
@@ -63,22 +63,22 @@ namespace Orchid.RevitProject.Elements
       switch (rule)
       {
         case "Equals":
-          return obj.OfType<dynamic>().Select(x => x == dynValue).Cast<bool>();
+          return obj.Cast<dynamic>().Select(x => x == dynValue).Cast<bool>();
 
         case "Greater":
-          return obj.OfType<dynamic>().Select(x => x > dynValue).Cast<bool>();
+          return obj.Cast<dynamic>().Select(x => x > dynValue).Cast<bool>();
 
         case "Less":
-          return obj.OfType<dynamic>().Select(x => x < dynValue).Cast<bool>();
+          return obj.Cast<dynamic>().Select(x => x < dynValue).Cast<bool>();
 
         case "GreaterOrEqual":
-          return obj.OfType<dynamic>().Select(x => x >= dynValue).Cast<bool>();
+          return obj.Cast<dynamic>().Select(x => x >= dynValue).Cast<bool>();
 
         case "LessOrEqual":
-          return obj.OfType<dynamic>().Select(x => x <= dynValue).Cast<bool>();
+          return obj.Cast<dynamic>().Select(x => x <= dynValue).Cast<bool>();
 
         case "NotEquals":
-          return obj.OfType<dynamic>().Select(x => x != dynValue).Cast<bool>();
+          return obj.Cast<dynamic>().Select(x => x != dynValue).Cast<bool>();
 
         default:
           throw new Exception(DynamoBase.InvalidFilterType);
@@ -95,10 +95,10 @@ namespace Orchid.RevitProject.Elements
       switch (rule)
       {
         case "Equals":
-          return obj.OfType<dynamic>().Select(x => x.Id == dynValue.Id).Cast<bool>();
+          return obj.Select(x => x != null && ((dynamic)x).Id == dynValue.Id).Cast<bool>();
 
         case "NotEquals":
-            return obj.OfType<dynamic>().Select(x => x.Id != dynValue.Id).Cast<bool>();
+            return obj.Select(x => x == null || ((dynamic)x).Id != dynValue.Id).Cast<bool>();
         default:
           throw new Exception(DynamoBase.InvalidFilterType);
       }
@@ -147,7 +147,7 @@ namespace Orchid.RevitProject.Elements
 
       if (value.GetType() == typeof(string))
       {
-        var parameterValuesString = parameterValues.Select(x => (string)x);
+        var parameterValuesString = parameterValues.Select(x => (string)x ?? string.Empty);
 
         booleans = StringFilter(parameterValuesString, ruleType, (string)value);
       }
