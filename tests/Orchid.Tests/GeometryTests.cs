@@ -147,6 +147,8 @@ namespace Orchid.Tests
             SpatialElement.SetUpperLimit(office, ById(311));
             SpatialElement.SetLimitOffset(office, 2500);
             Assert.Equal(("Main Office", "100", "Level 1", 2500.0), (SpatialElement.Name(office), SpatialElement.Number(office), SpatialElement.GetUpperLimit(office).Name, SpatialElement.Height(office)));
+            SpatialElement.SetBaseOffset(office, 100);
+            Assert.Equal(100, SpatialElement.GetBaseOffset(office), 6);
 
             var boundary = SpatialElement.Boundary(null, office, "Finish");
             Assert.Equal(new[] { 401, 404, 402, 403 }, ((IEnumerable<RE.Element>)boundary["d0"]).Select(x => x.Id));

@@ -289,7 +289,7 @@ namespace Orchid.RevitProject.Elements
             ProjectServices.VerifyIsNotArea(element);
             var Document = element.Document;
 
-            var level = element.Level.get_Parameter(RevitUnits.BuiltInParameter.ROOM_LEVEL_ID).AsDouble();
+            var level = element.UpperLimit.Elevation + element.LimitOffset - element.Level.Elevation;
 
             if (Value(value) > level)
             {
