@@ -42,7 +42,7 @@ namespace Orchid.RevitProject.Elements
         {
             DSIR.Document revitDocument = Common.Document.InitProjectDocument(null);
             DSIR.ElementClassFilter paramFilter = new DSIR.ElementClassFilter(typeof(DSIR.GroupType));
-            var filteredElements = from x in new DSIR.FilteredElementCollector(revitDocument).WherePasses(paramFilter) where x.Category.Name == "Model Groups" select x;
+            var filteredElements = from x in new DSIR.FilteredElementCollector(revitDocument).WherePasses(paramFilter) where x.Category.Id == new DSIR.ElementId(DSIR.BuiltInCategory.OST_IOSModelGroups) select x;
             var dynamoElements = from x in filteredElements select Internals.Convert.ToDynamoType(x);
 
             return condense ? Orchid.Internals.Services.SingleOrSeveral(dynamoElements) : dynamoElements.ToList();
@@ -53,7 +53,7 @@ namespace Orchid.RevitProject.Elements
         {
             DSIR.Document revitDocument = Common.Document.InitProjectDocument(null);
             DSIR.ElementClassFilter paramFilter = new DSIR.ElementClassFilter(typeof(DSIR.GroupType));
-            var filteredElements = from x in new DSIR.FilteredElementCollector(revitDocument).WherePasses(paramFilter) where x.Category.Name == "Detail Groups" select x;
+            var filteredElements = from x in new DSIR.FilteredElementCollector(revitDocument).WherePasses(paramFilter) where x.Category.Id == new DSIR.ElementId(DSIR.BuiltInCategory.OST_IOSDetailGroups) select x;
             var dynamoElements = from x in filteredElements select Internals.Convert.ToDynamoType(x);
 
             return condense ? Orchid.Internals.Services.SingleOrSeveral(dynamoElements) : dynamoElements.ToList();
@@ -72,7 +72,7 @@ namespace Orchid.RevitProject.Elements
         public static bool HasNestedGroup(Revit.Elements.Element groupType)
         {
             DSIR.GroupType _groupType = groupType.InternalElement as DSIR.GroupType;
-            int dependentGroupCount = _groupType.Groups.OfType<DSIR.Group>().FirstOrDefault().GetDependentElements(new DSIR.ElementClassFilter(typeof(DSIR.Group))).Count();
+            int dependentGroupCount = _groupType.Groups.OfType<DSIR.Group>().FirstOrDefault()?.GetDependentElements(new DSIR.ElementClassFilter(typeof(DSIR.Group))).Count() ?? 0;
 
             return dependentGroupCount > 1;
         }
@@ -84,7 +84,7 @@ namespace Orchid.RevitProject.Elements
             DSIR.Document document = _groupType.Document;
 
             DSIR.Group _group = _groupType.Groups.OfType<DSIR.Group>().FirstOrDefault();
-            var dependentElements = from x in _group.GetDependentElements(new DSIR.ElementClassFilter(typeof(DSIR.Group))) where x != _group.Id select document.GetElement(x);
+            var dependentElements = from x in (_group?.GetDependentElements(new DSIR.ElementClassFilter(typeof(DSIR.Group))) ?? new List<DSIR.ElementId>()) where x != _group.Id select document.GetElement(x);
             var dynamoElements = from x in dependentElements select Internals.Convert.ToDynamoType(x);
 
             return condense ? Orchid.Internals.Services.SingleOrSeveral(dynamoElements) : dynamoElements.ToList();
@@ -97,7 +97,7 @@ namespace Orchid.RevitProject.Elements
             DSIR.Document document = _groupType.Document;
 
             DSIR.Group _group = _groupType.Groups.OfType<DSIR.Group>().FirstOrDefault();
-            var queryElements = from x in (from y in _group.GetMemberIds() select document.GetElement(y)) where (!DetalingType(x)) select x;
+            var queryElements = from x in (from y in (_group?.GetMemberIds() ?? new List<DSIR.ElementId>()) select document.GetElement(y)) where (!DetalingType(x)) select x;
 
             return queryElements.Count() > 0;
         }
@@ -109,7 +109,7 @@ namespace Orchid.RevitProject.Elements
             DSIR.Document document = _groupType.Document;
 
             DSIR.Group _group = _groupType.Groups.OfType<DSIR.Group>().FirstOrDefault();
-            var queryElements = from x in (from y in _group.GetMemberIds() select document.GetElement(y)) where (!DetalingType(x)) select x;
+            var queryElements = from x in (from y in (_group?.GetMemberIds() ?? new List<DSIR.ElementId>()) select document.GetElement(y)) where (!DetalingType(x)) select x;
             var dynamoElements = from x in queryElements select Internals.Convert.ToDynamoType(x);
 
             return condense ? Orchid.Internals.Services.SingleOrSeveral(dynamoElements) : dynamoElements.ToList();

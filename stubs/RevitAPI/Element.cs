@@ -11,6 +11,8 @@ namespace Autodesk.Revit.DB
 
         public ElementId(long id) { Value = id; }
 
+        public ElementId(BuiltInCategory categoryId) : this((long)categoryId) { }
+
         public static ElementId InvalidElementId => new ElementId(-1);
 
         public long Value { get; }

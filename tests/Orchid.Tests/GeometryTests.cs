@@ -227,6 +227,9 @@ namespace Orchid.Tests
             Assert.Equal(new[] { 1603, 1604 }, ((List<RE.Element>)GroupType.GetNestedElement(g1, false)).Select(x => x.Id));
             Assert.Equal(1601, ((RE.Element)GroupType.GetByGroup(ById(1602), true)).Id);
             Assert.Empty((System.Collections.IList)GroupType.GetByName("Nothing", true));
+            // A type whose groups are all gone has no members to show.
+            Element.Delete(new List<RE.Element> { ById(1612) });
+            Assert.False(GroupType.HasNestedElement(ById(1611)));
 
             var group = (DB.Group)((RE.Element)GroupType.Place(g1, P(0, 6096, 0))).InternalElement;
             var starts = group.GetMemberIds().Select(x => ((DB.LocationCurve)document.GetElement(x).Location).Curve.GetEndPoint(0).Y);
