@@ -123,6 +123,7 @@ namespace Orchid.RevitProject.Parameters
             var name = $"{MethodBase.GetCurrentMethod().DeclaringType.Name}.{MethodBase.GetCurrentMethod().Name}";
             var document = Common.Document.InitProjectDocument();
             var definition = GetDefinition(document, parameterName);
+            if (definition == null) throw new Exception(DynamoBase.ParameterNotFound);
             var result = false;
             Services.TransactionEnsure(document, name);
             if (document.ParameterBindings.Remove(definition))
@@ -248,6 +249,7 @@ namespace Orchid.RevitProject.Parameters
 
         private static dynamic _GetCategory(Binding binding, bool condense)
         {
+            if (binding == null) throw new Exception(DynamoBase.ParameterNotFound);
             var categorySet = binding.GetType() == typeof(TypeBinding) 
                 ? (binding as TypeBinding).Categories
                 : (binding as InstanceBinding).Categories;
@@ -261,6 +263,7 @@ namespace Orchid.RevitProject.Parameters
         {
             var document = Common.Document.InitProjectDocument();
             var definition = GetDefinition(document, parameterName);
+            if (definition == null) throw new Exception(DynamoBase.ParameterNotFound);
             var binding = document.ParameterBindings[definition];
             return _GetCategory(binding, condense);
 
