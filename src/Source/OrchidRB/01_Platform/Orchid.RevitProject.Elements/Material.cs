@@ -279,8 +279,6 @@ namespace Orchid.RevitProject.Elements
         {
             var doc = Document.InitProjectDocument();
 
-            var units = doc.DisplayUnitSystem.ToString();
-
             var l = new List<object>();
             var l2 = new List<object>();
             foreach (var mat in material) {
@@ -290,12 +288,12 @@ namespace Orchid.RevitProject.Elements
                 if (structAsset != ElementId.InvalidElementId) {
                     var propElement = doc.GetElement(structAsset) as PropertySetElement;
                     if (propElement != null) {
-                        var density = propElement.GetStructuralAsset().Density;
-                        if (units == "METRIC")
-                        {
-                            var den = density * Specimens.FromInternalUnits("MassDensity",ConvertBy.SpecType);
-                            l.Add(den);
-                        }
+                        var density = propElement.GetStructuralAsset().Density * Specimens.FromInternalUnits("MassDensity",ConvertBy.SpecType);
+                        l.Add(density);
+                    }
+                    else
+                    {
+                        l.Add(0);
                     }
                 }
                 else
@@ -307,12 +305,12 @@ namespace Orchid.RevitProject.Elements
                 if (tAsset != ElementId.InvalidElementId) {
                     var propElement = doc.GetElement(tAsset) as PropertySetElement;
                     if (propElement != null) {
-                        var density = propElement.GetThermalAsset().Density;
-                        if (units == "METRIC")
-                        {
-                            var den = density * Specimens.FromInternalUnits("MassDensity",ConvertBy.SpecType);
-                            l2.Add(den);
-                        }
+                        var density = propElement.GetThermalAsset().Density * Specimens.FromInternalUnits("MassDensity",ConvertBy.SpecType);
+                        l2.Add(density);
+                    }
+                    else
+                    {
+                        l2.Add(0);
                     }
                 }
                 else
