@@ -34,6 +34,12 @@ namespace Orchid.Tests
             var density = Material.Density("Concrete");
             Assert.Equal(2400, (double)((List<object>)density["d0"])[0], 6);
             Assert.Equal(2300, (double)((List<object>)density["d1"])[0], 6);
+            // In an imperial document the density is in lb/ft³.
+            var document = Pick(901).InternalElement.Document;
+            document.DisplayUnitSystem = Autodesk.Revit.DB.DisplayUnit.IMPERIAL;
+            Assert.Equal(2400 * 0.3048 * 0.3048 * 0.3048 / 0.45359237, (double)((List<object>)Material.Density("Concrete")["d0"])[0], 6);
+            Assert.Equal(2400 * 0.3048 * 0.3048 * 0.3048 / 0.45359237, (double)((List<object>)ElementMaterial.Density(new List<DSElement> { Pick(901) })["d0"])[0], 6);
+            document.DisplayUnitSystem = Autodesk.Revit.DB.DisplayUnit.METRIC;
 
             // A material that is not there: the duplicate loop ends with the error instead of trying names forever.
             Assert.ThrowsAny<Exception>(() => Material.Duplicate("Marble", "Marble copy"));

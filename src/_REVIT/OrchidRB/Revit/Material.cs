@@ -262,7 +262,6 @@ namespace Orchid.RevitMaterial
         public static Dictionary<string, object> Density(object material)
         {
             Document doc = Orchid.RevitProject.Common.Document.InitGenericDocument(null);
-            string unitSystem = doc.DisplayUnitSystem.ToString();
             var densityPhysical = new List<object>();
             var densityThermal = new List<object>();
             Autodesk.Revit.DB.Material material1 = MaterialServices.MaterialCheck(material);
@@ -274,8 +273,7 @@ namespace Orchid.RevitMaterial
                 if (psElem != null)
                 {
                     var density = psElem.GetStructuralAsset().Density;
-                    if (unitSystem == "METRIC")
-                        densityPhysical.Add(density * Specimens.FromInternalUnits("MassDensity", ConvertBy.SpecType));
+                    densityPhysical.Add(density * Specimens.FromInternalUnits("MassDensity", ConvertBy.SpecType));
                 }
             }
             else
@@ -290,8 +288,7 @@ namespace Orchid.RevitMaterial
                 if (psElem != null)
                 {
                     var density = psElem.GetThermalAsset().Density;
-                    if (unitSystem == "METRIC")
-                        densityThermal.Add(density * Specimens.FromInternalUnits("MassDensity", ConvertBy.SpecType));
+                    densityThermal.Add(density * Specimens.FromInternalUnits("MassDensity", ConvertBy.SpecType));
                 }
             }
             else
