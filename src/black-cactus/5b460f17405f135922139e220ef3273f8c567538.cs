@@ -259,6 +259,8 @@ namespace Orchid.RevitMaterial
                 }
                 catch (Autodesk.Revit.Exceptions.ArgumentException) {
                     Services.TransactionClose();
+                    var nameTried = i > 0 ? $"{name} ({i})" : name;
+                    if (!new FilteredElementCollector(document).OfClass(item.GetType()).Any(x => x.Name == nameTried)) throw;
                 }
             }
         }
@@ -279,6 +281,8 @@ namespace Orchid.RevitMaterial
                 }
                 catch (Autodesk.Revit.Exceptions.ArgumentException) {
                     Services.TransactionClose();
+                    var nameTried = i > 0 ? $"{name} ({i})" : name;
+                    if (!new FilteredElementCollector(document).OfClass(item.GetType()).Any(x => x.Name == nameTried)) throw;
                 }
             }
         }
@@ -288,7 +292,7 @@ namespace Orchid.RevitMaterial
         {
             switch (parameter.StorageType) {
                 case StorageType.ElementId:
-                    return Internals.Convert.ToDynamoType(parameter.Id);
+                    return Internals.Convert.ToDynamoType(parameter.AsElementId());
                 case StorageType.Integer:
                     return parameter.AsInteger();
                 case StorageType.Double:
