@@ -62,6 +62,7 @@ namespace Orchid.Tests
             Assert.Equal("[3]", Show(OrchidList.GetItemAtIndex(list, L(L(1, 0)))));
             Assert.Equal("[[1, 2], [3, 9, 1]]", Show(OrchidList.Insert(list, 9, L(L(1, 1)))));
             Assert.Equal("[[1, 2], [3, 1]]", Show(OrchidList.RemoveItemAtIndex(list, L(L(1, 1)))));
+            Assert.Equal("[[3]]", Show(OrchidList.RemoveItemAtIndex(L(L(1, 2, 3)), L(L(0, 0), L(0, 1)))));
             Assert.Equal("[[0, 2], [3, 1]]", Show(OrchidList.ReplaceItemAtIndex(list, L(L(0, 0)), 0)));
         }
 

@@ -181,7 +181,7 @@ namespace Orchid.Common
             var replacedList = new List<object>();
 
             // Check if all elements are null
-            if (list.Cast<object>().All((el) => el == null))
+            if (list.Cast<object>().All((el) => el == null) && !searchFor.Contains(null))
             {
                 return replacedList;
             }
@@ -518,7 +518,7 @@ namespace Orchid.Common
             var ii = new List<object>();
             foreach (var child in list)
             {
-                if (child.Equals(find))
+                if (Equals(child, find))
                 {
                     var index = new List<object>();
                     for (int level = 0; level < subLevel; level++)
@@ -660,11 +660,23 @@ namespace Orchid.Common
         /// <returns name="list">A 2D list after removing the item</returns>
         public static IList RemoveItemAtIndex(IList list, IList index)
         {
-            foreach (IList id in index)
+            var ordered = index.Cast<IList>().ToList();
+            ordered.Sort((a, b) => CompareIndex(b, a));
+            foreach (IList id in ordered)
             {
                 RemoveItem(list, id);
             }
             return list;
+        }
+
+        private static int CompareIndex(IList a, IList b)
+        {
+            for (int k = 0; k < a.Count && k < b.Count; k++)
+            {
+                int c = Convert.ToInt32(a[k]).CompareTo(Convert.ToInt32(b[k]));
+                if (c != 0) return c;
+            }
+            return a.Count.CompareTo(b.Count);
         }
 
         /// <summary>
@@ -885,7 +897,7 @@ namespace Orchid.Common
                 var newList = new List<object>();
                 foreach (var item in list)
                 {
-                    if (key.Equals(item))
+                    if (Equals(key, item))
                     {
                         newList.Add(item);
                     }
