@@ -67,6 +67,7 @@ namespace Orchid.RevitMaterial
 
             object newAssetAppearance = null;
 
+            TransactionManager.Instance.EnsureInTransaction(appearanceAssetElement.Document);
             try
             {
                 var duplicatedElem = appearanceAssetElement.Duplicate(name);
@@ -75,6 +76,7 @@ namespace Orchid.RevitMaterial
             catch (Exception)
             {
             }
+            TransactionManager.Instance.ForceCloseTransaction();
             return newAssetAppearance;
         }
 
