@@ -82,6 +82,8 @@ namespace Orchid.RevitProject.Parameters
 
             var revitDefinition = definition.WrappedType;
             var binding = doc.ParameterBindings[revitDefinition];
+            if (binding == null)
+                throw new Exception(Notifications.DynamoBase.ParameterNotFound);
             CategorySet categorySet;
 
             if (binding.GetType() == typeof(TypeBinding))
