@@ -109,6 +109,11 @@ namespace Autodesk.Revit.DB
             }
         }
 
+        /// <summary>The view's origin and the direction towards the viewer: its crop box's origin and z axis (a plan looks down).</summary>
+        public XYZ Origin => CropBox?.Transform.Origin ?? new XYZ(0, 0, 0);
+
+        public XYZ ViewDirection => CropBox?.Transform.BasisZ ?? new XYZ(0, 0, 1);
+
         /// <summary>The parameters (built-in parameter ids) a template controls, and those it leaves to the view.</summary>
         public List<ElementId> TemplateParameterIds { get; set; } = new List<ElementId>();
 
@@ -401,6 +406,12 @@ namespace Autodesk.Revit.DB
     public partial class Document
     {
         public ICollection<ElementId> Delete(ElementId elementId) => Delete(new List<ElementId> { elementId });
+    }
+
+    public static class NamingUtils
+    {
+        /// <summary>A name may be given to an element when it is not empty and holds none of \ : { } [ ] | ; &lt; &gt; ? ` ~.</summary>
+        public static bool IsValidName(string name) => !string.IsNullOrEmpty(name) && name.IndexOfAny(@"\:{}[]|;<>?`~".ToCharArray()) < 0;
     }
 
     public partial class FilteredElementCollector

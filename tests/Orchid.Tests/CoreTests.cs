@@ -163,7 +163,7 @@ namespace Orchid.Tests
             Assert.Equal(new[] { "A", "B" }, Names(grids));
             var extents = Grid.GetVerticalExtents(Grid.SetVerticalExtents(grids[0], 12000, 500));
             Assert.Equal(12000, (double)extents["d1"], 6);
-            Assert.Equal(-500, (double)extents["d2"], 6);
+            Assert.Equal(500, (double)extents["d2"], 6);
             Assert.Equal(11000, (double)Grid.GetVerticalExtents(Grid.MoveVerticalExtents(grids[1], 1000))["d1"], 3);
             Assert.ThrowsAny<Exception>(() => Grid.SetVerticalExtents(grids[1], -200, 100));
 
@@ -195,6 +195,7 @@ namespace Orchid.Tests
             Assert.Equal(new[] { "Entry", "Roof Shape" }, Names(DesignOptionSet.InDocument()));
             Assert.Equal("Roof Shape", DesignOptionSet.Get(DesignOption.ByName("Flat")).Name);
             Assert.Equal(new long[] { 403 }, ((IEnumerable<Element>)DesignOptionSet.AcceptPrimary(DesignOption.ByName("Door"))).Select(x => x.InternalElement.Id.Value));
+            Assert.Equal(new long[] { 403 }, ((IEnumerable<Element>)DesignOptionSet.AcceptPrimary(DesignOptionSet.ByName("Entry"))).Select(x => x.InternalElement.Id.Value));
             Assert.Null(DesignOptionSet.ByName("Dome"));
             Assert.Equal("New Construction", Phase.ByName("New Construction").Name);
         }

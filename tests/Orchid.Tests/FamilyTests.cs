@@ -52,6 +52,7 @@ namespace Orchid.Tests
             var folder = TempFolder();
             File.WriteAllText(Path.Combine(folder, "Sizes.csv"), "Size,Width##length##millimeters\nS,300\n");
             FamilyDocument.AddLookupTable(null, Path.Combine(folder, "Sizes.csv"));
+            Assert.StartsWith("LookupTable not added", FamilyDocument.AddLookupTable(null, Path.Combine(folder, "Missing.csv")));
             Assert.StartsWith("Size,", document.OwnerFamily.SizeTables["Sizes"]);
 
             var files = new List<string> { Path.Combine(folder, "A.json"), Path.Combine(folder, "B.json") };
@@ -74,6 +75,7 @@ namespace Orchid.Tests
             Assert.Equal(true, FamilyType.Delete(null, FamilyType.ByName("Medium")));
             Assert.Equal(new[] { "L", "S" }, FamilyType.InDocument().Select(x => x.Name));
             Assert.Equal("S", FamilyType.ToRevitType(FamilyType.ByName("S")).Name);
+            Assert.Equal("The type was not found.", Assert.Throws<Exception>(() => FamilyType.ByName("Nope")).Message);
         }
 
         [Fact]
@@ -87,9 +89,9 @@ namespace Orchid.Tests
             Assert.Equal("Shelf", Orchid.RevitFamily.Family.Load(shelf).Name);
             Assert.Equal(new[] { "Chair-A", "Shelf 1800", "Shelf 2100" },
                 Items(FamilyType.GetNestedByCategory(null, Category.ByName("Furniture"))).Select(x => ((Revit.Elements.Element)x).Name));
-            // Load(Family) loads the family's own document: the shelf's family, by the family element it holds.
+            // Load(Family) loads the family's own document: the shelf's family, by the family element it holds; it gives the loaded family.
             var shelfFamily = (Revit.Elements.Family)Orchid.RevitFamily.Family.GetNestedByName(shelf, "Shelf");
-            Assert.Same(shelfFamily, Orchid.RevitFamily.Family.Load(shelfFamily));
+            Assert.Same(document, Orchid.RevitFamily.Family.Load(shelfFamily).InternalElement.Document);
 
             var project = Orchid.RevitProject.Common.Document.BackgroundOpen(Sample("Model.json"));
             Assert.Equal("The document is not a Revit family document.", Assert.Throws<Exception>(() => Orchid.RevitFamily.Family.Load(project)).Message);
@@ -145,9 +147,9 @@ namespace Orchid.Tests
             Assert.Equal("Chair-A", ((Revit.Elements.Element)FamilyParameter.GetAssociated(null, "Width")["d0"]).Name);
             Assert.Throws<Exception>(() => FamilyParameter.Associate(null, "Width", chair, "Nope"));
 
-            // Toggles go through the shared parameter file, which must be set.
+            // A parameter that is not shared is toggled through a file of its own, with or without the user's file.
             document.Application.SharedParametersFilename = null;
-            Assert.Throws<Exception>(() => FamilyParameter.ToggleInstanceType(null, FamilyParameter.ByName("Width"), true));
+            Assert.True(FamilyParameter.ToggleInstanceType(null, FamilyParameter.ByName("Width"), true).WrappedType.IsInstance);
             SetSharedParameterFile();
             var width = FamilyParameter.ToggleInstanceType(null, FamilyParameter.ByName("Width"), true);
             Assert.True(width.WrappedType.IsInstance);

@@ -69,12 +69,12 @@ namespace Orchid.Tests
         [Fact]
         public void ByCoherencyPutsEachSolidInOneGroup()
         {
-            // C touches D and D touches E; in the order C, E, D, D joins C's group and is not taken again for E.
+            // C touches D and D touches E: in the order C, E, D, all three form one group.
             var row = new[] { 903, 905, 904 }.Select(x => (DS.Solid)Form.Solid(ById(x), true)).ToList();
             var result = Orchid.Geometry.Solid.ByCoherency(row, 0);
             var volumes = ((List<DS.Solid>)result["Solids"]).Select(x => OcSolid.Volumne(Orchid.Geometry.Solid.ToOrchidType(x)));
-            Assert.Equal(new[] { 2000.0, 1000.0 }, volumes.Select(x => System.Math.Round(x / 0.028316846592, 6)));
-            Assert.Equal(new[] { true, false }, (List<bool>)result["Populated"]);
+            Assert.Equal(new[] { 3000.0 }, volumes.Select(x => System.Math.Round(x / 0.028316846592, 6)));
+            Assert.Equal(new[] { true }, (List<bool>)result["Populated"]);
         }
 
         [Fact]
@@ -147,6 +147,8 @@ namespace Orchid.Tests
             SpatialElement.SetUpperLimit(office, ById(311));
             SpatialElement.SetLimitOffset(office, 2500);
             Assert.Equal(("Main Office", "100", "Level 1", 2500.0), (SpatialElement.Name(office), SpatialElement.Number(office), SpatialElement.GetUpperLimit(office).Name, SpatialElement.Height(office)));
+            SpatialElement.SetBaseOffset(office, 100);
+            Assert.Equal(100, SpatialElement.GetBaseOffset(office), 6);
 
             var boundary = SpatialElement.Boundary(null, office, "Finish");
             Assert.Equal(new[] { 401, 404, 402, 403 }, ((IEnumerable<RE.Element>)boundary["d0"]).Select(x => x.Id));
@@ -192,6 +194,10 @@ namespace Orchid.Tests
             var spaceTag = Tag.BySpatialElementAndLocation(Plan, ById(702), ById(805), P(600, 600, 0));
             Tag.MoveToHostLocation(spaceTag, Plan, false);
             Assert.Equal(5, ((DB.SpatialElementTag)spaceTag.InternalElement).TagHeadPosition.X);
+            // A wall's tag goes to the middle of the wall.
+            var wallTag = Tag.ByElementAndLocation(Plan, ById(401), ById(803), P(1000, 2000, 0), true, false, true);
+            Tag.MoveToHostLocation(wallTag, false);
+            Assert.Equal(10, ((DB.IndependentTag)wallTag.InternalElement).TagHeadPosition.X, 6);
         }
 
         [Fact]
@@ -221,6 +227,9 @@ namespace Orchid.Tests
             Assert.Equal(new[] { 1603, 1604 }, ((List<RE.Element>)GroupType.GetNestedElement(g1, false)).Select(x => x.Id));
             Assert.Equal(1601, ((RE.Element)GroupType.GetByGroup(ById(1602), true)).Id);
             Assert.Empty((System.Collections.IList)GroupType.GetByName("Nothing", true));
+            // A type whose groups are all gone has no members to show.
+            Element.Delete(new List<RE.Element> { ById(1612) });
+            Assert.False(GroupType.HasNestedElement(ById(1611)));
 
             var group = (DB.Group)((RE.Element)GroupType.Place(g1, P(0, 6096, 0))).InternalElement;
             var starts = group.GetMemberIds().Select(x => ((DB.LocationCurve)document.GetElement(x).Location).Curve.GetEndPoint(0).Y);

@@ -206,6 +206,7 @@ namespace Orchid.Tests
             Assert.Equal("AND Filter", tree[0].ToString());
             ParameterFilter.AddRule(filter, tree, null, new[] { FilterRule.Create("Comments", "EndsWith", "th") }, false);
             Assert.Equal("OR Filter", ((IList)((IList)ParameterFilter.RuleTree(filter))[3])[0].ToString());
+            Assert.Equal(3, ParameterFilter.GetRule(filter).Count);
 
             var plan2 = View("Level 2");
             Assert.Same(plan2, OView.AddFilter(plan2, filter, false));
@@ -228,6 +229,10 @@ namespace Orchid.Tests
                 + "SurfaceForegroundColor = 255, 0, 0, Transparency = 50, CutLineWeight = 3, CutForegroundVisible = False, CutBackgroundPattern = 552, "
                 + "CutBackgroundColor = 255, 0, 0, DetailLevel = Fine, Halftone = True)", settings.ToString());
             Assert.Throws<ArgumentException>(() => Orchid.RevitProject.Filters.OverrideGraphicSettings.Detail(null, true, Orchid.Internals.Enums.Revit("ViewType.FloorPlan")));
+            // The settings given are copied, not changed.
+            var plain = Orchid.RevitProject.Filters.OverrideGraphicSettings.Projection(null, null, null, 5, true, null, null, true, null, null, -1);
+            Orchid.RevitProject.Filters.OverrideGraphicSettings.Detail(plain, true, Orchid.Internals.Enums.Revit("ViewDetailLevel.Fine"));
+            Assert.Equal("OverrideGraphicSettings(ProjectionLineWeight = 5)", plain.ToString());
         }
 
         [Fact]
