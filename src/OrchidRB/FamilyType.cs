@@ -237,7 +237,7 @@ namespace Orchid.RevitFamily
             {
                 throw new ArgumentException(OrchidBase.InvalidKeysLenghtErrorMessage);
             }
-            List<w<Autodesk.Revit.DB.FamilyType, string, string>> pTChain = _document.FamilyManager.Types.OfType<Autodesk.Revit.DB.FamilyType>().SelectMany(type => sourceName.Select((source, i) => new w<Autodesk.Revit.DB.FamilyType, string, string>(type, source, targetName.ToArray()[i]))).ToList();
+            List<RenameLink<Autodesk.Revit.DB.FamilyType, string, string>> pTChain = _document.FamilyManager.Types.OfType<Autodesk.Revit.DB.FamilyType>().SelectMany(type => sourceName.Select((source, i) => new RenameLink<Autodesk.Revit.DB.FamilyType, string, string>(type, source, targetName.ToArray()[i]))).ToList();
             Internals.Services.TransactionEnsure(_document, TransacName: orchidMethod);
 
             List<RevitFamily.FamilyType> result = new List<RevitFamily.FamilyType>();

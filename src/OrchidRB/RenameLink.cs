@@ -3,9 +3,9 @@ namespace Orchid.RevitFamily
     /// <summary>
     /// One link of a rename chain: a family type, the name it is sought by and the value it takes.
     /// </summary>
-    internal class w<T1, T2, T3>
+    internal class RenameLink<T1, T2, T3>
     {
-        internal w(T1 type, T2 source, T3 val)
+        internal RenameLink(T1 type, T2 source, T3 val)
         {
             this.type = type;
             this.source = source;
