@@ -1,4 +1,4 @@
-// The document core: each block is one job of the document, datum, option, workset and clipboard nodes.
+// The document core: each block tries a group of the document, datum, option, workset and clipboard nodes.
 using Orchid.RevitProject.Common;
 using Orchid.RevitProject.Datums;
 

@@ -84,7 +84,7 @@ Watch(Orchid.RevitFamily.FamilyParameter.GetAssociated(null, "Depth"));
 Watch(FamilyDocument.GetAssociated(null));
 Watch(Warn(() => Orchid.RevitFamily.FamilyParameter.Associate(null, "Depth", chairs, "Nope")));
 Watch(Warn(() => Orchid.RevitFamily.FamilyParameter.ToggleInstanceType(null, Orchid.RevitFamily.FamilyParameter.ByName("Width"), true)));
-// Revit's options: the shared parameter file (job 7 reads it)
+// Revit's options: the shared parameter file (the shared parameters below read it)
 var spf = System.IO.Path.Combine(tmp, "Shared.txt");
 System.IO.File.WriteAllText(spf, "# shared\n*META\tVERSION\tMINVERSION\nMETA\t2\t1\n*GROUP\tID\tNAME\nGROUP\t1\tOrchid\nGROUP\t2\tIFC Properties\n*PARAM\tGUID\tNAME\tDATATYPE\tDATACATEGORY\tGROUP\tVISIBLE\tDESCRIPTION\tUSERMODIFIABLE\n"
   + "PARAM\t5a2b1c3d-0000-4000-8000-000000000001\tP1\tLENGTH\t\t1\t1\t\t1\nPARAM\t5a2b1c3d-0000-4000-8000-000000000002\tCode\tTEXT\t\t1\t1\t\t1\nPARAM\t5a2b1c3d-0000-4000-8000-000000000003\tNote\tTEXT\t\t1\t1\t\t1\nPARAM\t5a2b1c3d-0000-4000-8000-000000000004\tIfcName\tTEXT\t\t2\t1\t\t1\n");
