@@ -133,7 +133,7 @@ namespace Orchid.RevitProject.Common
             var id = element is Autodesk.Revit.DB.DesignOption ? element.Id : new FilteredElementCollector(document)
                 .OfClass(typeof(Autodesk.Revit.DB.DesignOption))
                 .Cast<Autodesk.Revit.DB.DesignOption>()
-                .First(x => x.IsPrimary && x.get_Parameter(BuiltInParameter.OPTION_SET_ID).AsElementId() == designOptionSet.InternalElement.Id)
+                .First(x => x.IsPrimary && x.get_Parameter(BuiltInParameter.OPTION_SET_ID).AsElementId() == element.Id)
                 .Id;
 
             //Collector for any element with this design option ID

@@ -381,8 +381,9 @@ namespace Orchid.RevitProject.Filters
             //get from dynamo type
             var parameterFilterElement = parameterFilter.InternalElement as ParameterFilterElement;
 
-			if (parameterFilterElement.GetElementFilter() == null) return new List<object>();
-			return ElementFilter.TreeWrapper(parameterFilterElement.GetElementFilter());
+			var elementFilter = parameterFilterElement.GetElementFilter();
+			if (elementFilter == null) return new List<object>();
+			return ElementFilter.TreeWrapper(elementFilter);
         }
 
 		/// <summary>

@@ -249,9 +249,9 @@ namespace Orchid.RevitMaterial
             var document = RevitProject.Common.Document.InitGenericDocument(null);
 
             for (var i = 0;; i++) {
+                var nameNew = name;
+                if (i > 0) nameNew = $"{name} ({i})";
                 try {
-                    var nameNew = name;
-                    if (i > 0) nameNew = $"{name} ({i})";
                     Services.TransactionEnsure(document, method);
                     dynamic result = ((dynamic)item).Duplicate(nameNew);
                     Services.TransactionClose();
@@ -259,8 +259,7 @@ namespace Orchid.RevitMaterial
                 }
                 catch (Autodesk.Revit.Exceptions.ArgumentException) {
                     Services.TransactionClose();
-                    var nameTried = i > 0 ? $"{name} ({i})" : name;
-                    if (!new FilteredElementCollector(document).OfClass(item.GetType()).Any(x => x.Name == nameTried)) throw;
+                    if (!new FilteredElementCollector(document).OfClass(item.GetType()).Any(x => x.Name == nameNew)) throw;
                 }
             }
         }
@@ -271,9 +270,9 @@ namespace Orchid.RevitMaterial
             var method = $"{MethodBase.GetCurrentMethod().DeclaringType.Name}.{MethodBase.GetCurrentMethod().Name}";
 
             for (var i = 0;; i++) {
+                var nameNew = name;
+                if (i > 0) nameNew = $"{name} ({i})";
                 try {
-                    var nameNew = name;
-                    if (i > 0) nameNew = $"{name} ({i})";
                     Services.TransactionEnsure(document, method);
                     dynamic result = ((dynamic)item).Duplicate(document, nameNew);
                     Services.TransactionClose();
@@ -281,8 +280,7 @@ namespace Orchid.RevitMaterial
                 }
                 catch (Autodesk.Revit.Exceptions.ArgumentException) {
                     Services.TransactionClose();
-                    var nameTried = i > 0 ? $"{name} ({i})" : name;
-                    if (!new FilteredElementCollector(document).OfClass(item.GetType()).Any(x => x.Name == nameTried)) throw;
+                    if (!new FilteredElementCollector(document).OfClass(item.GetType()).Any(x => x.Name == nameNew)) throw;
                 }
             }
         }

@@ -26,11 +26,7 @@ namespace Orchid.RevitProject.Systems
 
         internal static IEnumerable<Autodesk.Revit.DB.Connector> GetDistinct(IEnumerable<Autodesk.Revit.DB.Connector> connector)
         {
-            IEnumerable<Autodesk.Revit.DB.ElementId> connectorSystem = connector.Select(x => x.MEPSystem.Id).Distinct();
-            if (connectorSystem.Count() < connector.Count())
-                connector = connector.GroupBy(x => x.MEPSystem.Id).Select(x => x.First()).ToList();
-
-            return connector;
+            return connector.GroupBy(x => x.MEPSystem.Id).Select(x => x.First()).ToList();
         }
 
         internal static Dictionary<string, object> GetSystem(Autodesk.Revit.DB.FamilyInstance familyInstance, bool condense)
