@@ -100,29 +100,29 @@ namespace Orchid.Common
             if ((DB.ExportPaperFormat)paperZize != 0)
             {
                 option.PaperFormat = (DB.ExportPaperFormat)paperZize;
-                option.PaperOrientation = (DB.PageOrientationType)pageOrientation;
-                option.PaperPlacement = (DB.PaperPlacementType)paperPlacement;
+            }
+            option.PaperOrientation = (DB.PageOrientationType)pageOrientation;
+            option.PaperPlacement = (DB.PaperPlacementType)paperPlacement;
 
-                option.MarginType = (DB.MarginType)marginType;
-                if ((DB.MarginType)marginType != 0)
+            option.MarginType = (DB.MarginType)marginType;
+            if ((DB.MarginType)marginType != 0)
+            {
+                if (unitSystem == "METRIC")
                 {
-                    if (unitSystem == "METRIC")
-                    {
-                        option.OriginOffsetX = margin[0] * 12 * Specimens.ToInternalUnits("Length", ConvertBy.SpecType);
-                        option.OriginOffsetY = margin[1] * 12 * Specimens.ToInternalUnits("Length", ConvertBy.SpecType);
-                    }
-                    else
-                    {
-                        option.OriginOffsetX = margin[0];
-                        option.OriginOffsetY = margin[1];
-                    }
+                    option.OriginOffsetX = margin[0] * 12 * Specimens.ToInternalUnits("Length", ConvertBy.SpecType);
+                    option.OriginOffsetY = margin[1] * 12 * Specimens.ToInternalUnits("Length", ConvertBy.SpecType);
                 }
-                if (zoomType is DB.ZoomType)
+                else
                 {
-                    option.ZoomType = (DB.ZoomType)zoomType;
-                    if ((DB.ZoomType)zoomType == DB.ZoomType.Zoom)
-                        option.ZoomPercentage = zoom;
+                    option.OriginOffsetX = margin[0];
+                    option.OriginOffsetY = margin[1];
                 }
+            }
+            if (zoomType is DB.ZoomType)
+            {
+                option.ZoomType = (DB.ZoomType)zoomType;
+                if ((DB.ZoomType)zoomType == DB.ZoomType.Zoom)
+                    option.ZoomPercentage = zoom;
             }
             return option;
         }

@@ -67,6 +67,12 @@ namespace Orchid.Tests
             PDFexport.ByView(Plans.Cast<DSElement>().ToList(), true, "fit", output, setting, Enums.Revit("PDFExportQualityType.DPI300"));
             Assert.Contains("ZoomType=FitToPage", File.ReadAllText(Path.Combine(output, "fit.pdf")));
 
+            var sheetSize = PDFexport.CreateSetting("Sheet size", Enums.Revit("ExportPaperFormat.Default"), Enums.Revit("PageOrientationType.Portrait"),
+                Enums.Revit("PaperPlacementType.Center"), Enums.Revit("MarginType.NoMargin"), new double[] { 0, 0 }, Enums.Revit("ZoomType.FitToPage"), 100);
+            PDFexport.ByView(Plans.Cast<DSElement>().ToList(), true, "sheet", output, sheetSize, Enums.Revit("PDFExportQualityType.DPI300"));
+            Assert.Contains("PaperFormat=Default; PaperOrientation=Portrait; PaperPlacement=Center; MarginType=NoMargin; OriginOffsetX=0; OriginOffsetY=0; ZoomType=FitToPage",
+                File.ReadAllText(Path.Combine(output, "sheet.pdf")));
+
             PDFexport.ByViewSheetSet(Pick(604), false, null, output, PDFexport.ByName("A3 Sheets"), Enums.Revit("PDFExportQualityType.DPI600"));
             Assert.Contains("PaperFormat=ISO_A3", File.ReadAllText(Path.Combine(output, "A101 - Plans.pdf")));
             Assert.True(File.Exists(Path.Combine(output, "Level 1.pdf")));
@@ -101,6 +107,12 @@ namespace Orchid.Tests
             var cad = Pick(801);
             Assert.Equal(new object[] { "site.dwg", "Overlay" }, new[] { Link.Info(cad)["d0"], Link.Info(cad)["d2"] });
             Assert.Equal("site.dwg", Link.Instance(cad).Name);
+            // A CAD link unloaded in Revit stays unloaded when asked for its path.
+            var drawing = Path.Combine(output, "site.dwg");
+            File.WriteAllText(drawing, "site");
+            Link.Repath(null, cad, drawing, "Absolute");
+            ((Autodesk.Revit.DB.CADLinkType)cad.InternalElement).Loaded = false;
+            Assert.Equal(new object[] { "Unloaded", drawing }, new[] { Link.Info(cad)["d1"], Link.Info(cad)["d3"] });
             Assert.Equal("This file type does not support unloading!", Assert.Throws<Exception>(() => Link.Unload(cad)).Message);
         }
 

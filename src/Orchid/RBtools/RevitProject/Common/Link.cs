@@ -480,7 +480,7 @@ namespace Orchid.RevitProject.Common
       dynamic extResourceType = _ExternalResourceType(_link.GetType());
       dynamic extRef = _link.GetExternalResourceReference(extResourceType);
 
-      if (_link.GetLinkedFileStatus() != LinkedFileStatus.Loaded)
+      if (_link is RevitLinkType && _link.GetLinkedFileStatus() != LinkedFileStatus.Loaded)
       {
         if (_link is RevitLinkType)
         {
