@@ -482,10 +482,7 @@ namespace Orchid.RevitProject.Common
 
       if (_link is RevitLinkType && _link.GetLinkedFileStatus() != LinkedFileStatus.Loaded)
       {
-        if (_link is RevitLinkType)
-        {
-          Internals.Services.KillTransactionManager();
-        }
+        Internals.Services.KillTransactionManager();
 
         try
         {
